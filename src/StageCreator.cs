@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StageCreator : MonoBehaviour {
+	public GameObject playerPrefab;
+
+	public void CreateStage () {
+		Instantiate (playerPrefab);
+	}
+}
