@@ -784,7 +784,7 @@ public class AM : MonoBehaviour
 	/// </summary>
 	void CheckArtifact (Artifact artifact) {
 		artifact.AdjustRank();
-		if(artifact.type == Artifact.types.none) {
+		if(artifact.type == Artifact.types.conditional) {
 			if (CheckConditionGoal (artifact.goal)) {
 				artifactsFound.Add (artifact);
 			}

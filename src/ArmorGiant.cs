@@ -26,14 +26,14 @@ public class ArmorGiant : Enemy {
 
 		stateMovement.Add("<none>", 0.0f);
 
-		SetSkeletonAnimations(syncColor: true);
+		SetSkeletonAnimations(startLoopAnimation: true);
 		SetSkin();
 
 		// ATTACHMENTS
-		RandomAttachment("beard", syncColor: true);
-		RandomAttachment("glasses", syncColor: true);
-		// Only hair skips colour sync.
-		RandomAttachment("hair", syncColor: false);
+		RandomAttachment("beard", nullAttachment: true);
+		RandomAttachment("glasses", nullAttachment: true);
+		// Only hair always gets an attachment.
+		RandomAttachment("hair", nullAttachment: false);
 
 		DisableBones();
 		SpawnEnemyAtPoint();

@@ -1216,7 +1216,7 @@ public class Speer : MonoBehaviour {
 	}
 
 	private void 					CheckSwipePower(Vector2 touchDeltaPosition) {
-		if (uberPower != PM.UberPowers.NONE) {
+		if (uberPower != PM.UberPowers.None) {
 			// Velocity is in pixels per second. A swipe needs over 600 px/s and a total travel
 			// past 250 px (300 for the second finger) before the uber power fires.
 			Vector2 touchVelocity = touchDeltaPosition / Time.deltaTime;
@@ -1275,7 +1275,7 @@ public class Speer : MonoBehaviour {
 	private float 					swipeDelta;
 	private float 					swipeDeltaSecondFinger;
 	private void 					CheckSwipePowerSecondFinger(Vector2 touchDeltaPosition) {
-		if (Input.touches.Length > 1 && uberPower != PM.UberPowers.NONE && touchDeltaPosition != Vector2.zero) {
+		if (Input.touches.Length > 1 && uberPower != PM.UberPowers.None && touchDeltaPosition != Vector2.zero) {
 			Vector2 touchVelocity = touchDeltaPosition / Time.deltaTime;
 
 			float thr1 = 600;

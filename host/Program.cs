@@ -1,0 +1,91 @@
+// The game's start: registers the scenes, loads the first one and runs frames, driven by typed commands on stdin.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityHost;
+
+static class Program
+{
+    const string Help = "commands: step N | sec S | key <KeyCode> | hold <KeyCode> | release <KeyCode> | click <path> | touch x y | axis name value | button name | scene | find <path> | tree [path] | quit";
+
+    static int Main(string[] args)
+    {
+        CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
+        Engine.Reset();
+        Scenes.RegisterAll();
+        Engine.LoadScene(args.Length > 0 ? args[0] : "Menu");
+        Engine.Step();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) continue;
+            string rest = line.Trim().Substring(w[0].Length).Trim();
+            try
+            {
+                switch (w[0])
+                {
+                    case "quit": return 0;
+                    case "step": Engine.Step(w.Length > 1 ? int.Parse(w[1]) : 1); break;
+                    case "sec": Engine.StepSeconds(float.Parse(w[1])); break;
+                    case "key": Engine.PressKey(Key(w[1])); Engine.Step(); Engine.ReleaseKey(Key(w[1])); Engine.Step(); break;
+                    case "hold": Engine.PressKey(Key(w[1])); Engine.Step(); break;
+                    case "release": Engine.ReleaseKey(Key(w[1])); Engine.Step(); break;
+                    case "click":
+                        var target = GameObject.Find(rest);
+                        if (target == null) Console.WriteLine("not found: " + rest); else Engine.Click(target);
+                        Engine.Step(); break;
+                    case "touch":
+                        var p = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+                        Engine.Touch(p, TouchPhase.Began); Engine.Step(); Engine.Touch(p, TouchPhase.Ended); Engine.Step(); break;
+                    case "axis": Engine.SetAxis(w[1], float.Parse(w[2])); Engine.Step(); break;
+                    case "button": Engine.PressButton(rest); Engine.Step(); Engine.ReleaseButton(rest); Engine.Step(); break;
+                    case "scene": Console.WriteLine("scene " + SceneManager.GetActiveScene().name); break;
+                    case "find": Find(rest); break;
+                    case "tree":
+                        if (rest.Length == 0) foreach (var r in Engine.SceneRoots()) Tree(r.transform, 0);
+                        else if (GameObject.Find(rest) is GameObject g) Tree(g.transform, 0);
+                        else Console.WriteLine("not found: " + rest);
+                        break;
+                    default: Console.WriteLine(Help); break;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            { Console.WriteLine("bad command: " + line + " (" + e.Message + ")"); }
+        }
+        return 0;
+    }
+
+    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+    /// <summary>The text shown by a Text, TextMesh or TextMeshPro component, if the object has one.</summary>
+    static string TextOf(GameObject g)
+    {
+        foreach (var c in g.GetComponents<Component>())
+        {
+            var t = c.GetType();
+            var v = t.GetProperty("text", BindingFlags.Public | BindingFlags.Instance)?.GetValue(c) ?? t.GetField("text", BindingFlags.Public | BindingFlags.Instance)?.GetValue(c);
+            if (v is string s) return s;
+        }
+        return null;
+    }
+
+    static void Find(string path)
+    {
+        var g = GameObject.Find(path);
+        if (g == null) { Console.WriteLine("not found (or inactive): " + path); return; }
+        var text = TextOf(g);
+        Console.WriteLine(path + ": active" + (text != null ? " text \"" + text + "\"" : ""));
+    }
+
+    static void Tree(Transform t, int depth)
+    {
+        if (!t.gameObject.activeSelf) return;
+        var text = TextOf(t.gameObject);
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null ? " \"" + text + "\"" : ""));
+        foreach (Transform k in t) Tree(k, depth + 1);
+    }
+}
