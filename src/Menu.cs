@@ -278,7 +278,7 @@ public class Menu : MonoBehaviour
         }
         else if (currentState == State.Controls)
         {
-            BackActions(menuSettings, menuControls, State.Settings, newGame.gameObject);
+            BackActions(menuSettings, menuControls, State.Settings, controls.gameObject);
         }
         else if (currentState == State.Audio)
         {

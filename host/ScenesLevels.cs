@@ -1,0 +1,585 @@
+// The level scenes "Level_<id>": what each level's Unity scene held for its scripts (singletons, camera, HUD, player
+// and spear, stage points with the stage and spawn managers, the background with its scenery and level manager,
+// the end menu with pause and loading panels), with blank placeholder art. One builder, per-level parts in Levels.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Spine;
+using Spine.Unity;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityHost;
+
+static partial class Scenes
+{
+    public static readonly string[] LevelIds = { "1.1", "1.2", "2.1", "2.2", "3.1", "3.2", "4.1", "4.2", "5.1", "5.2", "6.1", "6.2", "6.3" };
+
+    static partial void RegisterLevels()
+    {
+        foreach (var id in LevelIds)
+        {
+            string level = id;
+            Engine.RegisterScene("Level_" + level, () => BuildLevel(level));
+        }
+    }
+
+    // ------------------------------------------------------------------ layout
+
+    /// <summary>Ground height of the stage points: players and walkers stand on it.</summary>
+    const float FloorY = -200f;
+    const float StageWidth = 2000f;
+
+    /// <summary>Where stage n of a level is framed (its Camera n point); the player stands 380 left of it.</summary>
+    static Vector3 CameraPoint(int stage) => new Vector3((stage - 1) * StageWidth, 0f, -10f);
+    static Vector3 PlayerPoint(int stage) => new Vector3((stage - 1) * StageWidth - 380f, FloorY, 0f);
+
+    /// <summary>Stages a level's camera moves through (the last one is where the level ends).</summary>
+    static readonly Dictionary<string, int> StageCount = new Dictionary<string, int>
+    {
+        { "1.1", 6 }, { "1.2", 6 }, { "2.1", 6 }, { "2.2", 6 }, { "3.1", 6 }, { "3.2", 6 }, { "4.1", 6 }, { "4.2", 7 },
+        { "5.1", 7 }, { "5.2", 7 }, { "6.1", 6 }, { "6.2", 6 }, { "6.3", 9 },
+    };
+
+    // ------------------------------------------------------------------ the builder
+
+    static void BuildLevel(string level)
+    {
+        int stages = StageCount[level];
+        Singletons();
+        Build.Root("EventSystem", typeof(EventSystem));
+        var cam = LevelCamera();
+        var hud = Hud();
+        Build.Root("PM", typeof(PM)).GetComponent<PM>().powerupShopJSON = Build.Text("PowerupShop");
+        var am = Build.Root("AM", typeof(AM)).GetComponent<AM>();
+        am.levelObjectivesJSON = Build.Text("LevelObjectives");
+        am.artifactsData = Resources.Load("ArtifactsData") as ArtifactsData;
+        am.headshotComboTimeDifference = 2f; am.longshotDistance = 800f; am.achievementFadeTime = 1f; am.fastkillTimeDifference = 1f;
+        PlayerRoot();
+        var enemies = EnemyPrefabs(level);
+        StartPoints(level, stages, enemies);
+        Background(level, stages);
+        EndMenuRoot();
+        LevelParts(level, cam);
+    }
+
+    /// <summary>The persistent managers every scene holds (the first copy survives; later copies remove themselves).</summary>
+    static void Singletons()
+    {
+        Build.Root("GM", typeof(GM));
+        Build.Root("ControllerManager", typeof(ControllerManager));
+        Build.Root("PreloadingManager", typeof(PreloadingManager));
+        var locals = Build.Root("S_Locals", typeof(S_Locals)).GetComponent<S_Locals>();
+        locals.localsFile = Build.Text("Localization");
+        locals.languageKeys = new[] { "eng", "ger", "fre", "spa", "lat", "ita", "jpn", "kor", "bra", "rus", "chs", "cht" };
+        locals.languageEnums = new[] { SystemLanguage.English, SystemLanguage.German, SystemLanguage.French, SystemLanguage.Spanish, SystemLanguage.Spanish,
+            SystemLanguage.Italian, SystemLanguage.Japanese, SystemLanguage.Korean, SystemLanguage.Portuguese, SystemLanguage.Russian,
+            SystemLanguage.ChineseSimplified, SystemLanguage.ChineseTraditional };
+        Build.Root("AudioManager", typeof(AudioManager), typeof(MusicManager));
+    }
+
+    // ------------------------------------------------------------------ small helpers
+
+    static GameObject Place(GameObject go, float x, float y, float z = 0f) { go.transform.localPosition = new Vector3(x, y, z); return go; }
+
+    static T Box<T>(GameObject go, float w, float h, string tag = null, bool trigger = true, float ox = 0f, float oy = 0f) where T : Collider2D
+    {
+        var c = go.GetComponent<T>() ?? go.AddComponent<T>();
+        c.isTrigger = trigger;
+        c.offset = new Vector2(ox, oy);
+        if (c is BoxCollider2D b) b.size = new Vector2(w, h);
+        if (c is PolygonCollider2D p) p.points = new[] { new Vector2(-w / 2, -h / 2), new Vector2(w / 2, -h / 2), new Vector2(w / 2, h / 2), new Vector2(-w / 2, h / 2) };
+        if (c is CircleCollider2D ci) ci.radius = w / 2;
+        if (tag != null) go.tag = tag;
+        return c;
+    }
+
+    /// <summary>A Spine skeleton with its own data: the animations (length, events) the scripts wait on.</summary>
+    static SkeletonAnimation Skeleton(GameObject go, string dataName, Action<SkeletonData> fill = null, string layer = null, int order = 0)
+    {
+        var skel = go.GetComponent<SkeletonAnimation>() ?? go.AddComponent<SkeletonAnimation>();
+        var asset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+        asset.name = dataName;
+        fill?.Invoke(asset.GetSkeletonData(false));
+        skel.skeletonDataAsset = asset;
+        var r = go.GetComponent<MeshRenderer>() ?? go.AddComponent<MeshRenderer>();
+        if (layer != null) r.sortingLayerName = layer;
+        r.sortingOrder = order;
+        return skel;
+    }
+
+    /// <summary>A UI object: it and every object on its path below root get a RectTransform, as uGUI objects have.</summary>
+    static GameObject Ui(GameObject root, string path, params Type[] components)
+    {
+        string sofar = null;
+        foreach (var part in path.Split('/'))
+        {
+            sofar = sofar == null ? part : sofar + "/" + part;
+            Build.At(root, sofar, typeof(RectTransform));
+        }
+        return Build.At(root, path, components);
+    }
+
+    static Text Label(GameObject root, string path, string text = "")
+    {
+        var t = Ui(root, path, typeof(Text)).GetComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    static ParticleSystem Particles(GameObject root, string path) => Build.Get<ParticleSystem>(root, path);
+
+    /// <summary>An inspector value the class keeps private ([SerializeField]).</summary>
+    static void SetSerialized(object target, string field, object value)
+        => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
+    static Sprite BlankSprite(string textureName)
+    {
+        var tex = new Texture2D(4, 4) { name = textureName };
+        return Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+    }
+
+    // ------------------------------------------------------------------ camera
+
+    static GameObject LevelCamera()
+    {
+        var cam = Build.Root("Main Camera", typeof(Camera), typeof(CameraScript), typeof(Record),
+            typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CameraFilterPack_Color_Noise), typeof(Aubergine.PP_LightWave), typeof(Aubergine.PP_Negative));
+        cam.tag = "MainCamera";
+        cam.GetComponent<Camera>().orthographic = true;
+        cam.GetComponent<UnityStandardAssets.ImageEffects.MotionBlur>().enabled = false;
+        cam.GetComponent<CameraFilterPack_Color_Noise>().enabled = false;
+        cam.GetComponent<Aubergine.PP_LightWave>().enabled = false;
+        cam.GetComponent<Aubergine.PP_Negative>().enabled = false;
+        cam.transform.position = CameraPoint(1);
+        // Off-screen colliders just outside the 16:9 view at the menu camera size (295.5 high, 525 wide each way).
+        Box<BoxCollider2D>(Place(Build.At(cam, "OffScreenColliders/LeftCollider"), -600f, 0f), 100f, 2000f, "OffScreen");
+        Box<BoxCollider2D>(Place(Build.At(cam, "OffScreenColliders/RightCollider"), 600f, 0f), 100f, 2000f, "OffScreen");
+        Box<BoxCollider2D>(Place(Build.At(cam, "OffScreenColliders/TopCollider"), 0f, 700f), 1400f, 100f, "OffScreen");
+        Box<BoxCollider2D>(Place(Build.At(cam, "OffScreenColliders/BottomMissCollider"), 0f, -360f), 1400f, 60f, "OffScreen");
+        Place(Build.At(cam, "OffScreenColliders/LichtReinSpawnPoint"), 0f, 400f);
+        Build.Inactive(Build.At(cam, "LichtgodFace"));
+        Skeleton(Build.At(cam, "LichtgodFace"), "LichtgodFace", null, "HUD");
+        Particles(cam, "Ripple");
+        var black = Build.At(cam, "BlackScreen", typeof(tk2dSprite), typeof(MeshRenderer));
+        Place(black, 0f, 0f, 1f);
+        Build.Inactive(black);
+        Place(Build.At(cam, "BossNamePosition"), 0f, 120f, 1f);
+        return cam;
+    }
+
+    // ------------------------------------------------------------------ HUD
+
+    static GameObject Hud()
+    {
+        var hud = Build.Root("HUD", typeof(RectTransform), typeof(Canvas), typeof(HUD));
+        var h = hud.GetComponent<HUD>();
+        h.multiplikation = BlankSprite("Multiplikation"); h.lichtDisk = BlankSprite("LichtDisk"); h.lichtHammer = BlankSprite("LichtHammer");
+        h.lichtGun = BlankSprite("LichtGun"); h.lichtRay = BlankSprite("LichtRay"); h.lichtColumn = BlankSprite("LichtColumn");
+        h.lichtRein = BlankSprite("LichtRein"); h.lichtOrb = BlankSprite("LichtOrb"); h.lichtPunkte = BlankSprite("LichtPunkte");
+        h.superHeiss = BlankSprite("SuperHeiss"); h.lichtWall = BlankSprite("LichtWall");
+        for (int i = 0; i < 3; i++)
+        {
+            string p = "PlayerBar/SmallBar/Powerup " + i;
+            Ui(hud, p, typeof(RectTransform), typeof(Image));
+            Ui(hud, p + "/Overlay", typeof(RectTransform), typeof(Image));
+            Ui(hud, p + "/OverlayBlink", typeof(RectTransform), typeof(Image));
+            Particles(Ui(hud, p), "CooldownParticles");
+        }
+        for (int i = 0; i < 7; i++) Label(hud, "PlayerBar/BigBar/Points/n" + i, "0");
+        Label(hud, "PlayerBar/BigBar/Multi");
+        Ui(hud, "PlayerBar/BigBar/Multi", typeof(Animator));
+        Label(hud, "PlayerBar/BigBar/X", "x");
+        Ui(hud, "PlayerBar/PauseTouch", typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator));
+        Label(hud, "PlayerBar/SensitivityTest/SensitivityValue");
+        Build.Inactive(Ui(hud, "PlayerBar/SensitivityTest"));
+        Ui(hud, "Miss", typeof(RectTransform));
+        Label(hud, "Miss/Name");
+        Build.Inactive(Ui(hud, "Miss"));
+        Label(hud, "Prefabs/EnemyScore");
+        Label(hud, "Prefabs/MultiScore");
+        Label(hud, "Prefabs/MissScore", "miss");
+        Label(hud, "Prefabs/Achievement/Name");
+        Label(hud, "Prefabs/Achievement/Points");
+        Label(hud, "Prefabs/Headshot/Name");
+        Build.Inactive(Ui(hud, "Prefabs"));
+        foreach (var c in new[] { "ScoreContainer", "MultiContainer", "AchievementContainer", "HeadshotContainer" }) Ui(hud, c, typeof(RectTransform));
+        Ui(hud, "BossBar", typeof(RectTransform), typeof(Animator));
+        Ui(hud, "BossBar/BarPanel/LifeBar", typeof(RectTransform), typeof(Image));
+        Label(hud, "BossBar/BossName");
+        Build.Inactive(Ui(hud, "BossBar"));
+        // The revenge panels: a tap (touch) or the pad's A / Stretch restarts the stage.
+        var revenge = Ui(hud, "Revenge", typeof(RectTransform), typeof(Image), typeof(Button));
+        revenge.GetComponent<Button>().onClick.AddListener(h.OnClickRevenge);
+        Label(hud, "Revenge/Text", "revenge");
+        Build.Inactive(revenge);
+        Label(hud, "RevengeGamePad/Text", "revenge");
+        Build.Inactive(Ui(hud, "RevengeGamePad", typeof(RectTransform)));
+        Build.Inactive(Ui(hud, "PauseBackground", typeof(RectTransform), typeof(Image)));
+        Build.Inactive(Label(hud, "LichtBossKill").gameObject);
+        return hud;
+    }
+
+    // ------------------------------------------------------------------ player and spear
+
+    static void PlayerRoot()
+    {
+        var player = Build.Root("Player", typeof(Player));
+        player.transform.position = PlayerPoint(1);
+        Skeleton(player, "Player", PlayerAnimations, "Player", 10);
+        // The scene starts the hero on "level start" (its inspector animation); its "speer on" event shows the spear.
+        player.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "level start", false);
+
+        var speerGo = Build.At(player, "SpeerFollower/Speer", typeof(Speer));
+        Place(speerGo, 20f, 40f);
+        Skeleton(speerGo, "Speer", d => { d.AddAnimation("expand", 0.3f); d.AddAnimation("collapse", 0.2f); }, "Player", 11);
+        var speer = speerGo.GetComponent<Speer>();
+        speer.fireRate = 0.5f; speer.throwingTimescale = 1f; speer.releaseTime = 0.1f;
+        speer.minStretchTimeRelease = 0.1f; speer.minStretchTimeTrajectory = 0.15f; speer.smoothnessParameter = 0.3f;
+        speer.maxVelocity = 150f; speer.mltVelocity = 200f; speer.gravity = 10f; speer.trajectoryLength = 12;
+        speer.lichtGunAccuracyError = 2f; speer.lichtGunBulletDelay = 0.1f;
+        speer.bulletPrefab = BulletPrefab();
+        var point = Build.Prefab("TrajectoryPoint", typeof(SpriteRenderer));
+        speer.trajectoryPoint = point;
+
+        var shield = Build.At(player, "Shield");
+        Skeleton(shield, "Shield", null, "Player", 12).GetComponent<MeshRenderer>().enabled = false;
+        Box<PolygonCollider2D>(shield, 160f, 200f).enabled = false;
+        Box<PolygonCollider2D>(Build.At(player, "Shield/LaserShield"), 180f, 220f).enabled = false;
+
+        var aim = Build.At(player, "AimAnimation");
+        Skeleton(aim, "PlayerAim");
+        Place(Build.At(player, "AimAnimation/SpeerFollower/SpeerAim"), 20f, 40f);
+        Build.At(player, "TrajectoryStart");
+        Box<BoxCollider2D>(Build.At(player, "DefenceCollider"), 80f, 140f, null, true, 0f, 40f);
+
+        // Kill colliders "<number>_<side>": 1 is the body (walkers), 2 the reach of giants, 3 walrus, 4 bullets and balls,
+        // 5 sailors and barons, 6 harpoons, 7 dragons and the serpent, 8 the viking king, 9 fish and eyes, 10/11 balloon
+        // lines, 15 lasers. Each number has a front (R) and back (L) half.
+        int[] numbers = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 15 };
+        foreach (int n in numbers)
+        {
+            float reach = n == 1 || n == 4 || n == 6 || n == 8 || n == 15 ? 60f : n == 2 || n == 5 ? 110f : 150f;
+            Box<BoxCollider2D>(Place(Build.At(player, "KillColliders/" + n + "_R", typeof(DeathCollider)), reach / 2f, 40f), reach, 160f);
+            Box<BoxCollider2D>(Place(Build.At(player, "KillColliders/" + n + "_L", typeof(DeathCollider)), -reach / 2f, 40f), reach, 160f);
+        }
+        // Beyond the body collider an enemy is a near-death experience (flag only).
+        foreach (var side in new[] { "R", "L" })
+        {
+            var near = Build.At(player, "KillColliders/1_NearDeath" + side, typeof(DeathCollider));
+            near.GetComponent<DeathCollider>().nearDeathCollider = true;
+            Box<BoxCollider2D>(Place(near, side == "R" ? 110f : -110f, 40f), 100f, 160f);
+        }
+        Place(Build.At(player, "DeathCamera"), 60f, 60f);
+        Place(Build.At(player, "DeathCameraBoss"), 100f, 100f);
+        Place(Build.At(player, "DeathCameraLichtBoss"), 100f, 150f);
+        for (int i = 1; i <= 6; i++) Particles(player, "BloodEmitters/" + i + "/Blood");
+        foreach (Transform e in Build.At(player, "BloodEmitters").transform)
+            foreach (Transform p in e) p.gameObject.SetActive(false);
+        Place(Build.At(player, "UpperTorso"), 0f, 60f);
+        var fish = Build.At(player, "Head/Fish");
+        Skeleton(fish, "RedHead");
+        Build.Inactive(fish);
+        var alternate = Build.At(player, "AlternateAnimation");
+        Skeleton(alternate, "PlayerAlternate", d => d.AddAnimation("die boss 1", 2f, (0.5f, "emitter on", 1)), "Player", 10);
+        Build.Inactive(alternate);
+    }
+
+    static void PlayerAnimations(SkeletonData d)
+    {
+        d.AddAnimation("level start", 1.5f, (0.8f, "speer on", 0));
+        d.AddAnimation("throwing", 0.35f, (0.1f, "speer off", 0));
+        d.AddAnimation("throwing high", 0.35f, (0.1f, "speer off", 0));
+        d.AddAnimation("new speer", 0.3f, (0.1f, "speer on", 0));
+        d.AddAnimation("new speer high", 0.3f, (0.1f, "speer on", 0));
+        d.AddAnimation("before nolicht", 0.4f);
+        d.AddAnimation("loop nolicht", 0.8f);
+        d.AddAnimation("after nolicht", 0.4f);
+        d.AddAnimation("before death", 0.3f);
+        foreach (var die in new[] { "die wurst 1", "die giant 1", "die giant 2", "die shepard 1", "die shepard 2", "die ground 1", "die sailor 1",
+                                    "die fish 1", "die sand walrus 1", "die harpoon 1", "die harpoon 2", "die serpent 1", "die powerball 1" })
+            d.AddAnimation(die, 1.5f, (0.3f, "emitter on", 1), (0.5f, "emitter on", 2));
+        d.AddAnimation("before running", 0.7f);
+        d.AddAnimation("running", 0.6f);
+        d.AddAnimation("after running", 0.7f);
+    }
+
+    /// <summary>The spear in flight: BulletMovement moves it, its FrontCollider's BulletCollider buffers hits for BulletCollision.</summary>
+    static BulletMovement BulletPrefab()
+    {
+        var b = Build.Prefab("Bullet", typeof(BulletMovement), typeof(BulletCollision), typeof(Rigidbody2D));
+        b.tag = "Bullet";
+        Skeleton(b, "Bullet", d =>
+        {
+            foreach (var a in new[] { "collapse50", "collapse60", "collapse70", "collapse80", "collapse90" }) d.AddAnimation(a, 0.3f);
+            d.AddAnimation("disintegrate", 0.5f);
+        }, "Bullet", 10).GetComponent<MeshRenderer>().enabled = false;
+        var bm = b.GetComponent<BulletMovement>();
+        bm.bulletPrefab = bm;
+        Build.Inactive(Particles(b, "Trail").gameObject);
+        var front = Place(Build.At(b, "FrontCollider", typeof(BulletCollider)), 30f, 0f);
+        Box<BoxCollider2D>(front, 24f, 6f);
+        foreach (var p in new[] { "ObstacleParticles", "ExplosionParticles", "BloodFront", "MultiBOOMParticles" })
+            Build.Inactive(Particles(front, p).gameObject);
+        Place(Build.At(front, "LichtHammerExplosionPoint"), 10f, 0f);
+        Build.Inactive(Particles(b, "DisintegrateParticles").gameObject);
+        Build.Inactive(Build.At(b, "LichtHammerTrail", typeof(TrailRenderer)));
+        Place(Build.At(b, "BloodPoints/BloodPointStart"), -20f, 0f);
+        Place(Build.At(b, "BloodPoints/BloodPointEnd"), 40f, 0f);
+        Build.Inactive(Particles(b, "BloodNew").gameObject);
+        Place(Build.At(b, "TopTransform"), 40f, 0f);
+        return bm;
+    }
+
+    // ------------------------------------------------------------------ stage points, stage and spawn managers
+
+    static void StartPoints(string level, int stages, GameObject[] enemies)
+    {
+        var sp = Build.Root("StartPointsAtStage", typeof(StageManager), typeof(SpawnSystem), typeof(NewSpawnManager));
+        var sm = sp.GetComponent<StageManager>();
+        sm.startPointsAtStage = sp.transform;
+        sm.stageNumberPrefab = StageNumberPrefab();
+        sm.bossNamePrefab = BossNamePrefab();
+        var ss = sp.GetComponent<SpawnSystem>();
+        ss.enemiesToSpawn = enemies;
+        for (int s = 1; s <= stages; s++)
+        {
+            Build.At(sp, level + "/Camera" + s).transform.position = CameraPoint(s);
+            Build.At(sp, level + "/Player" + s).transform.position = PlayerPoint(s);
+            Build.At(sp, level + "/LichtWall" + s).transform.position = PlayerPoint(s) + new Vector3(150f, 0f, 0f);
+            Build.At(sp, level + "/LichtWall" + s + "_L").transform.position = PlayerPoint(s) + new Vector3(-150f, 0f, 0f);
+            Build.At(sp, level + "/LichtWall" + s + "_R").transform.position = PlayerPoint(s) + new Vector3(150f, 0f, 0f);
+        }
+        TutorialParts(sp, ss);
+    }
+
+    /// <summary>The first-play tutorial's objects (run by SpawnSystem and TutorialTouch; issue of the tutorial helper).</summary>
+    static void TutorialParts(GameObject sp, SpawnSystem ss)
+    {
+        var touch = Build.At(sp, "TutorialTouch", typeof(TutorialTouch));
+        foreach (var f in new[] { "FingerLeft/FingerLeftAnimation", "FingerRight/FingerRightAnimation", "Frame/TutorialFrameAnimation" })
+            Skeleton(Build.At(touch, f), f.Split('/')[1]);
+        foreach (var f in new[] { "Frame/PowerName", "Frame/HowToUse", "Frame/ConfirmationTap" }) Build.At(touch, f, typeof(TextMeshPro));
+        Build.At(touch, "FingerLeftTapPlayerPower");
+        Build.Inactive(touch);
+        var totem = Build.At(sp, "TrispeerTotem");
+        Skeleton(totem, "TrispeerTotem", d => { d.AddAnimation("start", 1f); d.AddAnimation("end", 1f); }, "Enemy", 5);
+        for (int i = 1; i <= 3; i++)
+            Box<BoxCollider2D>(Place(Build.At(totem, "TotemFollower/Target" + i, typeof(TotemTargetTutorial)), 200f, -100f + 80f * i), 40f, 40f, "TutorialOffTarget");
+        Build.Inactive(totem);
+        var tutorial = Build.At(sp, "Tutorial", typeof(RectTransform), typeof(Canvas));
+        ss.tutorial = tutorial.transform;
+        var pad = Ui(tutorial, "TutorialGamePad", typeof(RectTransform), typeof(TutorialGamePad)).GetComponent<TutorialGamePad>();
+        pad.m_FadeInDuration = 0.5f; pad.m_SequenceDuration = 0.5f;
+        pad.m_ThrowSpeerBackground = Ui(pad.gameObject, "Throw", typeof(Image)).GetComponent<Image>();
+        pad.m_ThrowStep1Image = Ui(pad.gameObject, "Throw/Step1", typeof(Image)).GetComponent<Image>(); pad.m_ThrowStep1Text = Label(pad.gameObject, "Throw/Step1Text");
+        pad.m_ThrowSpeeDivider1 = Ui(pad.gameObject, "Throw/Divider1", typeof(Image)).GetComponent<Image>();
+        pad.m_ThrowStep2Image = Ui(pad.gameObject, "Throw/Step2", typeof(Image)).GetComponent<Image>(); pad.m_ThrowStep2Text = Label(pad.gameObject, "Throw/Step2Text");
+        pad.m_TrispeerBackground = Ui(pad.gameObject, "Trispeer", typeof(Image)).GetComponent<Image>();
+        pad.m_TrispeerStep1Image = Ui(pad.gameObject, "Trispeer/Step1", typeof(Image)).GetComponent<Image>(); pad.m_TrispeerStep1Text = Label(pad.gameObject, "Trispeer/Step1Text");
+        pad.m_TrispeerDivider1 = Ui(pad.gameObject, "Trispeer/Divider1", typeof(Image)).GetComponent<Image>();
+        pad.m_TrispeerStep2Image = Ui(pad.gameObject, "Trispeer/Step2", typeof(Image)).GetComponent<Image>(); pad.m_TrispeerStep2Text = Label(pad.gameObject, "Trispeer/Step2Text");
+        pad.m_TrispeerDivider2 = Ui(pad.gameObject, "Trispeer/Divider2", typeof(Image)).GetComponent<Image>();
+        pad.m_TrispeerStep3Image = Ui(pad.gameObject, "Trispeer/Step3", typeof(Image)).GetComponent<Image>(); pad.m_TrispeerStep3Text = Label(pad.gameObject, "Trispeer/Step3Text");
+        // Tutorial panels: each child is named "<label> <delay>" (SpawnSystem reads the delay from the name).
+        foreach (var panel in new[] { "Aim + Shooting", "TrispeerNew", "End msg" })
+        {
+            Label(tutorial, panel + "/Line 0");
+            Label(tutorial, panel + "/Line 1");
+            Build.Inactive(Ui(tutorial, panel, typeof(RectTransform)));
+        }
+        foreach (var b in new[] { "Left", "Right" }) Ui(tutorial, "Sensitivity/Text 2/" + b, typeof(RectTransform), typeof(Button));
+        Label(tutorial, "Sensitivity/Text 2/Option");
+        Label(tutorial, "Sensitivity/Line 1");
+        Build.Inactive(Ui(tutorial, "Sensitivity", typeof(RectTransform)));
+        Ui(tutorial, "SensitivityDone/Next", typeof(RectTransform), typeof(Button));
+        Build.Inactive(Ui(tutorial, "SensitivityDone", typeof(RectTransform)));
+        Label(tutorial, "Press space/Text", "press space");
+        Build.Inactive(Ui(tutorial, "Press space", typeof(RectTransform)));
+    }
+
+    static GameObject StageNumberPrefab()
+    {
+        var p = Build.Prefab("StageNumber");
+        Skeleton(p, "StageNumber", d =>
+        {
+            d.AddAnimation("number on", 3f);
+            d.AddSlot("stage_number");
+            d.AddSlot("stage_number_overlay");
+        }, "HUD", 5);
+        return p;
+    }
+
+    static GameObject BossNamePrefab()
+    {
+        var p = Build.Prefab("BossName");
+        Skeleton(p, "BossName", d =>
+        {
+            for (int e = 1; e <= 6; e++)
+                d.AddAnimation(e + " boss name", 6f, (0.5f, "1 line sfx", 0), (1f, "2 line sfx", 0), (1.5f, "3 line sfx", 0),
+                    (2f, "boss description appearing", 0), (5f, "boss description disappearing", 0));
+        }, "HUD", 5);
+        Build.Inactive(Build.At(p, "BossDescription", typeof(TextMeshPro)));
+        return p;
+    }
+
+    // ------------------------------------------------------------------ end menu, pause, loading
+
+    static void EndMenuRoot()
+    {
+        var em = Build.Root("EndMenu", typeof(RectTransform), typeof(Canvas), typeof(EndMenu));
+        var end = em.GetComponent<EndMenu>();
+        end.enabled = false; // HUD.EndCoroutine turns it on at the end of the level
+        end.textShowTween = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        end.objectiveSuccededColor = Color.green;
+        end.objectiveFailedColor = Color.red;
+
+        // Pause panel
+        var pause = Ui(em, "Pause", typeof(RectTransform), typeof(Pause));
+        foreach (var b in new[] { "Main Menu", "Reload", "Resume" })
+        {
+            Ui(pause, "Background/Frame/" + b, typeof(RectTransform), typeof(Image), typeof(Button));
+            Label(pause, "Background/Frame/" + b + "/Text", b);
+        }
+        Ui(pause, "Background/Frame/Reload/Text", typeof(LocalizedText));
+        var controls = Ui(pause, "Background/Frame/Controls", typeof(RectTransform), typeof(ControlsMobile));
+        foreach (var b in new[] { "Button", "Left", "Right" }) Ui(controls, "SensitivityY/" + b, typeof(RectTransform), typeof(Image), typeof(Button));
+        Ui(controls, "SensitivityY", typeof(Animator));
+        Label(controls, "SensitivityY/Option");
+        for (int i = 1; i <= 3; i++) Label(pause, "Background/Frame/Objectives/" + i + "/Text");
+        Build.Inactive(Ui(pause, "Background", typeof(RectTransform), typeof(Image)));
+        Ui(pause, "PromptBack/Back", typeof(RectTransform), typeof(Image), typeof(Button));
+        Ui(pause, "PromptBack/BackGamePad", typeof(RectTransform), typeof(Image));
+        Build.Inactive(Ui(pause, "PromptBack", typeof(RectTransform)));
+
+        // Loading panel (the objectives card of a level's first load)
+        var loading = Ui(em, "Loading", typeof(RectTransform), typeof(Loading));
+        loading.GetComponent<Loading>().levelObjectivesJSON = Build.Text("LevelObjectives");
+        var panel = Ui(loading, "LoadPanel", typeof(RectTransform), typeof(Image), typeof(Animator));
+        Ui(panel, "LoadingAnimation", typeof(RectTransform));
+        Label(panel, "LoadingText", "loading");
+        Ui(panel, "LoadingTextAnimation/Text", typeof(RectTransform), typeof(TextMeshProUGUI));
+        Label(panel, "LoadingTitle", "objectives");
+        Ui(panel, "LoadingLevelName", typeof(RectTransform), typeof(TextMeshProUGUI));
+        string[] medals = { null, "medal_gold", "medal_silver", "medal_bronze" };
+        for (int i = 1; i <= 3; i++)
+        {
+            Ui(panel, "Objectives/" + i, typeof(RectTransform), typeof(Image)).GetComponent<Image>().sprite = BlankSprite(medals[i]);
+            Label(panel, "Objectives/" + i + "/Text");
+        }
+        Label(panel, "PressPromptTouch", "tap to start");
+        Label(panel, "PressPromptGamePad", "press to start");
+        Build.Inactive(Ui(panel, "PressPromptTouch"));
+        Build.Inactive(Ui(panel, "PressPromptGamePad"));
+        Build.Inactive(panel);
+
+        // Results screen
+        var bg = Ui(em, "End/Background", typeof(RectTransform), typeof(Image));
+        Ui(bg, "MainPanel", typeof(RectTransform), typeof(Image), typeof(Animator));
+        Label(bg, "LevelPanel/LevelCompleted", "level completed");
+        Label(bg, "LevelPanel/LevelName");
+        Ui(bg, "StatsPanel", typeof(RectTransform), typeof(Image), typeof(Animator));
+        var stats = Ui(bg, "Stats", typeof(RectTransform));
+        foreach (var s in new[] { "Accuracy", "Time", "Headshots", "Deaths", "AvgMulti", "StyleRatio" })
+        {
+            Label(stats, s + "/Label", s);
+            SetSerialized(Build.Get<LocalizedText>(stats, s + "/Label"), "localsKey", "txt_stat" + s);
+            Build.Get<LocalizedText>(stats, s + "/Label").doNotUseLocals = true;
+            Label(stats, s + "/Value");
+            Ui(stats, s, typeof(RectTransform));
+        }
+        Label(stats, "LabelMiddle");
+        Build.Get<LocalizedText>(stats, "LabelMiddle").doNotUseLocals = true;
+        Label(stats, "ValueMiddle");
+        Label(bg, "Achievement");
+        var art = Ui(bg, "ArtifactPanel", typeof(RectTransform), typeof(Image), typeof(Animator));
+        for (int i = 1; i <= 3; i++)
+        {
+            Ui(art, "Artifact" + i, typeof(RectTransform), typeof(Image));
+            Label(art, "Artifact" + i + "/Name");
+        }
+        Ui(art, "ArtifactMiddle", typeof(RectTransform));
+        Ui(art, "ArtifactMiddleName", typeof(RectTransform));
+        Ui(bg, "ArtifactPanelFront", typeof(RectTransform));
+        for (int i = 1; i <= 3; i++) Ui(bg, "Medals/" + i, typeof(RectTransform), typeof(Image));
+        Ui(bg, "Medals", typeof(RectTransform));
+        foreach (var o in new[] { "1", "2", "3" }) { Label(bg, "Objectives/" + o); Ui(bg, "Objectives/" + o, typeof(Animator)); }
+        Ui(bg, "Objectives/All", typeof(RectTransform), typeof(Animator));
+        Ui(bg, "Objectives", typeof(RectTransform));
+        for (int i = 0; i < 7; i++) { Label(bg, "Points/n" + i, "0"); Ui(bg, "Points/n" + i, typeof(EndScreenPoints)); }
+        Ui(bg, "Points", typeof(RectTransform));
+        Label(bg, "Highscore", "new highscore");
+        for (int i = 0; i <= 3; i++) Label(bg, "Opinions/" + i, "opinion " + i);
+        Ui(bg, "Opinions", typeof(RectTransform));
+        foreach (var b in new[] { "RestartButton", "MapButton" })
+        {
+            Ui(bg, b, typeof(RectTransform), typeof(Image), typeof(Button));
+            Label(bg, b + "/Text", b == "MapButton" ? "map" : "restart");
+        }
+    }
+}
+
+static partial class Scenes
+{
+    // ------------------------------------------------------------------ background, scenery and level manager
+
+    /// <summary>The background root: the episode's BackgroundManagerN and the level's LevelManager_NxM (both receive the
+    /// stage messages sent to the "Background" main object), its parallax planes, the floor and the scenery the managers use.</summary>
+    static GameObject Background(string level, int stages)
+    {
+        string episode = level.Substring(0, 1);
+        var bmType = typeof(BackgroundManager).Assembly.GetType("BackgroundManager" + episode);
+        var lmType = typeof(LevelManager).Assembly.GetType("LevelManager_" + level.Replace('.', 'x'));
+        var bg = Build.Root("Background", bmType, lmType);
+        var planes = new List<ParallaxPlane>();
+        foreach (var (name, px, py) in new[] { ("Plane 8", 0.9f, 0.9f), ("Plane 5", 0.6f, 0.6f), ("Plane 2", 0.3f, 0.3f) })
+            planes.Add(new ParallaxPlane { plane = Build.At(bg, name, typeof(SpriteRenderer)), percentageX = px, percentageY = py });
+        bg.GetComponent<BackgroundManager>().parallaxPlanes = planes.ToArray();
+        // The ground of every stage (spears that hit it are misses).
+        var floor = Build.At(bg, "Floor");
+        floor.transform.position = new Vector3(stages * StageWidth / 2f - StageWidth, FloorY - 55f, 0f);
+        Box<BoxCollider2D>(floor, (stages + 2) * StageWidth, 100f, "Floor", false);
+        Scenery(level, episode, bg);
+        return bg;
+    }
+
+    static void Scenery(string level, string episode, GameObject bg)
+    {
+        switch (episode)
+        {
+            case "1":
+                {
+                    var bm = bg.GetComponent<BackgroundManager1>();
+                    bm.cloudPrefabs = new Cloud[4];
+                    for (int i = 0; i < 4; i++)
+                        bm.cloudPrefabs[i] = Build.Prefab("Cloud" + i, typeof(MeshRenderer), typeof(Cloud)).GetComponent<Cloud>();
+                    bm.starPrefab = Build.Prefab("Star", typeof(MeshRenderer), typeof(Star));
+                    Area(bg, "CloudSpawnArea", 0f, 150f, 1000f, 200f);
+                    Area(bg, "StarSpawnArea", 0f, 150f, 1000f, 300f);
+                    Build.At(bg, "Plane 8/Clouds");
+                    if (level == "1.2")
+                    {
+                        Place(Build.At(bg, "Level/Castle/gate"), 4 * StageWidth + 300f, FloorY + 100f);
+                        foreach (var b in new[] { "bridge2", "bridge3", "bridge4", "bridge8" }) Place(Build.At(bg, "Level/Bridge/" + b), StageWidth + 500f, FloorY);
+                        foreach (var s in new[] { "FarSeaFar", "FarSeaClose", "CloseSeaFar", "CloseSeaClose" }) Build.At(bg, "Seas/" + s, typeof(SpriteRenderer));
+                    }
+                    break;
+                }
+        }
+    }
+
+    /// <summary>A spawn area: Utils.RandomPosition picks inside its position and scale.</summary>
+    static GameObject Area(GameObject root, string path, float x, float y, float w, float h)
+    {
+        var a = Place(Build.At(root, path), x, y);
+        a.transform.localScale = new Vector3(w, h, 1f);
+        return a;
+    }
+
+    // ------------------------------------------------------------------ per-level parts (set pieces, bosses)
+
+    static void LevelParts(string level, GameObject cam)
+    {
+    }
+}
