@@ -19,12 +19,19 @@ static partial class Scenes
         { "Dwarf", DwarfPrefab },
         { "HipsterGiant", HipsterGiantPrefab },
         { "IceBaron", IceBaronPrefab },
+        { "ArmorGiant", ArmorGiantPrefab },
+        { "SailorGiant", SailorGiantPrefab },
+        { "RedBaron", RedBaronPrefab },
+        { "DasWalrus", DasWalrusPrefab },
+        { "ChickenDragon", ChickenDragonPrefab },
+        { "ShepardDragon", ShepardDragonPrefab },
+        { "MechaSnake", MechaSnakePrefab },
+        { "SpinningEye", SpinningEyePrefab },
     };
 
     /// <summary>Prefabs for every enemy the level's spawn tables (all four modes) name.</summary>
     static GameObject[] EnemyPrefabs(string level)
     {
-        buildLevel = level;
         var names = new SortedSet<string>();
         foreach (var table in new[] { "normal", "normalPlus", "ragequit", "ragequitPlus" })
             foreach (var row in CSVReader.Read("CSVSpawns/" + table))
@@ -61,29 +68,28 @@ static partial class Scenes
         Box<PolygonCollider2D>(Place(Build.At(e, "HeadCollider"), 0f, height - width / 2f), width * 0.8f, width * 0.8f, "Enemy");
         Box<PolygonCollider2D>(Place(Build.At(e, "TorsoCollider"), 0f, (height - width) / 2f + 10f), width, height - width - 20f, "Enemy");
         Build.Inactive(Particles(Place(Build.At(e, "HeadshotBloodBone"), 0f, height - width / 2f), "BloodHead").gameObject);
-        EnemyStartPoints(e, FloorY);
+        EnemyStartPoints(e);
         return e;
     }
 
-    /// <summary>The level whose scene is being built (its prefabs carry its start points).</summary>
-    static string buildLevel;
-
     /// <summary>StartPoints/&lt;level&gt;/&lt;stage&gt; (from the right, walking left) and ..._L (from the left) just off screen,
     /// with path points 0..3 for fliers: down from the sky to the ground in front of the player.</summary>
-    static void EnemyStartPoints(GameObject e, float y)
+    static void EnemyStartPoints(GameObject e)
     {
         string level = buildLevel;
         for (int s = 1; s <= StageCount[level]; s++)
         {
-            float cx = CameraPoint(s).x;
+            float cx = CameraPoint(s).x, y = Ground(s), px = PlayerPoint(s).x;
             var r = Build.At(e, "StartPoints/" + level + "/" + s);
             r.transform.position = new Vector3(cx + 620f, y, 0f);
             var l = Build.At(e, "StartPoints/" + level + "/" + s + "_L");
             l.transform.position = new Vector3(cx - 620f, y, 0f);
+            // Fliers come down in a curve from above their side to just in front of the player.
             for (int i = 0; i < 4; i++)
             {
-                Build.At(r, i.ToString()).transform.position = new Vector3(cx + 620f - 300f * i, y + 300f - 100f * i, 0f);
-                Build.At(l, i.ToString()).transform.position = new Vector3(cx - 620f + 300f * i, y + 300f - 100f * i, 0f);
+                float f = i / 3f;
+                Build.At(r, i.ToString()).transform.position = new Vector3(Mathf.Lerp(cx + 620f, px + 100f, f), y + 300f - 240f * f, 0f);
+                Build.At(l, i.ToString()).transform.position = new Vector3(Mathf.Lerp(cx - 620f, px - 100f, f), y + 300f - 240f * f, 0f);
             }
         }
     }
@@ -131,6 +137,137 @@ static partial class Scenes
         }, 130f, 40f, ("beard", new[] { "beard 1" }), ("hair_hat", new[] { "hat 1", "hair 1" }), ("brow", new[] { "brow 1" }), ("mustache", new[] { "mustache 1" }));
         Place(Build.At(e, "StaffFollower/PowerballPosition"), -40f, 140f);
         e.GetComponent<IceBaron>().iceballPrefab = PowerBallPrefab();
+        return e;
+    }
+
+    static void GiantAnimations(SkeletonData d)
+    {
+        WalkerAnimations(d, 1.2f);
+        d.AddAnimation("body hit", 0.6f);
+        d.AddAnimation("armor hit 1", 0.4f);
+        d.AddAnimation("armor hit 2", 0.4f);
+    }
+
+    /// <summary>A shield held in front (the enemy walks towards its local -x).</summary>
+    static void Shield(GameObject e, string name, float x, float y, float w, float h)
+        => Box<PolygonCollider2D>(Place(Build.At(e, name), x, y), w, h, "Enemy");
+
+    static GameObject ArmorGiantPrefab()
+    {
+        var e = EnemyBody<ArmorGiant>("ArmorGiant", 45f, GiantAnimations, 200f, 60f,
+            ("beard", new[] { "beard 1" }), ("glasses", new[] { "glasses 1" }), ("hair", new[] { "hair 1", "hair 2" }));
+        Shield(e, "ShieldCollider", -45f, 70f, 20f, 110f);
+        return e;
+    }
+
+    static GameObject SailorGiantPrefab() => EnemyBody<SailorGiant>("SailorGiant", 50f, GiantAnimations, 200f, 60f,
+        ("beard", new[] { "beard 1" }), ("glasses", new[] { "glasses 1" }));
+
+    static GameObject RedBaronPrefab()
+    {
+        var e = EnemyBody<RedBaron>("RedBaron", 60f, d =>
+        {
+            WalkerAnimations(d, 1.5f);
+            d.AddAnimation("standing 1", 1f);
+            d.AddAnimation("standing 2", 1f);
+            d.AddAnimation("shield hit", 0.5f);
+        }, 130f, 40f, ("hair", new[] { "hair 1" }), ("brow", new[] { "brow 1" }), ("mustache", new[] { "mustache 1" }), ("beard", new[] { "beard 1" }));
+        Shield(e, "ShieldCollider", -30f, 45f, 16f, 70f);
+        return e;
+    }
+
+    static GameObject DasWalrusPrefab() => EnemyBody<DasWalrus>("DasWalrus", 0f, d =>
+    {
+        d.AddAnimation("walking", 1.167f);
+        d.AddAnimation("before slide", 1.167f);
+        d.AddAnimation("slide", 0.5f);
+        d.AddAnimation("jump", 0.5f);
+        d.AddAnimation("air", 1f);
+        d.AddAnimation("kill player", 1.5f);
+        foreach (var a in new[] { "headshot death normal", "headshot death air", "headshot death slide", "body death normal", "body death air", "body death slide" }) d.AddAnimation(a, 1.2f);
+    }, 90f, 50f);
+
+    /// <summary>Chickens fall out of the sky where they are made (ChickenDragon never takes a start point): the prefab
+    /// waits above the first stage of the level whose spawn table names it, facing left.</summary>
+    static GameObject ChickenDragonPrefab()
+    {
+        var e = EnemyBody<ChickenDragon>("ChickenDragon", 70f, d =>
+        {
+            WalkerAnimations(d, 0.6f);
+            d.AddAnimation("before air", 0.3f);
+            d.AddAnimation("air", 0.5f);
+            d.AddAnimation("landing", 0.4f);
+            d.AddAnimation("kill player", 1.5f);
+        }, 100f, 40f);
+        Build.Inactive(Box<PolygonCollider2D>(Place(Build.At(e, "FishCollider"), 0f, 50f), 60f, 60f, "Enemy").gameObject);
+        int stage = 1;
+        foreach (var row in CSVReader.Read("CSVSpawns/normal"))
+            if (row["Enemy"].ToString().StartsWith("ChickenDragon") && ((float)row["Level"]).ToString("F1", System.Globalization.CultureInfo.InvariantCulture) == buildLevel)
+            { stage = int.Parse(row["Stage"].ToString()); break; }
+        e.transform.position = new Vector3(CameraPoint(stage).x + 300f, Ground(stage) + 450f, 0f);
+        e.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        return e;
+    }
+
+    static GameObject ShepardDragonPrefab() => EnemyBody<ShepardDragon>("ShepardDragon", 0f, d =>
+    {
+        d.AddAnimation("walking", 0.8f);
+        d.AddAnimation("headshot hit", 0.5f);
+        d.AddAnimation("body hit", 0.5f);
+        d.AddAnimation("falling", 0.5f);
+        d.AddAnimation("falling ground", 0.8f);
+        d.AddAnimation("kill player 1", 1.5f);
+    }, 110f, 44f);
+
+    static GameObject MechaSnakePrefab()
+    {
+        var e = EnemyBody<MechaSnake>("MechaSnake", 0f, d =>
+        {
+            d.AddAnimation("walking", 0.8f);
+            d.AddAnimation("walking right", 0.8f, (0f, "move", 0));
+            d.AddAnimation("walking left", 0.8f, (0f, "move", 0));
+            d.AddAnimation("standing", 1.5f, (0.2f, "open tank", 0), (1.3f, "close tank", 0));
+            d.AddAnimation("rest", 1f);
+            d.AddAnimation("headshot death", 1.2f);
+            d.AddAnimation("explode", 0.8f);
+            d.AddAnimation("kill player", 1.5f);
+        }, 110f, 40f);
+        Shield(e, "ShieldCollider", -40f, 40f, 16f, 60f);
+        Shield(e, "ShieldCollider2", -30f, 90f, 16f, 30f);
+        Shield(e, "ShieldCollider3", 30f, 60f, 16f, 60f);
+        var tank = Place(Build.At(e, "ExplosionCollider"), 20f, 60f);
+        Box<PolygonCollider2D>(tank, 40f, 40f, "Enemy").enabled = false;
+        Build.Inactive(Particles(tank, "TankParticles").gameObject);
+        e.GetComponent<MechaSnake>().explosionPrefab = ExplosionPrefab();
+        return e;
+    }
+
+    /// <summary>An explosion: its circle grows (by scale) and particles play.</summary>
+    static GameObject ExplosionPrefab()
+    {
+        var x = Build.Prefab("Explosion", typeof(Explosion));
+        Box<CircleCollider2D>(x, 0.1f, 0.1f, "Explosion");
+        Build.Inactive(Particles(x, "ExplosionParticles").gameObject);
+        Build.Inactive(Particles(x, "ExplosionParticlesSmall").gameObject);
+        return x;
+    }
+
+    static GameObject SpinningEyePrefab()
+    {
+        var e = EnemyBody<SpinningEye>("SpinningEye", 0f, d =>
+        {
+            d.AddAnimation("walking", 0.6f);
+            d.AddAnimation("headshot hit", 0.5f);
+            d.AddAnimation("falling", 0.5f);
+            d.AddAnimation("falling ground", 0.8f);
+            d.AddAnimation("kill player", 1.5f);
+        }, 80f, 50f);
+        var eye = e.GetComponent<SpinningEye>();
+        eye.rotationSpeed = 360f;
+        eye.fallingCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        UnityEngine.Object.DestroyImmediate(e.transform.Find("TorsoCollider").gameObject);
+        Shield(e, "ShieldCollider2", 0f, 85f, 70f, 10f);
+        Shield(e, "ShieldCollider3", 0f, 5f, 70f, 10f);
         return e;
     }
 

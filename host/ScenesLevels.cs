@@ -31,9 +31,36 @@ static partial class Scenes
     const float FloorY = -200f;
     const float StageWidth = 2000f;
 
-    /// <summary>Where stage n of a level is framed (its Camera n point); the player stands 380 left of it.</summary>
-    static Vector3 CameraPoint(int stage) => new Vector3((stage - 1) * StageWidth, 0f, -10f);
-    static Vector3 PlayerPoint(int stage) => new Vector3((stage - 1) * StageWidth - 380f, FloorY, 0f);
+    /// <summary>The level whose scene is being built (the layout and prefabs are its).</summary>
+    static string buildLevel;
+
+    /// <summary>Stages standing higher or lower than the rest, where a level manager lifts or drops the player
+    /// (2.1 rides a lift 376.7 up into stage 4, 3.1 climbs a pyramid to 428 and comes down to -258, 3.2 lifts and teleports).</summary>
+    static readonly Dictionary<string, Dictionary<int, float>> GroundOverrides = new Dictionary<string, Dictionary<int, float>>
+    {
+        { "2.1", new Dictionary<int, float> { { 4, FloorY + 376.7f } } },
+        { "3.1", new Dictionary<int, float> { { 3, 428f }, { 4, 100f }, { 5, -258f }, { 6, -258f } } },
+        { "3.2", new Dictionary<int, float> { { 4, 300f }, { 5, 900f }, { 6, 900f } } },
+    };
+
+    /// <summary>The stages where the player stands in the middle (enemies from both sides) or on the right
+    /// (SpawnSystem.SetDefaultPlayerPlace); everywhere else he stands on the left.</summary>
+    static readonly string[] MiddleStages = { "2.2_5", "3.1_3", "4.1_4", "4.2_2", "4.2_5", "4.2_6", "5.1_4", "5.2_2", "5.2_5", "5.2_6", "6.1_2", "6.1_5", "6.2_2", "6.2_5", "6.3_6" };
+    static readonly string[] RightStages = { "4.1_5", "4.2_4", "5.1_3", "5.1_5", "5.2_1", "6.3_2" };
+
+    static float Ground(int stage)
+        => GroundOverrides.TryGetValue(buildLevel, out var o) && o.TryGetValue(stage, out var y) ? y : FloorY;
+
+    /// <summary>Where stage n of the level is framed (its Camera n point).</summary>
+    static Vector3 CameraPoint(int stage) => new Vector3((stage - 1) * StageWidth, Ground(stage) - FloorY, -10f);
+
+    /// <summary>Where the player stands on stage n: 380 left of the camera's centre, in the middle or 380 right of it.</summary>
+    static Vector3 PlayerPoint(int stage)
+    {
+        string key = buildLevel + "_" + stage;
+        float dx = Array.IndexOf(MiddleStages, key) >= 0 ? 0f : Array.IndexOf(RightStages, key) >= 0 ? 380f : -380f;
+        return new Vector3((stage - 1) * StageWidth + dx, Ground(stage), 0f);
+    }
 
     /// <summary>Stages a level's camera moves through (the last one is where the level ends).</summary>
     static readonly Dictionary<string, int> StageCount = new Dictionary<string, int>
@@ -46,6 +73,7 @@ static partial class Scenes
 
     static void BuildLevel(string level)
     {
+        buildLevel = level;
         int stages = StageCount[level];
         Singletons();
         Build.Root("EventSystem", typeof(EventSystem));
@@ -537,36 +565,266 @@ static partial class Scenes
             planes.Add(new ParallaxPlane { plane = Build.At(bg, name, typeof(SpriteRenderer)), percentageX = px, percentageY = py });
         bg.GetComponent<BackgroundManager>().parallaxPlanes = planes.ToArray();
         // The ground of every stage (spears that hit it are misses).
-        var floor = Build.At(bg, "Floor");
-        floor.transform.position = new Vector3(stages * StageWidth / 2f - StageWidth, FloorY - 55f, 0f);
-        Box<BoxCollider2D>(floor, (stages + 2) * StageWidth, 100f, "Floor", false);
+        for (int s = 1; s <= stages; s++)
+        {
+            var floor = Build.At(bg, "Floor/Ground" + s);
+            floor.transform.position = new Vector3(CameraPoint(s).x, Ground(s) - 55f, 0f);
+            Box<BoxCollider2D>(floor, StageWidth + (s == 1 ? 2000f : 0f), 100f, "Floor", false);
+        }
         Scenery(level, episode, bg);
         return bg;
     }
 
     static void Scenery(string level, string episode, GameObject bg)
     {
+        var cam = Camera.main != null ? Camera.main.gameObject : GameObject.Find("Main Camera");
         switch (episode)
         {
             case "1":
                 {
                     var bm = bg.GetComponent<BackgroundManager1>();
-                    bm.cloudPrefabs = new Cloud[4];
-                    for (int i = 0; i < 4; i++)
-                        bm.cloudPrefabs[i] = Build.Prefab("Cloud" + i, typeof(MeshRenderer), typeof(Cloud)).GetComponent<Cloud>();
-                    bm.starPrefab = Build.Prefab("Star", typeof(MeshRenderer), typeof(Star));
+                    bm.cloudPrefabs = CloudPrefabs(4);
+                    bm.starPrefab = StarPrefab();
                     Area(bg, "CloudSpawnArea", 0f, 150f, 1000f, 200f);
                     Area(bg, "StarSpawnArea", 0f, 150f, 1000f, 300f);
                     Build.At(bg, "Plane 8/Clouds");
+                    var stratus = Place(Build.At(bg, "Plane 5/Stratus", typeof(SpriteRenderer), typeof(StratusMovement)), 0f, 220f);
+                    stratus.GetComponent<StratusMovement>().movementSpeed = 5f;
+                    stratus.GetComponent<StratusMovement>().startPosition = Place(Build.At(bg, "Plane 5/StratusStart"), 0f, 220f).transform;
                     if (level == "1.2")
                     {
-                        Place(Build.At(bg, "Level/Castle/gate"), 4 * StageWidth + 300f, FloorY + 100f);
-                        foreach (var b in new[] { "bridge2", "bridge3", "bridge4", "bridge8" }) Place(Build.At(bg, "Level/Bridge/" + b), StageWidth + 500f, FloorY);
-                        foreach (var s in new[] { "FarSeaFar", "FarSeaClose", "CloseSeaFar", "CloseSeaClose" }) Build.At(bg, "Seas/" + s, typeof(SpriteRenderer));
+                        Place(Build.At(bg, "Level/Castle/gate", typeof(SpriteRenderer)), 4 * StageWidth + 300f, FloorY + 100f);
+                        float x = StageWidth + 500f;
+                        foreach (var b in new[] { "bridge2", "bridge3", "bridge4", "bridge8" }) { Place(Build.At(bg, "Level/Bridge/" + b, typeof(SpriteRenderer)), x, FloorY); x += 150f; }
+                        foreach (var sea in new[] { "FarSeaFar", "FarSeaClose", "CloseSeaFar", "CloseSeaClose" }) Place(Build.At(bg, "Seas/" + sea, typeof(SpriteRenderer)), 0f, FloorY - 150f);
+                    }
+                    break;
+                }
+            case "2":
+                {
+                    var bm = bg.GetComponent<BackgroundManager2>();
+                    bg.AddComponent<BackgroundObjectsManager>();
+                    bm.starPrefab = StarPrefab();
+                    bm.iceFloes = new IceFloe[3];
+                    for (int i = 0; i < 3; i++) bm.iceFloes[i] = Build.Prefab("IceFloe" + i, typeof(SpriteRenderer), typeof(IceFloe)).GetComponent<IceFloe>();
+                    bm.iceFloeFarSpeed = 5f; bm.iceFloeMiddleSpeed = 10f; bm.iceFloeCloseSpeed = 15f;
+                    bm.iceFloeFarDensity = 4; bm.iceFloeMiddleDensity = 4; bm.iceFloeCloseDensity = 3;
+                    Area(bg, "StarSpawnArea", 0f, 200f, 1200f, 300f);
+                    foreach (var (lane, y) in new[] { ("LaneFar", -150f), ("LaneMiddle", -200f), ("LaneClose", -260f) }) Area(bg, "SeaIceArea/" + lane, 0f, y, 1000f, 20f);
+                    bm.fog = Build.At(bg, "Fog", typeof(SpriteRenderer));
+                    bm.sortingChange = Build.At(bg, "SortingChange");
+                    bm.closeIceBerg = Place(Build.At(bg, "IceBergs/Close", typeof(SpriteRenderer)), 600f, FloorY);
+                    bm.middleIceBerg = Place(Build.At(bg, "IceBergs/Middle", typeof(SpriteRenderer)), 900f, FloorY + 50f);
+                    bm.farIceBerg = Place(Build.At(bg, "IceBergs/Far", typeof(SpriteRenderer)), 1200f, FloorY + 100f);
+                    bm.seaWave1 = Place(Build.At(bg, "Sea/Wave1", typeof(SpriteRenderer)), 0f, FloorY - 80f);
+                    bm.seaWave2 = Place(Build.At(bg, "Sea/Wave2", typeof(SpriteRenderer)), 0f, FloorY - 120f);
+                    var snow = Place(Build.At(bg, "Plane 8/Snow", typeof(SnowParticleMovement)), 0f, 300f);
+                    snow.GetComponent<SnowParticleMovement>().movementTime = 4f;
+                    var shore = Build.At(bg, "Plane 2/Shore", typeof(SpriteRenderer), typeof(SpriteRepeat));
+                    shore.GetComponent<SpriteRenderer>().sprite = BlankSprite("shore");
+                    shore.transform.localScale = new Vector3(3f, 1f, 1f);
+                    var lifts = Place(Build.At(bg, "Level/Lifts", typeof(Lifts)), level == "2.1" ? 4772f : 6875f, FloorY);
+                    foreach (var part in new[] { "LiftUp", "LiftDown", "LiftMovement" })
+                        Skeleton(Build.At(lifts, part), part, d => { foreach (var an in new[] { "before open", "open", "close", "rope", "lift up", "lift down" }) d.AddAnimation(an, 1f); }, "Background", 2);
+                    Build.At(lifts, "LiftMovement/Inside");
+                    var mountain = Build.At(bg, "Level/Mountain", typeof(SpriteRenderer));
+                    lifts.GetComponent<Lifts>().mountain = mountain;
+                    var ground = Place(Build.At(bg, "Level/FloatingGround", typeof(SpriteRenderer), typeof(Animator)), level == "2.1" ? 7186f : 2300f, FloorY - 20f);
+                    ground.GetComponent<Animator>().enabled = false;
+                    if (level == "2.1")
+                    {
+                        var lm = bg.GetComponent<LevelManager_2x1>();
+                        lm.lifts = lifts; lm.floatingGround = ground;
+                    }
+                    else
+                    {
+                        var lm = bg.GetComponent<LevelManager_2x2>();
+                        lm.lifts = lifts; lm.floatingGround = ground;
+                        lm.sky = Build.At(bg, "Plane 8/Sky", typeof(SpriteRenderer), typeof(tk2dSprite));
+                        lm.sun = Build.At(bg, "Plane 8/Sun", typeof(SpriteRenderer), typeof(Sun));
+                        Build.At(bg, "High sky", typeof(MeshRenderer), typeof(tk2dSprite));
+                    }
+                    break;
+                }
+            case "3":
+                {
+                    var bm = bg.GetComponent<BackgroundManager3>();
+                    bm.clouds = CloudPrefabs(3);
+                    Build.At(bg, "CloudsArea");
+                    Area(cam, "CloudSpawnArea", 0f, 150f, 1000f, 200f);
+                    Place(Build.At(cam, "StartSunPosition"), -300f, 200f, 50f);
+                    Place(Build.At(cam, "EndSunPosition"), 300f, 100f, 50f);
+                    Place(Build.At(cam, "Suns"), -300f, 200f, 50f);
+                    Skeleton(Build.At(cam, "Suns/Sun"), "Sun", null, "Background", 1);
+                    Skeleton(Build.At(cam, "Suns/Sun 1"), "Sun1", null, "Background", 1);
+                    Build.At(bg, "Suns");
+                    Action<SkeletonData> pyramid = d => { d.AddAnimation("beforestart", 0.5f); d.AddAnimation("start", 1f); d.AddAnimation("pulse", 1f); d.AddAnimation("start2", 1f); };
+                    SkeletonAnimation Piece(string name, float x) => Skeleton(Place(Build.At(bg, "Level/" + name), x, FloorY + 200f), name, pyramid, "Background", 2);
+                    bm.pyramidLicht1 = Piece("PyramidLicht1", 500f); bm.pyramidLicht2 = Piece("PyramidLicht2", 2500f); bm.pyramidLicht3 = Piece("PyramidLicht3", 4500f);
+                    bm.pyramidLicht4 = Piece("PyramidLicht4", 6500f); bm.pyramidLicht5 = Piece("PyramidLicht5", 8500f);
+                    bm.lichtBridge = Piece("LichtBridge", 3000f); bm.lichtStatue = Piece("LichtStatue", 3500f);
+                    Action<SkeletonData> lift = d => { foreach (var an in new[] { "before open", "open", "close", "rope" }) d.AddAnimation(an, 1f); };
+                    bm.liftDown = Skeleton(Place(Build.At(bg, "Level/LiftDown"), PlayerPoint(3).x + 800f, Ground(3)), "LiftDown", lift, "Background", 2);
+                    bm.liftUp = Skeleton(Place(Build.At(bg, "Level/LiftUp"), PlayerPoint(3).x + 1400f, Ground(4)), "LiftUp", lift, "Background", 2);
+                    bm.teleporter = Skeleton(Place(Build.At(bg, "Level/Teleporter"), CameraPoint(4).x + 600f, Ground(4)), "Teleporter", d =>
+                    {
+                        d.AddAnimation("start teleporter", 1f, (0.2f, "emitter start", 0));
+                        d.AddAnimation("teleport air", 1f);
+                        d.AddAnimation("end teleporter", 1f, (0.3f, "teleport landed", 0), (0.8f, "emitter stop", 0));
+                    }, "Background", 2);
+                    Build.Inactive(Particles(bm.teleporter.gameObject, "Teleporter Particles").gameObject);
+                    Place(Build.At(bg, "Ground/Teleport"), CameraPoint(4).x + 600f, Ground(4));
+                    var trigger = Place(Build.At(bg, "Level/LichtTrigger", typeof(GateTrigger)), 4 * StageWidth + 200f, FloorY + 150f);
+                    Skeleton(trigger, "LichtTrigger", d => { d.AddAnimation("start", 0.5f); d.AddAnimation("pulse", 1f); d.AddAnimation("hit", 0.5f); }, "Enemy", 5);
+                    Box<PolygonCollider2D>(trigger, 60f, 60f, "Trigger");
+                    Particles(trigger, "DestroyParticles");
+                    trigger.GetComponent<GateTrigger>().snakeGate = Skeleton(Place(Build.At(bg, "Level/SnakeGate"), 4 * StageWidth + 400f, FloorY), "SnakeGate",
+                        d => { d.AddAnimation("start", 1f); d.AddAnimation("close", 1f); }, "Background", 2);
+                    Build.Inactive(trigger);
+                    bm.lichtTrigger = trigger;
+                    if (level == "3.2")
+                    {
+                        Build.At(bg, "High sky", typeof(MeshRenderer), typeof(tk2dSprite));
+                        var pivots = Build.At(bg, "PlayerPivotPoints");
+                        for (int k = 1; k <= 3; k++)
+                        {
+                            Build.At(pivots, k + "_1").transform.position = PlayerPoint(k) + new Vector3(800f, 0f, 0f);
+                            Build.At(pivots, k + "_2").transform.position = new Vector3(PlayerPoint(k).x + 1400f, Ground(k + 1), 0f);
+                        }
+                        Build.At(sp(), "3.2/CameraPivot_4-5_1").transform.position = CameraPoint(4) + new Vector3(1000f, 0f, 0f);
+                    }
+                    break;
+                }
+            case "4":
+                {
+                    var bm = bg.GetComponent<BackgroundManager4>();
+                    bm.clouds = CloudPrefabs(3);
+                    Build.At(bg, "CloudsArea");
+                    Area(cam, "CloudSpawnArea", 0f, 150f, 1000f, 200f);
+                    Action<SkeletonData> tube = d => { d.AddAnimation("tube extend", 1f); d.AddAnimation("small tube extend", 1f); };
+                    Action<SkeletonData> field = d => { foreach (var n in new[] { "1", "2" }) { d.AddAnimation("start forcefield" + n, 1f); d.AddAnimation("working forcefield" + n, 1f); d.AddAnimation("stop forcefield" + n, 1f); } };
+                    bm.travelTube1 = Skeleton(Place(Build.At(bg, "Level/TravelTube1"), 2 * StageWidth - 200f, FloorY), "TravelTube1", tube, "Background", 2);
+                    bm.travelTube2 = Skeleton(Place(Build.At(bg, "Level/TravelTube2"), 3 * StageWidth - 200f, FloorY), "TravelTube2", tube, "Background", 2);
+                    bm.travelTube3 = Skeleton(Place(Build.At(bg, "Level/TravelTube3"), 4 * StageWidth - 200f, FloorY), "TravelTube3", tube, "Background", 2);
+                    SkeletonAnimation Field(string name, float x)
+                    {
+                        var f = Skeleton(Place(Build.At(bg, "Level/" + name), x, FloorY), name, field, "Background", 2);
+                        Build.Inactive(Box<BoxCollider2D>(Build.At(f.gameObject, "Collider"), 40f, 600f, "Obstacle").gameObject);
+                        return f;
+                    }
+                    bm.forceField1_1 = Field("ForceField1_1", 3 * StageWidth - 600f); bm.forceField1_2 = Field("ForceField1_2", 3 * StageWidth + 600f);
+                    bm.forceField2_1 = Field("ForceField2_1", 2 * StageWidth + 600f); bm.forceField2_2 = Field("ForceField2_2", 3 * StageWidth + 600f);
+                    var mirror = Build.At(bg, "Plane 8/Planet", typeof(MeshFilter), typeof(MeshRenderer), typeof(SphereMirror));
+                    mirror.GetComponent<MeshFilter>().mesh.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(1f, 1f), new Vector2(0f, 1f) };
+                    Build.At(bg, "Sky", typeof(MeshRenderer), typeof(tk2dSprite));
+                    if (level == "4.2")
+                    {
+                        for (int i = 3; i <= 5; i++) Build.Inactive(Build.At(bg, "Floor/ParticleCollider" + i));
+                        var pivots = Build.At(bg, "PlayerPivotPoints");
+                        foreach (var (name, stage, dx) in new[] { ("4.3", 2, 800f), ("4.4", 3, 600f), ("4.4_b", 3, 1400f), ("4.5", 4, 800f) })
+                        {
+                            Build.At(pivots, "Player_" + name).transform.position = PlayerPoint(stage) + new Vector3(dx, 0f, 0f);
+                            Build.At(pivots, "Camera_" + name).transform.position = CameraPoint(stage) + new Vector3(dx, 0f, 0f);
+                        }
+                    }
+                    break;
+                }
+            case "5":
+                {
+                    var bm = bg.GetComponent<BackgroundManager5>();
+                    bm.gateSpeed = 50f; bm.cometSpeed = -300f;
+                    NeonRow(bg, "Level/StandingNeons", 4, "Standing_Neon", new[] { "neon_1", "neon_2", "neon_3" });
+                    NeonRow(bg, "Level/NeonSets", 2, null, null);
+                    NeonRow(bg, "Level/LongNeons", 3, "neon_long", new[] { "long_1", "long_2", "long_3" });
+                    NeonRow(bg, "Level/LaserStraightLights", 2, "Light_Color", new[] { "light_red", "light_green", "light_blue" });
+                    NeonRow(bg, "Level/LaserMovingLights", 2, "Light_Color", new[] { "light_red", "light_green", "light_blue" });
+                    if (level == "5.1") NeonRow(bg, "Level/DiscoPods", 3, "Pod Color", new[] { "pod_red", "pod_green", "pod_blue" });
+                    if (level == "5.2") NeonRow(bg, "Level/SlideNeons", 8, "Short_Light", new[] { "Short_Light_Green", "Short_Light_Blue", "Short_Light_Yellow", "Short_Light_Red" });
+                    Place(Build.At(bg, "Level/Comet", typeof(SpriteRenderer)), 3000f, 300f);
+                    Area(bg, "Level/CometPositionY", 0f, 300f, 10f, 100f);
+                    var anim = Place(Build.At(bg, "Level/Billboard", typeof(AnimationEventMessaging)), 1000f, 100f);
+                    SetSerialized(anim.GetComponent<AnimationEventMessaging>(), "addressed", Build.At(bg, "Level/Billboard/Screen"));
+                    int bridges = level == "5.1" ? 3 : 4;
+                    for (int i = 1; i <= bridges; i++)
+                        Skeleton(Place(Build.At(bg, "TrainBridges/TrainBridge" + i), i * StageWidth - 400f, FloorY), "TrainBridge", d => d.AddAnimation("open", 1f), "Background", 2);
+                    var pivots = Build.At(bg, "PivotalPoints");
+                    for (int k = 1; k <= 7; k++) Build.At(pivots, "Player_" + k).transform.position = PlayerPoint(k) + new Vector3(900f, 0f, 0f);
+                    for (int k = 3; k <= 6; k++) Build.At(pivots, "Camera_" + k).transform.position = CameraPoint(k) + new Vector3(900f, 0f, 0f);
+                    if (level == "5.1")
+                    {
+                        var lift = Place(Build.At(bg, "Level/TrainLift"), 4 * StageWidth - 300f, FloorY);
+                        Skeleton(lift, "TrainLift", d => d.AddAnimation("lift moving", 4f), "Background", 2);
+                        Build.At(lift, "PlayerPosition");
+                    }
+                    break;
+                }
+            case "6":
+                {
+                    var bm = bg.GetComponent<BackgroundManager6>();
+                    bm.starPrefab = StarPrefab();
+                    bm.clouds = CloudPrefabs(3);
+                    Area(bg, "StarSpawnArea", 0f, 200f, 1200f, 300f);
+                    Area(cam, "CloudSpawnArea", 0f, 150f, 1000f, 200f);
+                    Build.At(bg, "Stars"); Build.At(bg, "Clouds");
+                    Place(Build.At(cam, "MoonsStartPosition"), -400f, 150f, 50f);
+                    Place(Build.At(cam, "MoonsEndPosition"), 400f, 150f, 50f);
+                    Place(Build.At(cam, "Moons"), -400f, 150f, 50f);
+                    Place(Build.At(cam, "Moons/Moon", typeof(SpriteRenderer), typeof(Moon)), 0f, 0f);
+                    if (level == "6.1")
+                    {
+                        for (int i = 1; i <= 16; i++) Place(Build.At(bg, "Ground/Bridges/" + i, typeof(SpriteRenderer)), 3 * StageWidth + i * 120f, FloorY);
+                        Place(Build.At(bg, "Ground/SeaFar", typeof(SpriteRenderer)), 0f, FloorY - 100f);
+                        Place(Build.At(bg, "Ground/SeaClose", typeof(SpriteRenderer)), 0f, FloorY - 150f);
+                    }
+                    if (level == "6.2")
+                    {
+                        foreach (var w in new[] { "Room1/Wall1", "Room1/Wall2", "Room2/Wall3", "Room2/Wall4", "Room2/Wall5" })
+                            Skeleton(Build.At(bg, "Level/" + w), "FaceWall", d => { d.AddAnimation("wall rising", 0.5f); d.AddAnimation("wall dropping", 0.5f); d.AddSlot("wall face", null, "3_wall", "4_wall", "5_wall"); }, "Background", 2);
+                        var lift = Place(Build.At(bg, "Level/TurboLift"), 2 * StageWidth + 600f, FloorY);
+                        Skeleton(lift, "TurboLift", d => d.AddAnimation("turbo lift expand", 3f), "Background", 2);
+                        Build.At(lift, "PlayerPosition");
+                    }
+                    var pivots = Build.At(bg, "PivotalPoints");
+                    for (int k = 1; k <= 3; k++)
+                    {
+                        Build.At(pivots, "Player_" + k).transform.position = PlayerPoint(k) + new Vector3(900f, 0f, 0f);
+                        Build.At(pivots, "Camera_" + k).transform.position = CameraPoint(k) + new Vector3(900f, 0f, 0f);
                     }
                     break;
                 }
         }
+        // The level managers of the later episodes keep a reference to their sky's suns/moons.
+        var manager = bg.GetComponent<LevelManager>();
+        manager.GetType().GetField("suns")?.SetValue(manager, Build.At(bg, "Plane 8/Suns"));
+    }
+
+    static GameObject sp() => GameObject.Find("StartPointsAtStage");
+
+    static Cloud[] CloudPrefabs(int n)
+    {
+        var clouds = new Cloud[n];
+        for (int i = 0; i < n; i++) clouds[i] = Build.Prefab("Cloud" + i, typeof(MeshRenderer), typeof(Cloud)).GetComponent<Cloud>();
+        return clouds;
+    }
+
+    static GameObject StarPrefab() => Build.Prefab("Star", typeof(MeshRenderer), typeof(Star));
+
+    /// <summary>A row of neon skeletons: each slot shows its first attachment and the default skin has them all.</summary>
+    static void NeonRow(GameObject bg, string path, int count, string slot, string[] attachments)
+    {
+        var row = Build.At(bg, path);
+        for (int i = 0; i < count; i++)
+            Skeleton(Place(Build.At(row, "Neon" + i), i * 700f, FloorY + 250f), path.Replace('/', '_'), d =>
+            {
+                foreach (var an in new[] { "standing neon working", "neon set active", "long neon working", "straight", "moving", "short neon working" }) d.AddAnimation(an, 1f);
+                if (slot != null) d.AddSlot(slot, attachments[i % attachments.Length], attachments);
+                else
+                    for (int arm = 1; arm <= 5; arm++)
+                    {
+                        string arms = "Neon_Set_Arm_" + arm;
+                        d.AddSlot(arms, arms + "_Red", arms + "_Red", arms + "_Green", arms + "_Blue", arms + "_Yellow");
+                    }
+            }, "Background", 2);
     }
 
     /// <summary>A spawn area: Utils.RandomPosition picks inside its position and scale.</summary>
@@ -579,7 +837,136 @@ static partial class Scenes
 
     // ------------------------------------------------------------------ per-level parts (set pieces, bosses)
 
+    /// <summary>The set pieces the level managers start by name at a stage move (laser turrets, the snake mech, the
+    /// automatic harpoon gun) and the bosses their intros enable. The boss fights themselves are built by the boss
+    /// scene parts (issue 13): here a boss is its named object with its script switched off, or only the named object
+    /// where the script runs from the level start (DjTrain, LichtBoss).</summary>
     static void LevelParts(string level, GameObject cam)
     {
+        switch (level)
+        {
+            case "1.2":
+                Build.At(sp(), "Boss5").transform.position = PlayerPoint(5) + new Vector3(600f, 0f, 0f);
+                DisabledBoss<PinguinVikingKing>("Boss", 5);
+                break;
+            case "2.2": DisabledBoss<SeaSerpent>("SeaSerpent", 5); break;
+            case "3.2":
+                SnakeMech(2);
+                HarpoonGunAutomatic(3);
+                var eye = DisabledBoss<AncientEye>("AncientEye", 5);
+                Skeleton(Build.At(eye, "Eye"), "AncientEyeEye", d => d.AddAnimation("before showoff", 1f), "Enemy", 5);
+                break;
+            case "4.1": LaserTurret("LaserTurret", 3); break;
+            case "4.2":
+                LaserTurret("LaserTurretCeiling_R", 3);
+                DisabledBoss<Golem>("Golem", 5);
+                break;
+            case "5.1": LaserTurret("LaserTurret", 4); break;
+            case "5.2":
+                LaserTurret("LaserTurret", 4);
+                Place(Build.Root("DjTrain"), CameraPoint(5).x + 300f, Ground(5));
+                break;
+            case "6.1":
+                LaserTurret("LaserTurret_L", 2, -1);
+                LaserTurret("LaserTurret_R", 2);
+                break;
+            case "6.2": HarpoonGunAutomatic(1); break;
+            case "6.3":
+                HarpoonGunAutomatic(1);
+                LaserTurret("LaserTurret", 2);
+                Place(Build.Root("LichtBoss"), CameraPoint(5).x + 300f, Ground(5));
+                break;
+        }
+    }
+
+    static GameObject DisabledBoss<T>(string name, int stage) where T : MonoBehaviour
+    {
+        var boss = Place(Build.Root(name, typeof(T)), PlayerPoint(stage).x + 600f, Ground(stage));
+        boss.GetComponent<T>().enabled = false;
+        Skeleton(boss, name, null, "Enemy", 5);
+        return boss;
+    }
+
+    /// <summary>The target the player shoots to stop a hazard (TriggerUniversal tells its source "TriggerHit").</summary>
+    static GameObject TriggerPrefab()
+    {
+        var t = Build.Prefab("Trigger", typeof(TriggerUniversal));
+        Skeleton(t, "Trigger", d => { d.AddAnimation("start", 0.5f); d.AddAnimation("pulse", 1f); d.AddAnimation("hit", 0.5f); d.AddAnimation("end", 0.5f); }, "Enemy", 20);
+        Box<PolygonCollider2D>(t, 50f, 50f, "Trigger");
+        Particles(t, "DestroyParticles");
+        return t;
+    }
+
+    /// <summary>A laser turret above the stage: its Ray follows the turret's "bone2" (the laser head the script turns)
+    /// and sweeps from straight down to the player; a trigger in front of the player stops it.</summary>
+    static void LaserTurret(string name, int stage, int side = 1)
+    {
+        var p = PlayerPoint(stage);
+        var t = Place(Build.Root(name, typeof(LaserTurret)), p.x + side * 680f, Ground(stage) + 550f);
+        var skel = Skeleton(t, name, d =>
+        {
+            d.AddAnimation("before fire", 0.5f); d.AddAnimation("fire", 1f); d.AddAnimation("after fire", 0.5f); d.AddAnimation("hand on", 0.5f);
+        }, "Enemy", 20);
+        var lt = t.GetComponent<LaserTurret>();
+        lt.levelStage = buildLevel + "_" + stage;
+        float toPlayer = Mathf.Atan2(-500f, -side * 680f) * Mathf.Rad2Deg;
+        lt.endRotation = toPlayer; lt.startRotation = toPlayer + side * 50f; lt.beginRotation = -90f; lt.rotationTime = 8f;
+        lt.delayFirst = 2f; lt.delayNext = 6f; lt.delayFirstRQ = 1f; lt.delayNextRQ = 4f;
+        lt.triggerPrefab = TriggerPrefab();
+        var ray = Build.At(t, "Ray", typeof(BoneFollower));
+        var follow = ray.GetComponent<BoneFollower>();
+        follow.skeletonRenderer = skel; follow.boneName = "bone2";
+        Box<BoxCollider2D>(ray, 1000f, 12f, "Laser", true, 500f, 0f);
+        Build.Inactive(ray);
+        Build.Inactive(Particles(t, "Hit/LaserEndParticles").gameObject);
+        Build.Inactive(Particles(t, "LaserHead/RayStart/LaserStartParticles").gameObject);
+        Place(Build.At(t, "InstantiateTriggerPoint"), -side * 330f, -400f);
+        if (buildLevel[0] == '5')
+            Skeleton(Build.At(t, "LaserTurretTriggerPlatform"), "LaserTurretTriggerPlatform", d =>
+            {
+                for (int i = 1; i <= 6; i++) { string slot = "Trigger_Neon" + (i == 1 ? "" : i.ToString()); d.AddSlot(slot, slot + "_Red", slot + "_Red", slot + "_Green", slot + "_Blue"); }
+            }, "Enemy", 19);
+    }
+
+    /// <summary>The snake mech of 3.2_2: it works, drops a boost from its jaws and is stopped by a trigger.</summary>
+    static void SnakeMech(int stage)
+    {
+        var m = Place(Build.Root("SnakeMech", typeof(SnakeMech)), CameraPoint(stage).x + 420f, Ground(stage));
+        Skeleton(m, "SnakeMech", d =>
+        {
+            d.AddAnimation("start", 1f); d.AddAnimation("working", 1f); d.AddAnimation("shooting", 1f, (0.5f, "drop", 0)); d.AddAnimation("stop", 1f);
+        }, "Enemy", 20);
+        var sm = m.GetComponent<SnakeMech>();
+        sm.triggerPrefab = TriggerPrefab();
+        sm.triggerMechSkeleton = Skeleton(Place(Build.At(m, "TriggerMech"), -100f, 200f), "TriggerMech", d => { d.AddAnimation("work", 1f); d.AddAnimation("stop", 1f); }, "Enemy", 19);
+        Place(Build.At(m, "JawsFollower/InstantiatePoint"), -80f, 150f);
+        Place(Build.At(m, "InstantiateTriggerPoint"), -150f, 250f);
+        var boost = Build.Prefab("Boost", typeof(Boost));
+        Skeleton(boost, "Boost", d =>
+        {
+            foreach (var a in new[] { "powerup off", "powerup open", "powerup on", "powerup death" }) d.AddAnimation(a, 0.6f);
+        }, "Enemy", 2);
+        Box<PolygonCollider2D>(boost, 60f, 60f, "Boost").enabled = false;
+        Skeleton(Build.At(boost, "Bones"), "BoostBones");
+        Build.Inactive(Particles(boost, "BoostParticles").gameObject);
+        sm.boostPrefab = boost.GetComponent<Boost>();
+    }
+
+    /// <summary>The automatic harpoon gun: it opens, aims and shoots harpoons at the player until its trigger is hit.</summary>
+    static void HarpoonGunAutomatic(int stage)
+    {
+        var g = Place(Build.Root("HarpoonGunAutomatic", typeof(HarpoonGunAutomatic)), CameraPoint(stage).x + 480f, Ground(stage) + 250f);
+        g.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
+        Skeleton(g, "HarpoonGun", d => { d.AddAnimation("open", 0.5f); d.AddAnimation("close", 0.5f); d.AddAnimation("shoot", 0.3f); }, "Enemy", 20);
+        var gun = g.GetComponent<HarpoonGunAutomatic>();
+        gun.delayFirst = 2f; gun.delayNext = 6f; gun.delayFirstRQ = 1f; gun.delayNextRQ = 4f;
+        gun.triggerPrefab = TriggerPrefab();
+        Place(Build.At(g, "InstantiateTriggerPoint"), -250f, -120f);
+        var h = Build.Prefab("HarpoonBullet", typeof(HarpoonBullet));
+        Box<BoxCollider2D>(h, 60f, 10f, "Harpoon");
+        foreach (var skin in new[] { "Sand", "VikingMountains", "VolcanoLand", "LichtPlanet" }) Build.At(h, skin, typeof(SpriteRenderer));
+        Particles(h, "HarpoonDustParticles");
+        Build.Inactive(Particles(h, "DestroyParticles").gameObject);
+        gun.harpoonbulletPrefab = h.GetComponent<HarpoonBullet>();
     }
 }

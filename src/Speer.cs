@@ -1488,7 +1488,7 @@ public class Speer : MonoBehaviour {
 		SetLichtGunParameters ();
 		SetTrajectory ();
 
-		float duration = PM.Instance.powerupShop["Lichtgun"]["level"][level.ToString()]["duration"].AsFloat;
+		float duration = PM.Instance.powerupShop["LichtGun"]["level"][level.ToString()]["duration"].AsFloat;
 		// A missing or zero duration falls back to 1 second.
 		if (duration == 0f) {
 			duration = 1f;

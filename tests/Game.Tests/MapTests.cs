@@ -49,8 +49,7 @@ public class MapTests : GameTest
     }
 
     static string TextAt(string path) => Find(path).GetComponent<Text>().text;
-    static string AnimatorState(string path) => Find(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("") ? "" : StateOf(Find(path).GetComponent<Animator>());
-    static string StateOf(Animator a) => typeof(Animator).GetField("state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(a) as string;
+    static bool Playing(string path, string state) => Find(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
     static LichtShop ShopManager => Find("ShopManager").GetComponent<LichtShop>();
 
     void OpenMap() { Load("Map"); Engine.StepSeconds(1); }
@@ -170,15 +169,15 @@ public class MapTests : GameTest
         Assert.Equal("DURATION: 5s", Find(Shop + "RightSide/PowerInfo/Duration").GetComponent<TextMeshProUGUI>().text);
 
         Engine.StepSeconds(3.1f); // the how-to-use panels fade out, a tap on the video brings them back
-        Assert.Equal("ActivationShopFadeOutText", StateOf(Find(Shop + "RightSide/PowerInfo/Activation").GetComponent<Animator>()));
+        Assert.True(Playing(Shop + "RightSide/PowerInfo/Activation", "ActivationShopFadeOutText"));
         Click("VideoManager");
-        Assert.Equal("ActivationShopFadeInText", StateOf(Find(Shop + "RightSide/PowerInfo/Activation").GetComponent<Animator>()));
+        Assert.True(Playing(Shop + "RightSide/PowerInfo/Activation", "ActivationShopFadeInText"));
 
         Click(Shop + "RightSide/PowerInfoButton");
-        Assert.Equal("InfoSideFadeIn", StateOf(Find(Shop + "InfoSide").GetComponent<Animator>()));
+        Assert.True(Playing(Shop + "InfoSide", "InfoSideFadeIn"));
         Assert.Equal(S_Locals.instance.GetCurrentLanguageString("txt_powerLevel1"), TextAt(Shop + "InfoSide/LevelName"));
         Click(Shop + "RightSide/PowerInfoButton");
-        Assert.Equal("InfoSideFadeOut", StateOf(Find(Shop + "InfoSide").GetComponent<Animator>()));
+        Assert.True(Playing(Shop + "InfoSide", "InfoSideFadeOut"));
 
         OpenShop(); // closing drops the video player
         Assert.Null(Object.FindObjectOfType<MediaPlayerCtrl>());
@@ -191,9 +190,13 @@ public class MapTests : GameTest
         OpenMap();
         Click("MapManager/1.2"); // locked by the slot
         Assert.False(Find("MapManager/1.2").GetComponent<Collider2D>().enabled);
-        Assert.True(Find("Main Menu/Loading/LoadPanel/LoadingAnimation").activeSelf);
+        Assert.Null(GameObject.Find(Card + "Objectives"));
 
+        var icon = Find("MapManager/1.1").GetComponent<SkeletonAnimation>().skeleton;
+        Engine.MouseEnter(Find("MapManager/1.1"));
+        Assert.NotNull(icon.FindSlot("selected").attachment);
         Click("MapManager/1.1");
+        Assert.Null(icon.FindSlot("selected").attachment);
         Assert.Equal("Viking Mountains I", Find(Card + "LoadingLevelName").GetComponent<TextMeshProUGUI>().text);
         Assert.Equal(S_Locals.instance.GetCurrentLanguageString("obj_bronze"), TextAt(Card + "Objectives/3/Text"));
         Assert.Equal("1.1", Active.slotFields.lastSelectedLevel);
@@ -203,7 +206,6 @@ public class MapTests : GameTest
         Assert.Equal("Level_1.1", SceneManager.GetActiveScene().name);
         Assert.Equal(0.001f, Time.timeScale);
         Assert.Equal("Viking Mountains I", Find("Loading/LoadPanel/LoadingLevelName").GetComponent<TextMeshProUGUI>().text);
-        Engine.StepSeconds(0.0005f);
         Engine.Step(20);
         Assert.True(Find("Loading/LoadPanel/PressPromptTouch").activeSelf);
         Engine.PressKey(KeyCode.Space);
@@ -213,6 +215,29 @@ public class MapTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(GameObject.Find("Loading/LoadPanel/PressPromptTouch"));
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void LichtGunFiresInTheLevelForTheShopsDuration()
+    {
+        NewSlot(1, s =>
+        {
+            s.firstLockedLevel = "2.1";
+            s.powers.Add(new Power("LichtGun", 1) { isLearned = true });
+            s.equippedPowerAttack = "LichtGun";
+        });
+        OpenMap();
+        Click("MapManager/1.2");
+        Engine.StepSeconds(1.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
+        Engine.StepSeconds(1);
+        var spear = Object.FindObjectOfType<Speer>().GetComponent<SkeletonAnimation>().state;
+        Engine.PressKey(KeyCode.A); Engine.Step(); Engine.ReleaseKey(KeyCode.A);
+        Assert.Equal("bullet gun start", spear.ToString());
+        Engine.StepSeconds(1.5f);
+        Assert.DoesNotContain("bullet gun end", spear.ToString());
+        Engine.StepSeconds(0.6f); // level 1: "duration": 2 in the shop's data
+        Assert.Contains("bullet gun end", spear.ToString());
     }
 
     /// <summary>A boss beaten: the next episode's first level opens on the map, and the player is asked to rate.</summary>
@@ -253,6 +278,20 @@ public class MapTests : GameTest
         Assert.Equal("", PlayerPrefs.GetString("reviewPosted"));
         Assert.Equal("2.2", Active.slotFields.firstLockedLevel);
         Assert.True(Find("MapManager/2.1").GetComponent<Collider2D>().enabled);
+    }
+
+    [Fact]
+    public void BackClosesTheShopThenLeavesForTheMenu()
+    {
+        NewSlot(1);
+        OpenMap();
+        OpenShop();
+        Assert.Null(GameObject.Find("Main Menu/PromptBack"));
+        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Assert.False(ShopManager.isActive);
+        Click("Main Menu/PromptBack/Back");
+        Engine.StepSeconds(1.1f);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
