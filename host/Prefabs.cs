@@ -8,7 +8,7 @@ using Spine;
 using Spine.Unity;
 using UnityEngine;
 
-static partial class Scenes
+static partial class LevelScenes
 {
     static readonly string[] SkinNames = { "VikingMountains", "IceSea", "Sand", "VolcanoLand", "NeonCity", "LichtPlanet" };
 
@@ -226,7 +226,7 @@ static partial class Scenes
             d.AddAnimation("walking", 0.8f);
             d.AddAnimation("walking right", 0.8f, (0f, "move", 0));
             d.AddAnimation("walking left", 0.8f, (0f, "move", 0));
-            d.AddAnimation("standing", 1.5f, (0.2f, "open tank", 0), (1.3f, "close tank", 0));
+            d.AddAnimation("standing", 2.5f, (0.2f, "open tank", 0), (2.3f, "close tank", 0));
             d.AddAnimation("rest", 1f);
             d.AddAnimation("headshot death", 1.2f);
             d.AddAnimation("explode", 0.8f);

@@ -14,16 +14,20 @@ using UnityHost;
 
 static partial class Scenes
 {
-    public static readonly string[] LevelIds = { "1.1", "1.2", "2.1", "2.2", "3.1", "3.2", "4.1", "4.2", "5.1", "5.2", "6.1", "6.2", "6.3" };
-
     static partial void RegisterLevels()
     {
-        foreach (var id in LevelIds)
+        foreach (var id in LevelScenes.LevelIds)
         {
             string level = id;
-            Engine.RegisterScene("Level_" + level, () => BuildLevel(level));
+            Engine.RegisterScene("Level_" + level, () => LevelScenes.BuildLevel(level));
         }
     }
+}
+
+/// <summary>The level scenes' builder and its parts (Prefabs.cs holds the enemy prefabs).</summary>
+static partial class LevelScenes
+{
+    public static readonly string[] LevelIds = { "1.1", "1.2", "2.1", "2.2", "3.1", "3.2", "4.1", "4.2", "5.1", "5.2", "6.1", "6.2", "6.3" };
 
     // ------------------------------------------------------------------ layout
 
@@ -48,18 +52,29 @@ static partial class Scenes
     static readonly string[] MiddleStages = { "2.2_5", "3.1_3", "4.1_4", "4.2_2", "4.2_5", "4.2_6", "5.1_4", "5.2_2", "5.2_5", "5.2_6", "6.1_2", "6.1_5", "6.2_2", "6.2_5", "6.3_6" };
     static readonly string[] RightStages = { "4.1_5", "4.2_4", "5.1_3", "5.1_5", "5.2_1", "6.3_2" };
 
+    /// <summary>Stages framed elsewhere than StageWidth apart: in 2.2 the floating ground carries the player from stage 2
+    /// into stage 3 without a camera move; in 5.2 stage 2 stands where the walrus's slide (DasWalrus.EnablePath) lands.</summary>
+    static readonly Dictionary<string, Dictionary<int, float>> CameraXOverrides = new Dictionary<string, Dictionary<int, float>>
+    {
+        { "2.2", new Dictionary<int, float> { { 3, StageWidth } } },
+        { "5.2", new Dictionary<int, float> { { 2, 2300f } } },
+    };
+
     static float Ground(int stage)
         => GroundOverrides.TryGetValue(buildLevel, out var o) && o.TryGetValue(stage, out var y) ? y : FloorY;
 
     /// <summary>Where stage n of the level is framed (its Camera n point).</summary>
-    static Vector3 CameraPoint(int stage) => new Vector3((stage - 1) * StageWidth, Ground(stage) - FloorY, -10f);
+    static Vector3 CameraPoint(int stage) => new Vector3(CameraX(stage), Ground(stage) - FloorY, -10f);
+
+    static float CameraX(int stage)
+        => CameraXOverrides.TryGetValue(buildLevel, out var o) && o.TryGetValue(stage, out var x) ? x : (stage - 1) * StageWidth;
 
     /// <summary>Where the player stands on stage n: 380 left of the camera's centre, in the middle or 380 right of it.</summary>
     static Vector3 PlayerPoint(int stage)
     {
         string key = buildLevel + "_" + stage;
         float dx = Array.IndexOf(MiddleStages, key) >= 0 ? 0f : Array.IndexOf(RightStages, key) >= 0 ? 380f : -380f;
-        return new Vector3((stage - 1) * StageWidth + dx, Ground(stage), 0f);
+        return new Vector3(CameraX(stage) + dx, Ground(stage), 0f);
     }
 
     /// <summary>Stages a level's camera moves through (the last one is where the level ends).</summary>
@@ -71,14 +86,14 @@ static partial class Scenes
 
     // ------------------------------------------------------------------ the builder
 
-    static void BuildLevel(string level)
+    internal static void BuildLevel(string level)
     {
         buildLevel = level;
         int stages = StageCount[level];
         Singletons();
         Build.Root("EventSystem", typeof(EventSystem));
-        var cam = LevelCamera();
-        var hud = Hud();
+        LevelCamera();
+        Hud();
         Build.Root("PM", typeof(PM)).GetComponent<PM>().powerupShopJSON = Build.Text("PowerupShop");
         var am = Build.Root("AM", typeof(AM)).GetComponent<AM>();
         am.levelObjectivesJSON = Build.Text("LevelObjectives");
@@ -89,7 +104,7 @@ static partial class Scenes
         StartPoints(level, stages, enemies);
         Background(level, stages);
         EndMenuRoot();
-        LevelParts(level, cam);
+        LevelParts(level);
     }
 
     /// <summary>The persistent managers every scene holds (the first copy survives; later copies remove themselves).</summary>
@@ -173,13 +188,15 @@ static partial class Scenes
     static GameObject LevelCamera()
     {
         var cam = Build.Root("Main Camera", typeof(Camera), typeof(CameraScript), typeof(Record),
-            typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CameraFilterPack_Color_Noise), typeof(Aubergine.PP_LightWave), typeof(Aubergine.PP_Negative));
+            typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(CameraFilterPack_Color_Noise), typeof(Aubergine.PP_LightWave), typeof(Aubergine.PP_Negative),
+            typeof(CameraFilterPack_TV_Artefact));
         cam.tag = "MainCamera";
         cam.GetComponent<Camera>().orthographic = true;
         cam.GetComponent<UnityStandardAssets.ImageEffects.MotionBlur>().enabled = false;
         cam.GetComponent<CameraFilterPack_Color_Noise>().enabled = false;
         cam.GetComponent<Aubergine.PP_LightWave>().enabled = false;
         cam.GetComponent<Aubergine.PP_Negative>().enabled = false;
+        cam.GetComponent<CameraFilterPack_TV_Artefact>().enabled = false;
         cam.transform.position = CameraPoint(1);
         // Off-screen colliders just outside the 16:9 view at the menu camera size (295.5 high, 525 wide each way).
         Box<BoxCollider2D>(Place(Build.At(cam, "OffScreenColliders/LeftCollider"), -600f, 0f), 100f, 2000f, "OffScreen");
@@ -548,7 +565,7 @@ static partial class Scenes
     }
 }
 
-static partial class Scenes
+static partial class LevelScenes
 {
     // ------------------------------------------------------------------ background, scenery and level manager
 
@@ -641,6 +658,8 @@ static partial class Scenes
                         var lm = bg.GetComponent<LevelManager_2x2>();
                         lm.lifts = lifts; lm.floatingGround = ground;
                         lm.sky = Build.At(bg, "Plane 8/Sky", typeof(SpriteRenderer), typeof(tk2dSprite));
+                        Build.At(bg, "PivotalPoints/Camera_4").transform.position = new Vector3(6875f, 0f, -10f);
+                        Build.At(bg, "PivotalPoints/Camera_5").transform.position = new Vector3(6875f, 0f, -10f);
                         lm.sun = Build.At(bg, "Plane 8/Sun", typeof(SpriteRenderer), typeof(Sun));
                         Build.At(bg, "High sky", typeof(MeshRenderer), typeof(tk2dSprite));
                     }
@@ -674,11 +693,11 @@ static partial class Scenes
                     }, "Background", 2);
                     Build.Inactive(Particles(bm.teleporter.gameObject, "Teleporter Particles").gameObject);
                     Place(Build.At(bg, "Ground/Teleport"), CameraPoint(4).x + 600f, Ground(4));
-                    var trigger = Place(Build.At(bg, "Level/LichtTrigger", typeof(GateTrigger)), 4 * StageWidth + 200f, FloorY + 150f);
+                    var trigger = Place(Build.At(bg, "Level/LichtTrigger", typeof(GateTrigger)), PlayerPoint(6).x + 350f, Ground(6) + 150f);
                     Skeleton(trigger, "LichtTrigger", d => { d.AddAnimation("start", 0.5f); d.AddAnimation("pulse", 1f); d.AddAnimation("hit", 0.5f); }, "Enemy", 5);
                     Box<PolygonCollider2D>(trigger, 60f, 60f, "Trigger");
                     Particles(trigger, "DestroyParticles");
-                    trigger.GetComponent<GateTrigger>().snakeGate = Skeleton(Place(Build.At(bg, "Level/SnakeGate"), 4 * StageWidth + 400f, FloorY), "SnakeGate",
+                    trigger.GetComponent<GateTrigger>().snakeGate = Skeleton(Place(Build.At(bg, "Level/SnakeGate"), PlayerPoint(6).x + 600f, Ground(6)), "SnakeGate",
                         d => { d.AddAnimation("start", 1f); d.AddAnimation("close", 1f); }, "Background", 2);
                     Build.Inactive(trigger);
                     bm.lichtTrigger = trigger;
@@ -841,7 +860,7 @@ static partial class Scenes
     /// automatic harpoon gun) and the bosses their intros enable. The boss fights themselves are built by the boss
     /// scene parts (issue 13): here a boss is its named object with its script switched off, or only the named object
     /// where the script runs from the level start (DjTrain, LichtBoss).</summary>
-    static void LevelParts(string level, GameObject cam)
+    static void LevelParts(string level)
     {
         switch (level)
         {
@@ -868,7 +887,7 @@ static partial class Scenes
                 break;
             case "6.1":
                 LaserTurret("LaserTurret_L", 2, -1);
-                LaserTurret("LaserTurret_R", 2);
+                LaserTurret("LaserTurret_R", 2, 1);
                 break;
             case "6.2": HarpoonGunAutomatic(1); break;
             case "6.3":
@@ -899,9 +918,10 @@ static partial class Scenes
 
     /// <summary>A laser turret above the stage: its Ray follows the turret's "bone2" (the laser head the script turns)
     /// and sweeps from straight down to the player; a trigger in front of the player stops it.</summary>
-    static void LaserTurret(string name, int stage, int side = 1)
+    static void LaserTurret(string name, int stage, int side = 0)
     {
         var p = PlayerPoint(stage);
+        if (side == 0) side = Array.IndexOf(RightStages, buildLevel + "_" + stage) >= 0 ? -1 : 1;   // the turret hangs ahead of the hero
         var t = Place(Build.Root(name, typeof(LaserTurret)), p.x + side * 680f, Ground(stage) + 550f);
         var skel = Skeleton(t, name, d =>
         {

@@ -42,9 +42,28 @@ public class CameraScript : MonoBehaviour
     Camera cam;
     Coroutine missShaderRoutine;
 
+    // The level camera outlives a level's reload, as the level's other objects do: the
+    // backgrounds keep the suns and moons that hang under it.
+    static CameraScript first;
+
     void Awake()
     {
+        if (first != null && first != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        first = this;
+        DontDestroyOnLoad(gameObject);
         cam = GetComponent<Camera>();
+    }
+
+    void OnLevelWasLoaded()
+    {
+        if (!UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.StartsWith("Level_"))
+        {
+            Destroy(gameObject);
+        }
     }
 
     void Start()

@@ -22,6 +22,14 @@ public class Player : MonoBehaviour
 
     void Start()
     {
+        // A reloaded level (revenge) starts the player on the stage he died on.
+        Transform point = Utils.StartPointsAtStage().transform.Find(Utils.CurrentLevel() + "/Player" + GM.Instance.getStageId());
+        if (point != null)
+        {
+            transform.position = point.position;
+            transform.rotation = point.rotation;
+        }
+
         Skeleton skeleton = GetComponent<SkeletonAnimation>().skeleton;
         drawOrderFrontSlot = new ExposedList<Slot>(skeleton.drawOrder);
         List<Slot> reversed = new List<Slot>(skeleton.drawOrder);

@@ -53,7 +53,7 @@ namespace UnityHost
         public static void RegisterScene(string name, Action build) { scenes.RemoveAll(s => s.name == name); scenes.Add((name, build)); }
 
         /// <summary>Loads a scene now, as the player does for the first scene.</summary>
-        public static void LoadScene(string name) { pendingScene = null; DoLoad(name); }
+        public static void LoadScene(string name) { pendingScene = null; DoLoad(name); FlushDestroys(); }
 
         static void DoLoad(string name)
         {
@@ -110,10 +110,16 @@ namespace UnityHost
             OnFrame?.Invoke();
             Tick("LateUpdate");
             Resume(c => c.kind == 3);
+            FlushDestroys();
+            // What the new scene's Awake destroys is gone before any Start, as in Unity.
+            if (pendingScene != null) { var s = pendingScene; pendingScene = null; DoLoad(s); FlushDestroys(); }
+            Input.EndFrame();
+        }
+
+        static void FlushDestroys()
+        {
             foreach (var d in pendingDestroy.ToArray())
                 if (d.at <= Time.time + 1e-6f) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
-            if (pendingScene != null) { var s = pendingScene; pendingScene = null; DoLoad(s); }
-            Input.EndFrame();
         }
 
         static void Resume(Func<Coroutine, bool> ready)

@@ -1,0 +1,219 @@
+// Playing a level (issue 9) through the host's level scenes: waves and stage moves, the spear, misses, death and
+// revenge, pause, and a whole level to its end screen.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityHost;
+using Xunit;
+
+public class LevelTests : GameTest
+{
+    /// <summary>Starts a level as a player who has been through the tutorial (the shipped blank slot would start the
+    /// tutorial instead of the waves), past the objectives card that waits for a key.</summary>
+    static void StartLevel(string level)
+    {
+        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
+        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true;
+        Load("Level_" + level);
+        Engine.StepSeconds(0.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
+        Engine.StepSeconds(0.55f);                          // the card fades out in real time, then the level runs
+    }
+
+    /// <summary>A finger put down right of the hero, dragged up (aims higher) and held, then lifted: one spear.</summary>
+    static void Throw(float dragUp, float hold = 0.7f)
+    {
+        var p = new Vector2(1500, 500);
+        Engine.Touch(p, TouchPhase.Began); Engine.Step();
+        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
+        Engine.StepSeconds(hold - 11 / 60f);
+        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
+    }
+
+    /// <summary>Sent in and placed at its start point (its Start has run).</summary>
+    static bool Walking(Enemy e) => e.gameObject.activeSelf && e.enemySkeleton != null;
+
+    static Enemy[] Wave() => NewSpawnManager.NSM.enemiesTransform.GetComponentsInChildren<Enemy>(true);
+
+    /// <summary>Waits until the first living walker of the wave is 800 in front of the hero, then throws at its head.</summary>
+    static Enemy ThrowAtNext()
+    {
+        var next = Wave().First(e => !e.isDead);
+        StepUntil(() => Walking(next) && next.transform.position.x <= 420f, 20);
+        Throw((12.5f - SpearAngle()) / 0.125f);            // aimed 12.5 degrees up (0.125 degrees per pixel dragged)
+        Engine.StepSeconds(1f);
+        return next;
+    }
+
+    static float SpearAngle()
+    {
+        float z = Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
+        return z > 180f ? z - 360f : z;
+    }
+
+    static string Score() => string.Concat(Enumerable.Range(0, 7).Select(i => Find("HUD/PlayerBar/BigBar/Points/n" + i).GetComponent<Text>().text));
+
+    static void StepUntil(System.Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
+    }
+
+    [Fact]
+    public void TheWaveComesOnTimeAndClearingItMovesTheStage()
+    {
+        StartLevel("1.1");
+        var wave = Wave();
+        Assert.Equal(3, wave.Length);                       // 1.1 stage 1: three sausage zombies, at 1, 4 and 7 s
+        Engine.StepSeconds(1.1f);
+        Assert.True(wave[0].gameObject.activeSelf);
+        Assert.False(wave[2].gameObject.activeSelf);
+        foreach (var _ in wave) Assert.True(ThrowAtNext().isDead);
+
+        StepUntil(() => GM.Instance.getStageId() == 2, 20);
+        Assert.Equal(2, GM.Instance.getStageId());
+        Assert.Equal(GM.States.play, GM.Instance.getState());
+        Assert.Equal(Find("StartPointsAtStage/1.1/Camera2").transform.position.x, Camera.main.transform.position.x, 1);
+        Assert.True(GameObject.Find("Player").transform.position.x > 1500f);
+        var number = Camera.main.transform.Find("StageNumber(Clone)").GetComponent<Spine.Unity.SkeletonAnimation>();
+        Assert.Equal("2", number.skeleton.FindSlot("stage_number").attachment.name);
+        Assert.Equal(5, Wave().Length);                     // the next wave is pooled: four zombies and a giant
+        Assert.Equal(int.Parse(Score()), GM.Instance.getLevelScore());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AThrownSpearKillsWithAHeadshotAndScores()
+    {
+        StartLevel("1.1");
+        var zombie = ThrowAtNext();
+        Assert.True(zombie.isDead);
+        Assert.Equal("headshot death", zombie.enemySkeleton.state.ToString());
+        Assert.Equal("0000165", Score());                   // 150 for the head, times the multiplier it raised to 1.1
+        Assert.Equal("+10%", Find("HUD/PlayerBar/BigBar/Multi").GetComponent<Text>().text);
+        AM.Instance.CountPrimaryStats();
+        Assert.Equal(1, AM.Instance.Headshots());
+        Assert.Equal(1, AM.Instance.TotalKills());
+    }
+
+    [Fact]
+    public void APadAimsWithTheStickAndThrowsOnRelease()
+    {
+        PlayerPrefs.SetString("controller", "GAMEPAD");
+        PlayerPrefs.SetFloat("padSensitivityY", 5f);
+        StartLevel("1.1");
+        var zombie = Wave()[0];
+        StepUntil(() => Walking(zombie) && zombie.transform.position.x <= 420f, 10);
+        Engine.PressKey(KeyCode.JoystickButton0); Engine.Step();              // A: stretch
+        Engine.SetAxis("Vertical", 1f); Engine.Step(5); Engine.SetAxis("Vertical", 0f);   // stick up: 2.5 degrees a frame
+        Engine.StepSeconds(0.5f);
+        Engine.ReleaseKey(KeyCode.JoystickButton0); Engine.StepSeconds(1f);   // release: throw
+        Assert.True(zombie.isDead);
+        Assert.True(GM.Instance.getStageScore() > 0);
+    }
+
+    [Fact]
+    public void ThreeMissesInARowCostTheLicht()
+    {
+        StartLevel("1.1");
+        Engine.StepSeconds(1.5f);
+        var hud = Find("HUD").GetComponent<HUD>();
+        var speer = Find("Player/SpeerFollower/Speer").GetComponent<Speer>();
+        Throw(-150); Engine.StepSeconds(0.3f);             // aimed into the ground
+        Assert.True(Find("HUD/Miss").activeSelf);
+        Assert.Equal(1, hud.misses);
+        Assert.False(speer.noLicht);
+        Throw(-150); Engine.StepSeconds(0.3f);
+        Throw(-150); Engine.StepSeconds(0.3f);
+        Assert.Equal(3, hud.misses);
+        Assert.True(speer.noLicht);                        // the third miss takes the licht away for a while
+        int spears = UnityEngine.Object.FindObjectsOfType<BulletMovement>().Length;
+        Throw(100); Engine.StepSeconds(0.3f);
+        Assert.Equal(spears, UnityEngine.Object.FindObjectsOfType<BulletMovement>().Length);
+        Engine.StepSeconds(2f);
+        Assert.False(speer.noLicht);
+    }
+
+    [Fact]
+    public void AWalkerReachingTheHeroKillsHimAndRevengeRestartsTheStage()
+    {
+        StartLevel("1.1");
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 20);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.Equal("kill player 1", Wave()[0].enemySkeleton.state.ToString());
+        Assert.StartsWith("before death", Find("Player").GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());
+        Assert.Equal(1, AM.Instance.Deaths());
+        Engine.StepSeconds(1f);
+        Click("HUD/Revenge");
+        Engine.StepSeconds(1f);
+        Assert.Equal(GM.States.play, GM.Instance.getState());
+        Assert.Equal(1, GM.Instance.getStageId());
+        Assert.Null(GameObject.Find("HUD/Revenge"));
+        Assert.Equal(new[] { "WurstZombie_4", "WurstZombie_5", "WurstZombie_6" }, Wave().Select(e => e.name));
+        Assert.Equal(1, AM.Instance.Deaths());
+    }
+
+    [Fact]
+    public void PauseShowsTheObjectivesAndResumesReloadsOrLeavesForTheMap()
+    {
+        StartLevel("1.1");
+        Engine.StepSeconds(2f);
+        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Assert.True(GM.Instance.isPaused());
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("Finish the level", Find("EndMenu/Pause/Background/Frame/Objectives/1/Text").GetComponent<Text>().text);
+        var zombie = Wave()[0].transform.position;
+        Engine.StepSeconds(1f);
+        Assert.Equal(zombie, Wave()[0].transform.position);
+        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Assert.False(GM.Instance.isPaused());
+        Assert.Null(GameObject.Find("EndMenu/Pause/Background"));
+
+        Click("HUD/PlayerBar/PauseTouch");
+        Click("EndMenu/Pause/Background/Frame/Reload");
+        Engine.StepSeconds(0.5f);
+        Assert.Equal(1, AM.Instance.Deaths());             // a reload counts as a death
+        Assert.Equal(new[] { "WurstZombie_4", "WurstZombie_5", "WurstZombie_6" }, Wave().Select(e => e.name));
+
+        Click("HUD/PlayerBar/PauseTouch");
+        Click("EndMenu/Pause/Background/Frame/Main Menu");
+        Engine.StepSeconds(1.5f);
+        Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>Throws at the head of the nearest living enemy in front, leading it by the way it moves.</summary>
+    static void AimAndThrow()
+    {
+        var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
+        var head = UnityEngine.Object.FindObjectsOfType<Enemy>().Where(e => !e.isDead && Walking(e) && e.transform.position.x - aim.x < 900f)
+            .OrderBy(e => e.transform.position.x).FirstOrDefault()?.transform.Find("HeadCollider");
+        if (head == null) { Engine.StepSeconds(0.2f); return; }
+        Vector3 before = head.position;
+        Engine.Step();
+        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
+        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
+        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
+        if (dx < 20f || disc < 0f) { Engine.StepSeconds(0.2f); return; }
+        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;   // the spear's parabola through the head
+        Throw((angle - SpearAngle()) / 0.125f);
+        Engine.StepSeconds(0.3f);
+    }
+
+    [Fact]
+    public void Level11RunsThroughItsStagesToTheEndScreen()
+    {
+        StartLevel("1.1");
+        var end = Find("EndMenu").GetComponent<EndMenu>();
+        for (int i = 0; i < 1500 && !end.enabled; i++)
+        {
+            Assert.NotEqual(GM.States.death, GM.Instance.getState());
+            if (GM.Instance.getState() == GM.States.play) AimAndThrow(); else Engine.StepSeconds(0.2f);
+        }
+        Assert.True(end.enabled);
+        Assert.Equal(5, GM.Instance.getStageId());
+        Engine.StepSeconds(7f);                             // the hero runs off and the end screen comes up
+        Assert.False(Find("HUD").GetComponent<Canvas>().enabled);
+        Assert.Equal(GM.Instance.getLevelScore().ToString("D7"),
+            string.Concat(Enumerable.Range(0, 7).Select(i => Find("EndMenu/End/Background/Points/n" + i).GetComponent<EndScreenPoints>().digit)));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
