@@ -16,4 +16,24 @@ public class RulesTests : GameTest
         Assert.Equal(0, first["1"]);
         Assert.Equal("", first["2"]);
     }
+
+    [Fact]
+    public void LevelIdsAndBossStagesFollowTheActiveLevel()
+    {
+        Load("Level_1.2");
+        Assert.Equal("1.2", Utils.CurrentLevel());
+        Assert.Equal("1", Utils.CurrentEpisode());
+        Assert.True(Utils.IsBossLevel());
+        Assert.Equal("2.1", Utils.NextLevel("1.2"));
+        Assert.Equal("", Utils.NextLevel("6.3"));
+
+        GM.Instance.setStageId(4);
+        Assert.Equal("1.2_4", Utils.CurrentLevelStage());
+        Assert.False(GM.Instance.isBossStage());
+        GM.Instance.increaseStageId();
+        Assert.True(GM.Instance.isBossStage());
+
+        Load("Level_1.1");
+        Assert.False(GM.Instance.isBossStage());
+    }
 }
