@@ -9,7 +9,7 @@ using UnityHost;
 
 static class Program
 {
-    const string Help = "commands: step N | sec S | key <KeyCode> | hold <KeyCode> | release <KeyCode> | click <path> | touch x y | axis name value | button name | scene | find <path> | tree [path] | quit";
+    const string Help = "commands: step N | sec S | key <KeyCode> | hold <KeyCode> | release <KeyCode> | click <path> | touch x y | drag x1 y1 x2 y2 seconds | axis name value | button name | scene | find <path> | tree [path] | quit";
 
     static int Main(string[] args)
     {
@@ -41,6 +41,13 @@ static class Program
                     case "touch":
                         var p = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
                         Engine.Touch(p, TouchPhase.Began); Engine.Step(); Engine.Touch(p, TouchPhase.Ended); Engine.Step(); break;
+                    case "drag":
+                        var from = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+                        var to = new Vector2(float.Parse(w[3]), float.Parse(w[4]));
+                        int frames = Math.Max(2, (int)(float.Parse(w[5]) * 60));
+                        Engine.Touch(from, TouchPhase.Began); Engine.Step();
+                        for (int i = 1; i < frames; i++) { Engine.Touch(Vector2.Lerp(from, to, i / (float)(frames - 1)), TouchPhase.Moved); Engine.Step(); }
+                        Engine.Touch(to, TouchPhase.Ended); Engine.Step(); break;
                     case "axis": Engine.SetAxis(w[1], float.Parse(w[2])); Engine.Step(); break;
                     case "button": Engine.PressButton(rest); Engine.Step(); Engine.ReleaseButton(rest); Engine.Step(); break;
                     case "scene": Console.WriteLine("scene " + SceneManager.GetActiveScene().name); break;
