@@ -27,6 +27,10 @@ static partial class LevelScenes
         { "ShepardDragon", ShepardDragonPrefab },
         { "MechaSnake", MechaSnakePrefab },
         { "SpinningEye", SpinningEyePrefab },
+        { "FishAlone", FishAlonePrefab },
+        { "PinguinViking", PinguinVikingPrefab },
+        { "Balloon", BalloonPrefab },
+        { "Boat", BoatPrefab },
     };
 
     /// <summary>Prefabs for every enemy the level's spawn tables (all four modes) name.</summary>
@@ -233,7 +237,7 @@ static partial class LevelScenes
             d.AddAnimation("kill player", 1.5f);
         }, 110f, 40f);
         Shield(e, "ShieldCollider", -40f, 40f, 16f, 60f);
-        Shield(e, "ShieldCollider2", -30f, 90f, 16f, 30f);
+        Shield(e, "ShieldCollider2", -20f, 125f, 30f, 12f);   // the helmet over the head (the head is open in front)
         Shield(e, "ShieldCollider3", 30f, 60f, 16f, 60f);
         var tank = Place(Build.At(e, "ExplosionCollider"), 20f, 60f);
         Box<PolygonCollider2D>(tank, 40f, 40f, "Enemy").enabled = false;

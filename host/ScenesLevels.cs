@@ -105,6 +105,7 @@ static partial class LevelScenes
         Background(level, stages);
         EndMenuRoot();
         LevelParts(level);
+        PowerParts();
     }
 
     /// <summary>The persistent managers every scene holds (the first copy survives; later copies remove themselves).</summary>
@@ -323,6 +324,7 @@ static partial class LevelScenes
         foreach (Transform e in Build.At(player, "BloodEmitters").transform)
             foreach (Transform p in e) p.gameObject.SetActive(false);
         Place(Build.At(player, "UpperTorso"), 0f, 60f);
+        Place(Build.At(player, "FishPosition"), 0f, 100f);   // where a dropped fish lands (PinguinViking.DropFish)
         var fish = Build.At(player, "Head/Fish");
         Skeleton(fish, "RedHead");
         Build.Inactive(fish);
@@ -862,18 +864,18 @@ static partial class LevelScenes
     /// where the script runs from the level start (DjTrain, LichtBoss).</summary>
     static void LevelParts(string level)
     {
+        EnemySetPieces(level);
         switch (level)
         {
             case "1.2":
                 Build.At(sp(), "Boss5").transform.position = PlayerPoint(5) + new Vector3(600f, 0f, 0f);
-                DisabledBoss<PinguinVikingKing>("Boss", 5);
+                PinguinVikingKingParts(DisabledBoss<PinguinVikingKing>("Boss", 5));
                 break;
-            case "2.2": DisabledBoss<SeaSerpent>("SeaSerpent", 5); break;
+            case "2.2": SeaSerpentParts(DisabledBoss<SeaSerpent>("SeaSerpent", 5)); break;
             case "3.2":
                 SnakeMech(2);
                 HarpoonGunAutomatic(3);
-                var eye = DisabledBoss<AncientEye>("AncientEye", 5);
-                Skeleton(Build.At(eye, "Eye"), "AncientEyeEye", d => d.AddAnimation("before showoff", 1f), "Enemy", 5);
+                AncientEyeParts(DisabledBoss<AncientEye>("AncientEye", 5));
                 break;
             case "4.1": LaserTurret("LaserTurret", 3); break;
             case "4.2":

@@ -383,13 +383,13 @@ public class EndMenu : MonoBehaviour
             UnlockHandler.UnlockAchievement(UnlockHandler.SteamNames.GAME_END_RQ_PLUS);
         }
 
-        // Both record lists must be non-empty, because First() below would throw on an empty list.
-        if (saveFields.levelsData.Count() > 0 && saveFields.levelsDataPlus.Count() > 0)
+        // Either record list may be empty (a progression never played); an empty list counts 0 medals.
+        if (saveFields.levelsData.Count() > 0 || saveFields.levelsDataPlus.Count() > 0)
         {
             // Ordering by maxMedal and taking the first gives the lowest medal count among
             // recorded levels. A value of 3 means every recorded level has all three objectives.
-            int levelGoldMedalsCount = saveFields.levelsData.OrderBy(l => l.maxMedal).First().maxMedal;
-            int levelPlusGoldMedalsCount = saveFields.levelsDataPlus.OrderBy(l => l.maxMedal).First().maxMedal;
+            int levelGoldMedalsCount = saveFields.levelsData.OrderBy(l => l.maxMedal).Select(l => l.maxMedal).FirstOrDefault();
+            int levelPlusGoldMedalsCount = saveFields.levelsDataPlus.OrderBy(l => l.maxMedal).Select(l => l.maxMedal).FirstOrDefault();
 
             // Whether "6.3" has a record in each list. This is paired with the all-gold check so
             // that only a finished progression qualifies.

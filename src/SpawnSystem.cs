@@ -364,6 +364,7 @@ public class SpawnSystem : MonoBehaviour {
 	/// delay here is scaled by it.
 	/// </summary>
 	public void EndScreenEnd() {
+		CancelInvoke ("EndScreenEnd");		// a skip ends the end message early: the pending call must not start the stage again
 		Time.timeScale = 1f;
 		TweenDisable ();
 		tutorialPhase = "ended";

@@ -153,6 +153,25 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void RevengeOnALaterStageRestartsThatStageWhereTheHeroStood()
+    {
+        var saved = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields.stageData;
+        saved.levelName = "6.1"; saved.stageNumber = 3;      // the level resumes the stage saved in the slot
+        StartLevel("6.1");
+        var spot = Find("StartPointsAtStage/6.1/Player3").transform.position;
+        Assert.Equal(3, GM.Instance.getStageId());
+        Assert.Equal(spot, Find("Player").transform.position);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 30);
+        Engine.StepSeconds(1f);
+        Click("HUD/Revenge");
+        Engine.StepSeconds(2f);
+        Assert.Equal(3, GM.Instance.getStageId());
+        Assert.Equal(spot, Find("Player").transform.position);
+        Assert.Equal(Find("StartPointsAtStage/6.1/Camera3").transform.position.x, Camera.main.transform.position.x, 1);
+        Assert.Empty(Engine.Exceptions);                    // the sky's moons still hang under the camera
+    }
+
+    [Fact]
     public void PauseShowsTheObjectivesAndResumesReloadsOrLeavesForTheMap()
     {
         StartLevel("1.1");

@@ -1,0 +1,136 @@
+// Enemy and hazard prefabs the spawn tables name beyond the walkers of host/Prefabs.cs (issue 12): each the prefab's
+// hierarchy, colliders, inspector values and the skeleton data (animation lengths and events) its script waits on.
+using UnityEngine;
+
+static partial class LevelScenes
+{
+    /// <summary>A lone fish (FishAlone type "alone"): each "walking" loop it hops `distance` towards its facing.</summary>
+    static GameObject FishAlonePrefab()
+    {
+        var e = EnemyBody<FishAlone>("FishAlone", 0f, d => d.AddAnimation("walking", 0.5f), 70f, 30f);
+        e.GetComponent<FishAlone>().distance = 30f;
+        return e;
+    }
+
+    /// <summary>Stages where a fisher pinguin walks along the cliff above the hero with a fish in its bucket.</summary>
+    static readonly string[] FisherStages = { "1.2_4", "5.2_1", "6.1_3" };
+
+    /// <summary>A pinguin viking (its role comes from the stage): shield, spear or bucket, a random helmet and eyes,
+    /// the fish it carries (FishPosition/FishAlone_F) and the deaths on a boat or off a wall.</summary>
+    static GameObject PinguinVikingPrefab()
+    {
+        var e = EnemyBody<PinguinViking>("PinguinViking", 0f, d =>
+        {
+            foreach (var a in new[] { "walking", "walking 2" }) d.AddAnimation(a, 0.8f);
+            d.AddAnimation("kill player 1", 1.5f);
+            d.AddAnimation("kill player 2", 1.5f);
+            foreach (var a in new[] { "headshot death wall", "body death wall", "headshot death boat", "body death boat" }) d.AddAnimation(a, 0.6f);
+            d.AddAnimation("falling wall", 0.5f);
+            d.AddAnimation("falling ground wall", 0.8f);
+        }, 90f, 36f, ("helmet", new[] { "helmet 1", "helmet 2" }), ("eyes", new[] { "eyes 1" }), ("shield", new[] { "shield" }),
+            ("weapon", new[] { "weapon skins/speer", "weapon skins/bucket" }), ("bone9", new[] { "bone9" }), ("bucket", new[] { "weapon skins/bucket" }));
+        for (int s = 1; s <= StageCount[buildLevel]; s++)
+            if (System.Array.IndexOf(FisherStages, buildLevel + "_" + s) >= 0)
+                foreach (var side in new[] { "", "_L" })
+                    e.transform.Find("StartPoints/" + buildLevel + "/" + s + side).position += new Vector3(0f, 260f, 0f);
+        var fish = EnemyBody<FishAlone>("FishAlone", 0f, d => d.AddAnimation("walking", 0.5f), 70f, 30f);
+        Object.DestroyImmediate(fish.transform.Find("StartPoints").gameObject);
+        fish.name = "FishAlone_F";
+        fish.transform.SetParent(Place(Build.At(e, "FishPosition"), 30f, 20f).transform, false);
+        Build.Inactive(fish);
+        return e;
+    }
+
+    /// <summary>A balloon with two steersman pinguins: it flies in high, drops a boost (or a chicken) over the drop point,
+    /// fires its laser at the hero when he is in reach (LaserTrigger, player collider 10) and stops (StopTrigger, 11).</summary>
+    static GameObject BalloonPrefab()
+    {
+        var e = Build.Prefab("Balloon", typeof(Balloon));
+        Skeleton(e, "Balloon", d =>
+        {
+            d.AddAnimation("before hatch open", 0.5f);
+            d.AddAnimation("after hatch open", 0.5f);
+            d.AddAnimation("before laser fire", 0.8f);
+            d.AddAnimation("laser fire", 0.5f);
+            foreach (var skin in SkinNames) d.AddSkinAttachments(skin, "balloon", "balloon");
+        }, "Enemy", 2);
+        var b = e.GetComponent<Balloon>();
+        b.speed = 90f;
+        b.upMovementCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        b.chickenPrefab = ChickenDragonPrefab();
+        b.boostPrefab = BoostPrefab().GetComponent<Boost>();
+        EnemyStartPoints(e);
+        foreach (Transform level in e.transform.Find("StartPoints"))
+            foreach (Transform point in level) point.position += new Vector3(0f, 330f, 0f);
+        for (int i = 1; i <= 2; i++)
+        {
+            var pinguin = PinguinVikingPrefab();
+            Object.DestroyImmediate(pinguin.transform.Find("StartPoints").gameObject);
+            pinguin.name = "PinguinViking_" + i;
+            pinguin.transform.SetParent(e.transform, false);
+            Place(pinguin, i == 1 ? -35f : 35f, -60f);
+        }
+        Box<BoxCollider2D>(Place(Build.At(e, "BalloonCollider"), 0f, 90f), 140f, 60f);
+        Box<BoxCollider2D>(Place(Build.At(e, "LaserTrigger"), -250f, -290f), 20f, 100f, "EnemyObstacleBalloon");
+        Box<BoxCollider2D>(Place(Build.At(e, "StopTrigger"), -100f, -290f), 20f, 100f, "EnemyObstacleBalloonStop");
+        Place(Build.At(e, "InstantiatePointChicken"), 0f, -80f);
+        Place(Build.At(e, "InstantiatePointBoost"), 0f, -80f);
+        Build.Inactive(Box<BoxCollider2D>(Place(Build.At(e, "Laser/Ray"), -100f, -220f), 200f, 400f, "Laser").gameObject);
+        Build.Inactive(Particles(Place(Build.At(e, "Laser/Hit"), -100f, -330f), "LaserEndParticles").transform.parent.gameObject);
+        Build.Inactive(Particles(Place(Build.At(e, "Laser/LaserHead/RayStart"), -60f, -50f), "LaserStartParticles").gameObject);
+        Build.Inactive(Particles(e, "BalloonSmoke").gameObject);
+        return e;
+    }
+
+    /// <summary>The boost a balloon drops: shut until it has opened, then it speeds up each enemy walking through it.</summary>
+    static GameObject BoostPrefab()
+    {
+        var e = Build.Prefab("Boost", typeof(Boost));
+        Skeleton(e, "Boost", d =>
+        {
+            foreach (var a in new[] { "powerup off", "powerup open", "powerup on", "powerup death" }) d.AddAnimation(a, 0.5f);
+        }, "Enemy", 1);
+        Skeleton(Build.At(e, "Bones"), "BoostBones", null, "Enemy", 1);
+        Box<PolygonCollider2D>(e, 70f, 70f, "Boost").enabled = false;
+        Build.Inactive(Particles(e, "BoostParticles").gameObject);
+        return e;
+    }
+
+    /// <summary>A boat with two steersman pinguins (PinguinPosition1/2): it sails in on the water line; the hull stops spears.</summary>
+    static GameObject BoatPrefab()
+    {
+        var e = Build.Prefab("Boat", typeof(Boat));
+        Skeleton(e, "Boat", d => { foreach (var skin in SkinNames) d.AddSkinAttachments(skin, "boat", "boat"); }, "Enemy", 2);
+        e.GetComponent<Boat>().speed = 70f;
+        EnemyStartPoints(e);
+        for (int i = 1; i <= 2; i++)
+        {
+            var pinguin = PinguinVikingPrefab();
+            Object.DestroyImmediate(pinguin.transform.Find("StartPoints").gameObject);
+            pinguin.name = "PinguinViking_" + i;
+            pinguin.transform.SetParent(Place(Build.At(e, "PinguinPosition" + i), i == 1 ? -45f : 45f, 35f).transform, false);
+        }
+        Box<PolygonCollider2D>(Place(Build.At(e, "Hull"), 0f, 15f), 200f, 40f, "EnemyObstacleBoat");
+        return e;
+    }
+
+    /// <summary>The set pieces of issue 12 a level's code waits on (called from LevelParts).</summary>
+    static void EnemySetPieces(string level)
+    {
+        // The drop point a balloon passes over (DropCollider): 4.1 stage 1, just in front of the hero.
+        // The harpoon gun of 1.2_3 that the operator pinguin mans (PinguinViking.EnableHarpoonGun finds "HarpoonGun").
+        if (level == "1.2")
+        {
+            var g = Place(Build.Root("HarpoonGun", typeof(HarpoonGun)), PlayerPoint(3).x + 700f, Ground(3) + 60f);
+            Skeleton(g, "HarpoonGun", d => d.AddAnimation("shoot", 0.3f), "Enemy", 20);
+            var h = Build.Prefab("HarpoonBullet", typeof(HarpoonBullet));
+            Box<BoxCollider2D>(h, 60f, 10f, "Harpoon");
+            foreach (var skin in new[] { "Sand", "VikingMountains", "VolcanoLand", "LichtPlanet" }) Build.At(h, skin, typeof(SpriteRenderer));
+            Particles(h, "HarpoonDustParticles");
+            Build.Inactive(Particles(h, "DestroyParticles").gameObject);
+            g.GetComponent<HarpoonGun>().harpoonbulletPrefab = h.GetComponent<HarpoonBullet>();
+        }
+        if (level == "4.1")
+            Box<BoxCollider2D>(Build.Root("DropPoint", typeof(DropCollider)), 40f, 1400f).transform.position = PlayerPoint(1) + new Vector3(450f, 0f, 0f);
+    }
+}

@@ -1,0 +1,156 @@
+// The boss fights (issue 13): each boss fought from its stage to its death with the spear, through the host's level scenes.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityHost;
+using Xunit;
+
+public class BossTests : GameTest
+{
+    /// <summary>Starts a level at its boss stage, as a saved stage (or a revenge) does, past the objectives card.</summary>
+    static void StartAtBoss(string level, int stage, string mode = "normal")
+    {
+        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
+        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true; slot.mode = mode;
+        slot.stageData.levelName = level; slot.stageData.stageNumber = stage; slot.stageData.isPlus = false;
+        Load("Level_" + level);
+        Engine.StepSeconds(0.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
+        Engine.StepSeconds(0.55f);
+    }
+
+    static float SpearAngle()
+    {
+        float z = GameObject.Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
+        return z > 180f ? z - 360f : z;
+    }
+
+    /// <summary>A finger put down on the hero's right (or left) side, dragged up (aims higher) and held, then lifted: one spear.</summary>
+    static void Throw(float dragUp, bool left = false, float hold = 0.7f)
+    {
+        var p = new Vector2(left ? 420 : 1500, 500);
+        Engine.Touch(p, TouchPhase.Began); Engine.Step();
+        for (int i = 1; i <= 5; i++) { Engine.Touch(p - new Vector2(0, 8f * i), TouchPhase.Moved); Engine.Step(); }   // a stretch even when the aim is right
+        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, -40f + (dragUp + 40f) * i / 10f), TouchPhase.Moved); Engine.Step(); }
+        Engine.StepSeconds(hold - 16 / 60f);
+        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
+    }
+
+    /// <summary>Throws along the spear's parabola through the target's centre (leading it by its motion), on the side it
+    /// is; false when out of reach (or, asked to wait for it, while it moves).</summary>
+    static bool ThrowAt(Transform target, bool still = false)
+    {
+        var aim = GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
+        float px = GameObject.Find("Player").transform.position.x;
+        bool left = target.position.x < px;
+        if (left != GameObject.Find("Player/SpeerFollower/Speer").GetComponent<Speer>().leftSideLooking) aim.x = 2f * px - aim.x;
+        Vector3 before = target.position;
+        Engine.Step();
+        if (still && target != null && target.position != before) return false;   // wait until it stands still
+        Vector3 at = target.position + (target.position - before) * 60f * (0.8f + Mathf.Abs(target.position.x - aim.x) / 1500f);
+        float dx = Mathf.Abs(at.x - aim.x) - 25f, dy = at.y - aim.y;
+        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
+        if (dx < 20f || disc < 0f) return false;
+        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
+        Throw((angle - SpearAngle()) / 0.125f, left);
+        Engine.StepSeconds(still ? 0.2f : 0.6f);
+        return true;
+    }
+
+    static float BossBar() => GameObject.Find("HUD/BossBar/BarPanel/LifeBar").GetComponent<Image>().fillAmount;
+
+    static void StepUntil(System.Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
+    }
+
+    [Fact]
+    public void ThePinguinVikingKingLosesHisHelmetThenDiesOfHitsToTheBrain()
+    {
+        StartAtBoss("1.2", 5);
+        var king = Find("Boss").GetComponent<PinguinVikingKing>();
+        Assert.True(king.enabled);
+        Assert.True(GM.Instance.getBossRevenge());
+        Assert.Equal(1f, BossBar());
+        Find("HUD/BossBar");                               // the boss bar is up from the start of a revenge
+        Engine.StepSeconds(5f);
+        var helmet = king.transform.Find("HelmetCollider");
+        for (int i = 0; i < 40 && king.transform.Find("HelmetCollider") != null; i++)
+            ThrowAt(helmet);
+        Assert.Equal(0, king.helmetHits);                  // three on the helmet knock it off: 3 of the 8 hits
+        Assert.Equal(0.625f, BossBar(), 3);
+        var brain = king.transform.Find("BrainCollider");
+        for (int i = 0; i < 40 && !king.isDead; i++)
+            ThrowAt(brain);
+        Assert.True(king.isDead);
+        Assert.Equal(0f, BossBar(), 3);
+        Engine.StepSeconds(8f);
+        Assert.True(Find("EndMenu").GetComponent<EndMenu>().enabled);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void InHardcoreTheKingTakesTenHitsAndShootsFaster()
+    {
+        StartAtBoss("1.2", 5, "hardcore");
+        var king = Find("Boss").GetComponent<PinguinVikingKing>();
+        Engine.StepSeconds(5f);
+        ThrowAt(king.transform.Find("HelmetCollider"));
+        Assert.Equal(3, king.helmetHits);                  // the RQ set: 4 helmet and 6 brain hits, a tenth of the bar each
+        Assert.Equal(6, king.brainHits);
+        Assert.Equal(0.9f, BossBar(), 3);
+        var ball = UnityEngine.Object.FindObjectsOfType<PowerBall>();
+        Assert.NotEmpty(ball);
+        Assert.All(ball, b => Assert.Equal(350f, b.speed));
+    }
+
+    /// <summary>The nearest enabled collider with the tag on either side of the hero, if any.</summary>
+    static Transform Target(string tag, float closest = 150f)
+    {
+        float x = GameObject.Find("Player").transform.position.x;
+        return UnityEngine.Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && c.tag == tag && Mathf.Abs(c.transform.position.x - x) > closest)
+            .OrderBy(c => Mathf.Abs(c.transform.position.x - x)).FirstOrDefault()?.transform;
+    }
+
+    [Fact]
+    public void TheSeaSerpentLosesASegmentAHitAndDiesBittenInTheMouth()
+    {
+        StartAtBoss("2.2", 5);
+        var serpent = Find("SeaSerpent").GetComponent<SeaSerpent>();
+        Assert.True(serpent.enabled);
+        for (int i = 0; i < 400 && Find("EndMenu").GetComponent<EndMenu>().enabled == false; i++)
+        {
+            Assert.NotEqual(GM.States.death, GM.Instance.getState());
+            var chicken = UnityEngine.Object.FindObjectsOfType<ChickenDragon>()
+                .FirstOrDefault(c => !c.isDead && c.transform.Find("HeadCollider").gameObject.activeSelf && Mathf.Abs(c.transform.position.x - 8000f) < 600f);
+            var t = chicken != null ? chicken.transform.Find("HeadCollider") : Target("SeaSerpentMouth") ?? Target("SeaSerpent");
+            if (t == null || !ThrowAt(t)) Engine.StepSeconds(0.2f);
+        }
+        Assert.True(serpent.isDead);
+        Assert.Equal(0f, BossBar(), 3);
+        Assert.Null(serpent.transform.Find("Tail"));      // the hits peeled the body off from the tail
+        Assert.True(Find("EndMenu").GetComponent<EndMenu>().enabled);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheAncientEyeIsHitInThePupilThroughItsRingsAndStoppedInItsRay()
+    {
+        StartAtBoss("3.2", 5);
+        var eye = Find("AncientEye").GetComponent<AncientEye>();
+        Assert.True(eye.enabled);
+        var end = Find("EndMenu").GetComponent<EndMenu>();
+        for (int i = 0; i < 400 && !eye.bossDead; i++)
+        {
+            Assert.NotEqual(GM.States.death, GM.Instance.getState());
+            var rocket = Target("AncientEyeRocket", 60f);
+            var t = rocket ?? Target("AncientEye");
+            if (t == null || !ThrowAt(t, rocket != null)) Engine.StepSeconds(rocket != null ? 0.05f : 0.2f);
+        }
+        Assert.True(eye.bossDead);
+        Assert.Equal(0f, BossBar(), 3);
+        Engine.StepSeconds(8f);
+        Assert.True(end.enabled);
+        Assert.Empty(Engine.Exceptions);
+    }
+}

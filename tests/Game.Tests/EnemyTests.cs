@@ -1,0 +1,316 @@
+// Every enemy kind (issue 12) through the level scenes: it walks in on a stage that spawns it, reaches and kills the hero,
+// and dies to the spear with its own death.
+using System.Linq;
+using UnityEngine;
+using UnityHost;
+using Xunit;
+
+public class EnemyTests : GameTest
+{
+    static void StartLevel(string level)
+    {
+        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
+        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true;
+        Load("Level_" + level);
+        Engine.StepSeconds(0.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
+        Engine.StepSeconds(0.55f);
+    }
+
+    static void Throw(float dragUp, float hold = 0.7f)
+    {
+        var p = new Vector2(1500, 500);
+        Engine.Touch(p, TouchPhase.Began); Engine.Step();
+        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
+        Engine.StepSeconds(hold - 11 / 60f);
+        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
+    }
+
+    static float SpearAngle()
+    {
+        float z = GameObject.Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
+        return z > 180f ? z - 360f : z;
+    }
+
+    /// <summary>Throws at the head of the enemy, leading it by the way it moves.</summary>
+    static void AimAndThrow(Enemy e) => AimAndThrow(e.transform.Find("HeadCollider"));
+
+    static void AimAndThrow(Transform head)
+    {
+        var aim = GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
+        Vector3 before = head.position;
+        Engine.Step();
+        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
+        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
+        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
+        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
+        Throw((angle - SpearAngle()) / 0.125f);
+        Engine.StepSeconds(0.3f);
+    }
+
+    static void StepUntil(System.Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
+    }
+
+    /// <summary>Clears the stage's own wave and sends in one enemy of the kind as the spawn pool does.</summary>
+    static Enemy SendIn(string kind) => SendInObject(kind).GetComponent<Enemy>();
+
+    static GameObject SendInObject(string kind, bool alone = true)
+    {
+        var pool = NewSpawnManager.NSM.enemiesTransform.transform;
+        if (alone) foreach (Transform t in pool) Object.Destroy(t.gameObject);
+        Engine.Step();
+        var prefab = NewSpawnManager.NSM.enemiesToSpawn.First(p => p.name == kind);
+        var e = (GameObject)Object.Instantiate(prefab);
+        e.name = kind + "_90";
+        e.SendMessage("SetSide", "R");
+        e.SendMessage("SetPoolNumber", 90);
+        e.SetActive(false);
+        e.transform.parent = pool;
+        e.SetActive(true);
+        Engine.Step();
+        return e;
+    }
+
+    /// <summary>Clears each wave (as if killed) until the game has moved to the stage and plays again.</summary>
+    static void SkipTo(int stage)
+    {
+        while (GM.Instance.getStageId() < stage)
+        {
+            int next = GM.Instance.getStageId() + 1;
+            foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform) Object.Destroy(t.gameObject);
+            StepUntil(() => GM.Instance.getStageId() == next && GM.Instance.getState() == GM.States.play, 20);
+            Engine.StepSeconds(1f);
+        }
+    }
+
+    [Theory]
+    [InlineData("1.1", "WurstZombie", "headshot death")] [InlineData("1.1", "Dwarf", "headshot death")]
+    [InlineData("1.1", "HipsterGiant", "headshot death")] [InlineData("1.1", "IceBaron", "headshot death")]
+    [InlineData("2.1", "ArmorGiant", "headshot death")] [InlineData("2.1", "SailorGiant", "headshot death")]
+    [InlineData("4.1", "ChickenDragon", "headshot death")] [InlineData("4.1", "RedBaron", "headshot death")]
+    [InlineData("5.1", "MechaSnake", "headshot death")] [InlineData("5.1", "ShepardDragon", "falling")]
+    [InlineData("5.1", "SpinningEye", "falling")]
+    public void EachWalkerWalksInKillsTheHeroAndDiesToTheSpear(string level, string kind, string death) => WalkKillDie(level, 1, kind, death);
+
+    [Fact]
+    public void DasWalrusSlidesAtTheHeroOnItsStage() => WalkKillDie("2.1", 3, "DasWalrus", "headshot death normal");
+
+    void WalkKillDie(string level, int stage, string kind, string death)
+    {
+        StartLevel(level);
+        SkipTo(stage);
+        var e = SendIn(kind);
+        float x0 = e.transform.position.x;
+        Engine.StepSeconds(2f);
+        Assert.True(e.transform.position.x < x0 - 20f, kind + " walks in");
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 60);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.True(e.isKilling);
+        Assert.StartsWith("before death", GameObject.Find("Player").GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());
+
+        Restart();
+        StartLevel(level);
+        SkipTo(stage);
+        e = SendIn(kind);
+        StepUntil(() => e.transform.position.x - GameObject.Find("Player").transform.position.x <= 800f, 30);
+        for (int i = 0; i < 3 && !e.isDead; i++) { AimAndThrow(e); Engine.StepSeconds(0.7f); }
+        Assert.True(e.isDead, kind + " dies");
+        Assert.StartsWith(death, e.enemySkeleton.state.ToString());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALoneFishHopsInBitesTheHerosHeadAndRidesTheSpearWhenHit()
+    {
+        StartLevel("2.2");
+        SkipTo(2);
+        var e = SendIn("FishAlone");
+        float x0 = e.transform.position.x;
+        Engine.StepSeconds(2f);
+        Assert.True(e.transform.position.x < x0 - 50f);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 60);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.True(e == null);                             // the fish is gone from the ground: it sits on the hero's head
+        Assert.NotNull(GameObject.Find("Player/Head/Fish"));
+
+        Restart();
+        StartLevel("2.2");
+        SkipTo(2);
+        e = SendIn("FishAlone");
+        StepUntil(() => e.transform.position.x - GameObject.Find("Player").transform.position.x <= 800f, 30);
+        for (int i = 0; i < 3 && !e.isDead; i++) { AimAndThrow(e); Engine.StepSeconds(0.7f); }
+        Assert.True(e.isDead);
+        Assert.NotNull(e.transform.parent.GetComponent<BulletMovement>());   // skewered, it flies on with the spear
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFisherPinguinDropsItsFishOnTheHeroOrFallsOffTheCliffWhenHit()
+    {
+        StartLevel("1.2");
+        SkipTo(4);
+        var e = (PinguinViking)SendIn("PinguinViking");
+        float x0 = e.transform.position.x;
+        Engine.StepSeconds(1f);
+        Assert.Equal("fisherPinguin", e.type);
+        Assert.True(e.transform.position.x < x0 - 150f);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 20);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.NotNull(GameObject.Find("Player/Head/Fish"));     // the dropped fish landed on the hero's head
+
+        Restart();
+        StartLevel("1.2");
+        SkipTo(4);
+        e = (PinguinViking)SendIn("PinguinViking");
+        Engine.StepSeconds(1f);
+        for (int i = 0; i < 3 && !e.isDead; i++) { AimAndThrow(e); Engine.StepSeconds(0.7f); }
+        Engine.StepSeconds(2f);
+        Assert.True(e.isDead);
+        Assert.Equal("falling ground wall", e.enemySkeleton.state.ToString());   // shot off the cliff, it lies on the floor
+        Assert.True(e.transform.position.y < GameObject.Find("Player").transform.position.y + 20f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABalloonDropsABoostAndLasersTheHeroUnlessBothRidersAreShot()
+    {
+        StartLevel("4.1");
+        var balloon = SendInObject("Balloon");
+        float x0 = balloon.transform.position.x;
+        StepUntil(() => Object.FindObjectOfType<Boost>() != null, 10);
+        Assert.True(balloon.transform.position.x < x0 - 300f);       // it flew in to the drop point
+        var boost = Object.FindObjectOfType<Boost>();
+        Engine.StepSeconds(1f);
+        Assert.Equal("powerup on", boost.GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());   // fallen and open
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 10);
+        Assert.True(balloon.transform.Find("Laser/Ray").gameObject.activeSelf);
+        Assert.Equal(GM.States.death, GM.Instance.getState());      // the ray reached the hero
+
+        Restart();
+        StartLevel("4.1");
+        balloon = SendInObject("Balloon");
+        Engine.StepSeconds(3f);
+        foreach (var rider in balloon.GetComponentsInChildren<PinguinViking>())
+            for (int i = 0; i < 3 && !rider.isDead; i++) { AimAndThrow(rider); Engine.StepSeconds(0.3f); }
+        Engine.StepSeconds(3f);
+        Assert.True(balloon.transform.Find("BalloonSmoke").gameObject.activeSelf);   // empty, it flies off smoking
+        Assert.All(balloon.GetComponentsInChildren<PinguinViking>(true), p => Assert.True(p.isDead));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABoostSpeedsUpTheWalkerThatCrossesIt()
+    {
+        StartLevel("4.1");
+        var balloon = SendInObject("Balloon");
+        var riders = balloon.GetComponentsInChildren<PinguinViking>();
+        Engine.StepSeconds(3f);
+        for (int i = 0; i < 3 && !riders[0].isDead; i++) { AimAndThrow(riders[0]); Engine.StepSeconds(0.3f); }
+        StepUntil(() => Object.FindObjectOfType<Boost>() != null, 10);
+        for (int i = 0; i < 3 && !riders[1].isDead; i++) { AimAndThrow(riders[1]); Engine.StepSeconds(0.3f); }
+        var giant = SendInObject("HipsterGiant", false).GetComponent<Enemy>();
+        Assert.True(riders.All(r => r.isDead));
+        StepUntil(() => giant.transform.position.x < 60f, 15);
+        Assert.True(giant.boosted);
+        Assert.Equal(75f, giant.speed);                     // half as fast again as its 50
+        Assert.Equal(1.5f, giant.enemySkeleton.timeScale);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 10);
+        Assert.True(giant.isKilling);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABoatSailsInItsSteersmenKillTheHeroAndItSinksWhenBothAreShot()
+    {
+        StartLevel("1.2");
+        SkipTo(2);
+        var boat = SendInObject("Boat");
+        float x0 = boat.transform.position.x;
+        Engine.StepSeconds(2f);
+        Assert.True(boat.transform.position.x < x0 - 100f);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 30);
+        var riders = boat.GetComponentsInChildren<PinguinViking>();
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.Equal("steersman", riders[0].type);
+        Assert.Equal("kill player 1", riders[0].enemySkeleton.state.ToString());   // the front steersman spears the hero
+
+        Restart();
+        StartLevel("1.2");
+        SkipTo(2);
+        boat = SendInObject("Boat");
+        riders = boat.GetComponentsInChildren<PinguinViking>();
+        StepUntil(() => boat.transform.position.x - GameObject.Find("Player").transform.position.x <= 800f, 30);
+        foreach (var rider in riders)
+            for (int i = 0; i < 3 && !rider.isDead; i++) { AimAndThrow(rider); Engine.StepSeconds(0.3f); }
+        float y = boat.transform.position.y;
+        Engine.StepSeconds(4f);
+        Assert.True(riders.All(r => r.isDead));
+        Assert.Equal(2, boat.GetComponent<Boat>().killedPinguins);
+        Assert.True(boat.transform.position.y < y);       // it sinks
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALaserTurretSweepsToTheHeroUntilItsTriggerIsShot()
+    {
+        StartLevel("4.1");
+        SkipTo(3);
+        var turret = GameObject.Find("LaserTurret");
+        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform) Object.Destroy(t.gameObject);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 15);
+        Assert.True(turret.transform.Find("Ray").gameObject.activeSelf);
+        Assert.Equal(GM.States.death, GM.Instance.getState());    // the sweep reached the hero
+
+        Restart();
+        StartLevel("4.1");
+        SkipTo(3);
+        turret = GameObject.Find("LaserTurret");
+        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform) Object.Destroy(t.gameObject);
+        StepUntil(() => Object.FindObjectOfType<TriggerUniversal>() != null, 5);
+        var trigger = Object.FindObjectOfType<TriggerUniversal>();
+        AimAndThrow(trigger.transform);
+        Engine.StepSeconds(1f);
+        Assert.False(turret.transform.Find("Ray").gameObject.activeSelf);   // the shot trigger switched the laser off
+        Engine.StepSeconds(4f);
+        Assert.True(trigger == null);
+        Assert.Equal(GM.States.play, GM.Instance.getState());              // past the time the sweep killed him
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnIceBaronFiresAPowerBallThatTakesTheLicht()
+    {
+        StartLevel("1.1");
+        var baron = SendIn("IceBaron");
+        var speer = GameObject.Find("Player/SpeerFollower/Speer").GetComponent<Speer>();
+        StepUntil(() => Object.FindObjectOfType<PowerBall>() != null && Object.FindObjectOfType<PowerBall>().enabled, 10);
+        var ball = Object.FindObjectOfType<PowerBall>();
+        Assert.Equal("shooting", baron.enemySkeleton.state.ToString());
+        Assert.Null(ball.transform.parent);                 // fired off the staff
+        StepUntil(() => speer.noLicht, 8);
+        Assert.True(speer.noLicht);                         // normal mode: the ball costs the licht, not the life
+        Assert.Equal(GM.States.play, GM.Instance.getState());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnOperatorPinguinMansTheHarpoonGun()
+    {
+        StartLevel("1.2");
+        SkipTo(3);
+        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform)
+            if (t.GetComponent<PinguinViking>() == null) Object.Destroy(t.gameObject);
+        var op = NewSpawnManager.NSM.enemiesTransform.GetComponentInChildren<PinguinViking>(true);
+        var gun = GameObject.Find("HarpoonGun").GetComponent<HarpoonGun>();
+        StepUntil(() => gun.harpoonsShot > 0, 15);
+        Assert.True(gun.isShooting);                        // flown in to the gun, he fires harpoons
+        Assert.NotNull(Object.FindObjectOfType<HarpoonBullet>());
+        for (int i = 0; i < 3 && !op.isDead; i++) { AimAndThrow(op); Engine.StepSeconds(0.3f); }
+        Assert.True(op.isDead);
+        Assert.False(gun.isShooting);                       // a shot operator leaves the gun
+        Assert.Equal(0, gun.harpoonsShot);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
