@@ -57,6 +57,7 @@ static partial class LevelScenes
         params (string slot, string[] attachments)[] skinSlots) where T : Enemy
     {
         var e = Build.Prefab(name, typeof(T));
+        e.tag = "Enemy";
         Skeleton(e, name, d =>
         {
             animations(d);

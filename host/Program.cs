@@ -1,4 +1,4 @@
-// The game's start: registers the scenes, loads the first one and runs frames, driven by typed commands on stdin.
+// The game's start: registers the scenes, loads the first one and runs frames, driven by typed commands (stdin or a file).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -9,17 +9,20 @@ using UnityHost;
 
 static class Program
 {
-    const string Help = "commands: step N | sec S | key <KeyCode> | hold <KeyCode> | release <KeyCode> | click <path> | touch x y | drag x1 y1 x2 y2 seconds | axis name value | button name | scene | find <path> | tree [path] | quit";
+    const string Help = "commands: step N | sec S | key <KeyCode> | hold <KeyCode> | release <KeyCode> | click <path> | touch x y | drag x1 y1 x2 y2 seconds | axis name value | button name | load <scene> | scene | find <path> | tree [path] | quit";
 
     static int Main(string[] args)
     {
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
         Engine.Reset();
         Scenes.RegisterAll();
-        Engine.LoadScene(args.Length > 0 ? args[0] : "Menu");
+        // The arguments: a scene to start in (default "Menu") and/or a file of commands (default: standard input).
+        string script = args.FirstOrDefault(System.IO.File.Exists);
+        var input = script != null ? new System.IO.StreamReader(script) : Console.In;
+        Engine.LoadScene(args.FirstOrDefault(a => a != script) ?? "Menu");
         Engine.Step();
         string line;
-        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
         {
             var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (w.Length == 0) continue;
@@ -50,6 +53,7 @@ static class Program
                         Engine.Touch(to, TouchPhase.Ended); Engine.Step(); break;
                     case "axis": Engine.SetAxis(w[1], float.Parse(w[2])); Engine.Step(); break;
                     case "button": Engine.PressButton(rest); Engine.Step(); Engine.ReleaseButton(rest); Engine.Step(); break;
+                    case "load": SceneManager.LoadScene(rest); Engine.Step(); break;
                     case "scene": Console.WriteLine("scene " + SceneManager.GetActiveScene().name); break;
                     case "find": Find(rest); break;
                     case "tree":
@@ -85,7 +89,9 @@ static class Program
         var g = GameObject.Find(path);
         if (g == null) { Console.WriteLine("not found (or inactive): " + path); return; }
         var text = TextOf(g);
-        Console.WriteLine(path + ": active" + (text != null ? " text \"" + text + "\"" : ""));
+        var spine = g.GetComponent<Spine.Unity.SkeletonAnimation>();
+        Console.WriteLine(path + ": active at " + g.transform.position + (text != null ? " text \"" + text + "\"" : "")
+            + (spine != null ? " animation \"" + spine.state + "\"" : ""));
     }
 
     static void Tree(Transform t, int depth)

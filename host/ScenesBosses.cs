@@ -198,3 +198,108 @@ static partial class LevelScenes
         return r;
     }
 }
+
+static partial class LevelScenes
+{
+    // ------------------------------------------------------------------ 4.2: the golem
+
+    /// <summary>The golem stands over the middle of three teleport pads (the player on the middle one): its head high in
+    /// the middle with a laser head on each side and two laser eyes, its fists over the side pads. The hero moves
+    /// between the pads by spearing them (Teleports).</summary>
+    static void GolemParts(GameObject boss)
+    {
+        var p = PlayerPoint(5);
+        float g = Ground(5);
+        Place(boss, p.x, g);
+        var k = boss.GetComponent<Golem>();
+        k.attackTime = 4f; k.attackTimeDecrease = 0.05f; k.changeRatio = 2f; k.hitsFistLeft = 3; k.hitsFistRight = 3; k.hitsHead = 4;
+        k.hitsOverallPhase2 = 6; k.attackTimePhase2 = 1.5f; k.attackTimeDecreasePhase2 = 0.1f;
+        k.discoRotationSpeed = 60f; k.discoRotationSpeedIncrease = 20f; k.discoRotationTime = 4f;
+        k.attackTimePlus = 3.6f; k.attackTimeDecreasePlus = 0.05f; k.hitsFistLeftPlus = 4; k.hitsFistRightPlus = 4; k.hitsHeadPlus = 4;
+        k.hitsOverallPhase2Plus = 7; k.discoRotationSpeedPlus = 70f; k.discoRotationSpeedIncreasePlus = 20f; k.discoRotationTimePlus = 4.5f;
+        k.allowSimultaneousAttackRQ = true; k.attackTimeRQ = 3.4f; k.attackTimeDecreaseRQ = 0.06f; k.hitsFistLeftRQ = 4; k.hitsFistRightRQ = 4; k.hitsHeadRQ = 5;
+        k.hitsOverallPhase2RQ = 8; k.discoRotationSpeedRQ = 80f; k.discoRotationSpeedIncreaseRQ = 25f; k.discoRotationTimeRQ = 5f;
+        k.allowSimultaneousAttackRQPlus = true; k.attackTimeRQPlus = 3f; k.attackTimeDecreaseRQPlus = 0.06f; k.hitsFistLeftRQPlus = 5; k.hitsFistRightRQPlus = 5; k.hitsHeadRQPlus = 5;
+        k.hitsOverallPhase2RQPlus = 9; k.discoRotationSpeedRQPlus = 90f; k.discoRotationSpeedIncreaseRQPlus = 25f; k.discoRotationTimeRQPlus = 5.5f;
+        var head = Place(Build.At(boss, "Head"), 0f, 520f);
+        Skeleton(head, "GolemHead", d =>
+        {
+            d.AddAnimation("showoff start", 6f, (1f, "4 boss showoff vo", 0));
+            d.AddAnimation("before fire down", 0.5f); d.AddAnimation("fire down loop", 1f); d.AddAnimation("fire down final", 0.3f); d.AddAnimation("after fire down", 0.5f);
+            foreach (var s in new[] { "left", "right" })
+            {
+                d.AddAnimation("before fire " + s + " phase 1", 2.5f, (2f, "hitpoint activate", 0));
+                d.AddAnimation("before fire " + s + " phase 1 loop", 1f);
+                d.AddAnimation("after fire " + s + " phase 1", 0.8f, (0f, "hitpoint deactivate", 0));
+            }
+            foreach (var s in new[] { "l", "r" }) { d.AddAnimation("hitpoint " + s + " profile", 0.5f); d.AddAnimation("hitpoint hit " + s + " profile", 0.4f); }
+            d.AddAnimation("close eyes", 1f); d.AddAnimation("before fire angry", 2f); d.AddAnimation("hitpoint hit front", 0.4f); d.AddAnimation("showoff phase 2", 2.5f);
+            foreach (var s in new[] { "outside", "rotation", "inside" }) { d.AddAnimation("before fire two " + s, 1f); d.AddAnimation("after fire two " + s, 1f); }
+            d.AddAnimation("fire two directions loop", 1f); d.AddAnimation("shield off", 0.3f); d.AddAnimation("hitpoint front", 0.5f); d.AddAnimation("shield on", 0.3f);
+            d.AddAnimation("golem death", 4f);
+            Bone(d, "Profile L", -220f, 0f); Bone(d, "Profile R", 220f, 0f); Bone(d, "l eye", -60f, 40f); Bone(d, "r eye", 60f, 40f);
+            foreach (var s in new[] { "Face_Front_L", "Face_Front_R", "Jaw", "L_Brow", "R_Brow", "Top_Hitpoint_Overlay" }) d.AddSlot(s, s, s);
+            d.AddSlot("Shield_Back", null, "Shield_Back"); d.AddSlot("Back", "Back", "Back", "Broken_Back");
+        }, "Boss", 5).GetComponent<MeshRenderer>().enabled = false;
+        foreach (var (n, x) in new[] { ("LaserLeft", -220f), ("LaserRight", 220f) })
+        {
+            var l = Place(Build.At(head, n), x, 0f);
+            Box<PolygonCollider2D>(Build.At(l, "LaserHead/HeadColliderGood"), 90f, 90f, "GolemHandBad").enabled = false;
+            Box<PolygonCollider2D>(Place(Build.At(l, "LaserHead/HeadColliderBad"), -x / 4f, 40f), 40f, 60f, "GolemHandBad").enabled = false;
+            Build.Inactive(Particles(l, "LaserHead/RayStart/LaserStartParticles").gameObject);
+            Build.Inactive(Build.At(l, "Ray", typeof(LineRenderer)));
+            Build.Inactive(Particles(l, "Hit/LaserEndParticles").gameObject);
+            Build.Inactive(Build.At(l, "Hit"));
+        }
+        foreach (var (n, x) in new[] { ("LaserEyeLeft", -60f), ("LaserEyeRight", 60f) })
+        {
+            var l = Place(Build.At(head, n), x, 40f);
+            Build.Inactive(Particles(l, "LaserEye/RayStart/LaserStartParticles").gameObject);
+            Build.Inactive(Build.At(l, "Ray", typeof(LineRenderer)));
+            Box<BoxCollider2D>(Build.At(l, "Hit/HitCollider"), 30f, 30f, "Laser");
+            Build.Inactive(Particles(l, "Hit/LaserEndParticles").gameObject);
+            Build.Inactive(Build.At(l, "Hit"));
+        }
+        Box<PolygonCollider2D>(Build.At(head, "ColliderPhase2"), 160f, 160f, "GolemHandBad").enabled = false;
+        Place(Build.At(head, "HitPosition"), 0f, -120f);
+        foreach (var (n, x) in new[] { ("HandLeft", -450f), ("HandRight", 450f) })
+        {
+            var hand = Place(Build.At(boss, n), x, 380f);
+            Skeleton(hand, "GolemHand", d =>
+            {
+                d.AddAnimation("before hitpoint", 0.3f, (0.25f, "hand hitpoint start", 0)); d.AddAnimation("hitpoint loop", 0.5f);
+                d.AddAnimation("after hitpoint", 0.3f, (0f, "hand hitpoint end", 0)); d.AddAnimation("hand explosion", 1f); d.AddAnimation("hand destroyed", 0.5f);
+            }, "Boss", 6).GetComponent<MeshRenderer>().enabled = false;
+            var hc = Build.At(hand, "HandCollider");
+            Box<PolygonCollider2D>(hc, 110f, 100f, "GolemHand").enabled = false;
+            Build.Inactive(Particles(hc, "SelfExplosion").gameObject);
+            Box<PolygonCollider2D>(Place(Build.At(hand, "HandColliderBadDown"), 0f, -65f), 120f, 20f, "GolemHandBad").enabled = false;
+            Box<PolygonCollider2D>(Place(Build.At(hand, "HandColliderBadUp"), Mathf.Sign(x) * 70f, 0f), 20f, 100f, "GolemHandBad").enabled = false;
+        }
+        Place(Build.At(boss, "FistLeftHit"), -450f, 60f);
+        Place(Build.At(boss, "FistLeftUp"), -450f, 600f);
+        var tp = Place(Build.Root("Teleports", typeof(Teleports)), p.x, g);
+        for (int i = 1; i <= 3; i++)
+        {
+            var t = Place(Build.At(tp, "TeleportTrigger" + i), 450f * (i - 2), 30f);
+            Skeleton(t, "Teleport", d => { foreach (var a in new[] { "start long", "loop on", "start short", "teleport off", "hit short" }) d.AddAnimation(a, 0.5f); }, "Enemy", 4);
+            Box<BoxCollider2D>(t, 80f, 60f, "Teleport").enabled = false;
+            Build.Inactive(t);
+        }
+        var tparts = Build.Prefab("TeleportParticles");
+        Particles(tparts, "");
+        tp.GetComponent<Teleports>().teleportParticlesPrefab = tparts;
+        k.teleports = tp.GetComponent<Teleports>();
+        k.teleports.currentTeleport = 2;        // the pads as the inspector holds them (the golem's Start shows them first)
+        k.teleports.teleport1 = tp.transform.Find("TeleportTrigger1").gameObject; k.teleports.teleport2 = tp.transform.Find("TeleportTrigger2").gameObject;
+        k.teleports.teleport3 = tp.transform.Find("TeleportTrigger3").gameObject;
+        var shot = Place(Build.Prefab("GolemMouthShot", typeof(SpriteRenderer)), p.x, g + 440f);
+        Box<BoxCollider2D>(shot, 60f, 120f, "Laser");
+        k.mouthShotPrefab = shot;
+        var ex = Build.Prefab("GolemExplosion");
+        Particles(ex, "");
+        k.explosionParticlesPrefab = ex;
+        // The middle laser kills through the hero's middle laser collider (LaserAttackMiddle).
+        Box<BoxCollider2D>(Place(Build.At(GameObject.Find("Player"), "KillColliders/15_M", typeof(DeathCollider)), 0f, 40f), 60f, 160f);
+    }
+}

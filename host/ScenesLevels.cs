@@ -880,7 +880,7 @@ static partial class LevelScenes
             case "4.1": LaserTurret("LaserTurret", 3); break;
             case "4.2":
                 LaserTurret("LaserTurretCeiling_R", 3);
-                DisabledBoss<Golem>("Golem", 5);
+                GolemParts(DisabledBoss<Golem>("Golem", 5));
                 break;
             case "5.1": LaserTurret("LaserTurret", 4); break;
             case "5.2":

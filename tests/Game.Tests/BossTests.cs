@@ -19,12 +19,6 @@ public class BossTests : GameTest
         Engine.StepSeconds(0.55f);
     }
 
-    static float SpearAngle()
-    {
-        float z = GameObject.Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
-        return z > 180f ? z - 360f : z;
-    }
-
     /// <summary>A finger put down on the hero's right (or left) side, dragged up (aims higher) and held, then lifted: one spear.</summary>
     static void Throw(float dragUp, bool left = false, float hold = 0.7f)
     {
@@ -58,11 +52,6 @@ public class BossTests : GameTest
     }
 
     static float BossBar() => GameObject.Find("HUD/BossBar/BarPanel/LifeBar").GetComponent<Image>().fillAmount;
-
-    static void StepUntil(System.Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
-    }
 
     [Fact]
     public void ThePinguinVikingKingLosesHisHelmetThenDiesOfHitsToTheBrain()
@@ -151,6 +140,62 @@ public class BossTests : GameTest
         Assert.Equal(0f, BossBar(), 3);
         Engine.StepSeconds(8f);
         Assert.True(end.enabled);
+        Assert.Empty(Engine.Exceptions);
+    }
+    /// <summary>The pad n if it is shown and can be speared.</summary>
+    static Transform Pad(Teleports tp, int n)
+    {
+        var t = n == 1 ? tp.teleport1 : n == 2 ? tp.teleport2 : tp.teleport3;
+        return t.activeInHierarchy && t.GetComponent<BoxCollider2D>().enabled ? t.transform : null;
+    }
+
+    /// <summary>Fights the golem until done: it spears its hitpoints, and spears another pad when a fist rises over the
+    /// hero's pad or the mouth (or the angry laser) aims at the middle one; in phase 2 it fights from a side pad.</summary>
+    static void FightGolem(Golem golem, System.Func<bool> done)
+    {
+        var head = golem.transform.Find("Head").GetComponent<Spine.Unity.SkeletonAnimation>();
+        var tp = golem.teleports;
+        bool Danger(int n)
+        {
+            string a = head.state.GetCurrent(0)?.ToString() ?? "";
+            return n == 2 ? a == "before fire down" || a == "fire down loop" || a == "before fire angry"
+                : golem.transform.Find(n == 1 ? "HandLeft/HandColliderBadDown" : "HandRight/HandColliderBadDown").GetComponent<Collider2D>().enabled;
+        }
+        for (int i = 0; i < 600 && !done(); i++)
+        {
+            Assert.NotEqual(GM.States.death, GM.Instance.getState());
+            int cur = tp.currentTeleport;
+            Transform t = null;
+            if (Danger(cur) || (GM.Instance.getBossPhase() == 2 && cur == 2))
+                t = new[] { 1, 3, 2 }.Where(n => n != cur && !Danger(n)).Select(n => Pad(tp, n)).FirstOrDefault(p => p != null);
+            else t = Target("GolemHand");
+            if (t == null || !ThrowAt(t)) Engine.StepSeconds(0.2f);
+        }
+    }
+
+    [Fact]
+    public void TheGolemLosesFistsAndLaserHeadsThenDiesOfHitsBetweenItsEyes()
+    {
+        StartAtBoss("4.2", 5);
+        var golem = Find("Golem").GetComponent<Golem>();
+        Assert.True(golem.enabled);
+        bool Dead() => GM.Instance.getBossPhase() == 2 && GM.Instance.getState() == GM.States.moveStage;   // its killing hit
+        FightGolem(golem, Dead);
+        Assert.True(Dead());
+        Assert.Equal(6, GM.Instance.getStageId());        // phase 2 is saved as stage 6 in normal mode
+        Assert.Equal(0f, BossBar(), 3);
+        Engine.StepSeconds(10f);
+        Assert.True(Find("EndMenu").GetComponent<EndMenu>().enabled);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void InHardcoreTheGolemTakesThirteenHits()
+    {
+        StartAtBoss("4.2", 5, "hardcore");
+        var golem = Find("Golem").GetComponent<Golem>();
+        FightGolem(golem, () => BossBar() < 1f);
+        Assert.Equal(12f / 13f, BossBar(), 3);            // the RQ set: 4 + 4 fist hits and 5 head hits
         Assert.Empty(Engine.Exceptions);
     }
 }

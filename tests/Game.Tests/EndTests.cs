@@ -26,21 +26,6 @@ public class EndTests : GameTest
         Engine.StepSeconds(0.55f);
     }
 
-    static void Throw(float dragUp, float hold = 0.7f)
-    {
-        var p = new Vector2(1500, 500);
-        Engine.Touch(p, TouchPhase.Began); Engine.Step();
-        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
-        Engine.StepSeconds(hold - 11 / 60f);
-        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
-    }
-
-    static float SpearAngle()
-    {
-        float z = Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
-        return z > 180f ? z - 360f : z;
-    }
-
     /// <summary>Throws at the head of the nearest living enemy in front, leading it (LevelTests.AimAndThrow).</summary>
     static void AimAndThrow()
     {
@@ -85,6 +70,7 @@ public class EndTests : GameTest
         Engine.StepSeconds(2f);
         Assert.Equal("Viking Mountains I", TextAt(End + "LevelPanel/LevelName"));
         Assert.Equal(am.Accruacy() + "%", TextAt(End + "Stats/Accuracy/Value"));
+        Assert.Equal("Accuracy", TextAt(End + "Stats/Accuracy/LabelMiddle(Clone)"));   // the copy that flew in, localized
         Assert.False(On(End + "RestartButton"));
         Engine.StepSeconds(1f);
         var counting = Enumerable.Range(0, 7).Select(i => Find(End + "Points/n" + i).GetComponent<Text>()).ToArray();

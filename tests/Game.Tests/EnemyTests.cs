@@ -17,21 +17,6 @@ public class EnemyTests : GameTest
         Engine.StepSeconds(0.55f);
     }
 
-    static void Throw(float dragUp, float hold = 0.7f)
-    {
-        var p = new Vector2(1500, 500);
-        Engine.Touch(p, TouchPhase.Began); Engine.Step();
-        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
-        Engine.StepSeconds(hold - 11 / 60f);
-        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
-    }
-
-    static float SpearAngle()
-    {
-        float z = GameObject.Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
-        return z > 180f ? z - 360f : z;
-    }
-
     /// <summary>Throws at the head of the enemy, leading it by the way it moves.</summary>
     static void AimAndThrow(Enemy e) => AimAndThrow(e.transform.Find("HeadCollider"));
 
@@ -46,11 +31,6 @@ public class EnemyTests : GameTest
         float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
         Throw((angle - SpearAngle()) / 0.125f);
         Engine.StepSeconds(0.3f);
-    }
-
-    static void StepUntil(System.Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
     }
 
     /// <summary>Clears the stage's own wave and sends in one enemy of the kind as the spawn pool does.</summary>

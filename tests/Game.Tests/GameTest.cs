@@ -40,6 +40,28 @@ public abstract class GameTest : IDisposable
 
     protected static void Click(string path) { Engine.Click(Find(path)); Engine.Step(); }
 
+    /// <summary>A finger put down right of the hero, dragged up (aims higher) and held, then lifted: one spear.</summary>
+    protected static void Throw(float dragUp, float hold = 0.7f)
+    {
+        var p = new Vector2(1500, 500);
+        Engine.Touch(p, TouchPhase.Began); Engine.Step();
+        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
+        Engine.StepSeconds(hold - 11 / 60f);
+        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
+    }
+
+    /// <summary>The spear's angle in the hero's hand, in degrees up from level.</summary>
+    protected static float SpearAngle()
+    {
+        float z = Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
+        return z > 180f ? z - 360f : z;
+    }
+
+    protected static void StepUntil(Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
+    }
+
     public void Dispose()
     {
         Engine.Reset();

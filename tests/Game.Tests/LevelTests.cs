@@ -20,16 +20,6 @@ public class LevelTests : GameTest
         Engine.StepSeconds(0.55f);                          // the card fades out in real time, then the level runs
     }
 
-    /// <summary>A finger put down right of the hero, dragged up (aims higher) and held, then lifted: one spear.</summary>
-    static void Throw(float dragUp, float hold = 0.7f)
-    {
-        var p = new Vector2(1500, 500);
-        Engine.Touch(p, TouchPhase.Began); Engine.Step();
-        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
-        Engine.StepSeconds(hold - 11 / 60f);
-        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
-    }
-
     /// <summary>Sent in and placed at its start point (its Start has run).</summary>
     static bool Walking(Enemy e) => e.gameObject.activeSelf && e.enemySkeleton != null;
 
@@ -45,18 +35,7 @@ public class LevelTests : GameTest
         return next;
     }
 
-    static float SpearAngle()
-    {
-        float z = Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
-        return z > 180f ? z - 360f : z;
-    }
-
     static string Score() => string.Concat(Enumerable.Range(0, 7).Select(i => Find("HUD/PlayerBar/BigBar/Points/n" + i).GetComponent<Text>().text));
-
-    static void StepUntil(System.Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
-    }
 
     [Fact]
     public void TheWaveComesOnTimeAndClearingItMovesTheStage()

@@ -39,22 +39,7 @@ public class PowerTests : GameTest
 
     static Enemy[] Wave() => NewSpawnManager.NSM.enemiesTransform.GetComponentsInChildren<Enemy>(true);
 
-    static void StepUntil(System.Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
-    }
-
     static float Fill(int slot) => Find("HUD/PlayerBar/SmallBar/Powerup " + slot + "/Overlay").GetComponent<Image>().fillAmount;
-
-    /// <summary>A finger put down right of the hero, dragged up and held, then lifted: one spear.</summary>
-    static void Throw(float dragUp, float hold = 0.7f)
-    {
-        var p = new Vector2(1500, 500);
-        Engine.Touch(p, TouchPhase.Began); Engine.Step();
-        for (int i = 1; i <= 10; i++) { Engine.Touch(p + new Vector2(0, dragUp * i / 10f), TouchPhase.Moved); Engine.Step(); }
-        Engine.StepSeconds(hold - 11 / 60f);
-        Engine.Touch(p + new Vector2(0, dragUp), TouchPhase.Ended); Engine.Step();
-    }
 
     static int Count<T>() where T : Object => Object.FindObjectsOfType<T>().Length;
 
@@ -177,6 +162,19 @@ public class PowerTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void TheLichtRainKillsTheWalkersUnderIt()
+    {
+        Equip(("LichtRein", 1));
+        StartLevel("1.1");
+        var first = Wave()[0];
+        StepUntil(() => first.gameObject.activeSelf && first.enemySkeleton != null && first.transform.position.x < Camera.main.transform.position.x + 400f, 20);
+        Key(KeyCode.S);
+        Engine.StepSeconds(6f);
+        Assert.True(first.isDead);
+        Assert.True(GM.Instance.getStageScore() >= 100);
+    }
+
     /// <summary>A power bought in the shop starts unlearned: the next level holds its start for the lesson (name, how to
     /// use it, the fingers' gesture), a tap closes it and the stage starts with the power learned.</summary>
     [Fact]
@@ -203,12 +201,6 @@ public class PowerTests : GameTest
         Engine.StepSeconds(1.5f);
         Assert.True(Wave()[0].gameObject.activeSelf);      // the stage's first walker comes
         Assert.Empty(Engine.Exceptions);
-    }
-
-    static float SpearAngle()
-    {
-        float z = Find("Player/SpeerFollower/Speer").transform.eulerAngles.z;
-        return z > 180f ? z - 360f : z;
     }
 
     /// <summary>Throws a full-strength spear (150, gravity 10) on the parabola through the target's centre.</summary>

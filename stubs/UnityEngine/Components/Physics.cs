@@ -52,6 +52,17 @@ namespace UnityEngine
                     calls.Add(() => Send(p.Value, "OnTriggerExit2D", p.Key));
                 }
             foreach (var call in calls) call();
+            // Colliding particles fall straight down from their emitter's circle: a playing system with its collision
+            // module on (playing or stepped by Simulate) touches every collider below it, and its object gets OnParticleCollision, as in Unity.
+            foreach (var ps in Object.FindObjectsOfType<ParticleSystem>())
+                if (ps.IsAlive(false) && ps.collision.enabled)
+                {
+                    Vector3 at = ps.transform.position;
+                    float r = ps.shape.radius * Math.Abs(ps.transform.lossyScale.x);
+                    for (int i = 0; i < cols.Count; i++)
+                        if (cols[i] && bounds[i].max.x >= at.x - r && bounds[i].min.x <= at.x + r && bounds[i].min.y <= at.y)
+                            ps.gameObject.SendMessage("OnParticleCollision", cols[i].gameObject, SendMessageOptions.DontRequireReceiver);
+                }
         }
 
         static bool Contains(List<KeyValuePair<Collider2D, Collider2D>> list, Collider2D a, Collider2D b)
