@@ -139,13 +139,11 @@ namespace FMOD.Studio
         }
     }
 
-    /// <summary>A mixer bus. "bus:/" is the master bus; bus:/X holds the events whose path starts with event:/X/.</summary>
+    /// <summary>A mixer bus: its volume is kept and logged.</summary>
     public struct Bus
     {
         internal string path;
         internal Bus(string p) { path = p; }
-        public string Path => path;
-        public bool isValid() => path != null;
 
         public RESULT setVolume(float volume)
         {
@@ -153,55 +151,6 @@ namespace FMOD.Studio
             FMODUnity.RuntimeManager.BusVolumes[path] = volume;
             FMODUnity.RuntimeManager.Played.Add("bus volume " + path + " " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return RESULT.OK;
-        }
-        public RESULT getVolume(out float volume, out float finalvolume)
-        {
-            volume = 1f;
-            if (path != null && FMODUnity.RuntimeManager.BusVolumes.TryGetValue(path, out float v)) volume = v;
-            finalvolume = volume;
-            return path == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-        public RESULT setPaused(bool paused)
-        {
-            if (path == null) return RESULT.ERR_INVALID_HANDLE;
-            foreach (var e in Members()) e.Paused = paused;
-            FMODUnity.RuntimeManager.Played.Add((paused ? "bus pause " : "bus unpause ") + path);
-            return RESULT.OK;
-        }
-        public RESULT stopAllEvents(STOP_MODE mode)
-        {
-            if (path == null) return RESULT.ERR_INVALID_HANDLE;
-            FMODUnity.RuntimeManager.Played.Add("bus stop " + path);
-            foreach (var e in Members()) new EventInstance(e).stop(mode);
-            return RESULT.OK;
-        }
-
-        List<EventState> Members()
-        {
-            string sub = path.Length > "bus:/".Length ? "event:/" + path.Substring(5).TrimEnd('/') + "/" : "event:/";
-            return FMODUnity.RuntimeManager.Live.FindAll(e => e.Path.StartsWith(sub, StringComparison.OrdinalIgnoreCase));
-        }
-    }
-
-    /// <summary>A VCA: a volume the mix applies; kept and logged.</summary>
-    public struct VCA
-    {
-        internal string path;
-        internal VCA(string p) { path = p; }
-        public bool isValid() => path != null;
-        public RESULT setVolume(float volume)
-        {
-            if (path == null) return RESULT.ERR_INVALID_HANDLE;
-            FMODUnity.RuntimeManager.BusVolumes[path] = volume;
-            FMODUnity.RuntimeManager.Played.Add("vca volume " + path + " " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            return RESULT.OK;
-        }
-        public RESULT getVolume(out float volume, out float finalvolume)
-        {
-            volume = 1f;
-            if (path != null && FMODUnity.RuntimeManager.BusVolumes.TryGetValue(path, out float v)) volume = v;
-            finalvolume = volume;
-            return path == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
     }
 }

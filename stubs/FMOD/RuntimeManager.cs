@@ -36,7 +36,6 @@ namespace FMODUnity
         public static void PlayOneShotAttached(string path, GameObject gameObject) { Played.Add("oneshot " + path); }
 
         public static Bus GetBus(string path) => new Bus(path);
-        public static VCA GetVCA(string path) => new VCA(path);
 
         /// <summary>Live instances of the path that are playing.</summary>
         public static List<EventState> Playing(string path) => Live.FindAll(e => e.Path == path && e.State == PLAYBACK_STATE.PLAYING);

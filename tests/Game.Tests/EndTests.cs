@@ -26,23 +26,6 @@ public class EndTests : GameTest
         Engine.StepSeconds(0.55f);
     }
 
-    /// <summary>Throws at the head of the nearest living enemy in front, leading it (LevelTests.AimAndThrow).</summary>
-    static void AimAndThrow()
-    {
-        var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        var head = Object.FindObjectsOfType<Enemy>().Where(e => !e.isDead && e.gameObject.activeSelf && e.enemySkeleton != null && e.transform.position.x - aim.x < 900f)
-            .OrderBy(e => e.transform.position.x).FirstOrDefault()?.transform.Find("HeadCollider");
-        if (head == null) { Engine.StepSeconds(0.2f); return; }
-        Vector3 before = head.position;
-        Engine.Step();
-        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
-        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        if (dx < 20f || disc < 0f) { Engine.StepSeconds(0.2f); return; }
-        Throw((Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg - SpearAngle()) / 0.125f);
-        Engine.StepSeconds(0.3f);
-    }
-
     /// <summary>Plays level 1.1 to its last stage: the end menu turns on.</summary>
     static void PlayLevel11(System.Action watch = null)
     {

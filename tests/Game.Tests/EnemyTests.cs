@@ -7,15 +7,6 @@ using Xunit;
 
 public class EnemyTests : GameTest
 {
-    static void StartLevel(string level)
-    {
-        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
-        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true;
-        Load("Level_" + level);
-        Engine.StepSeconds(0.5f);
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
-        Engine.StepSeconds(0.55f);
-    }
 
     /// <summary>Throws at the head of the enemy, leading it by the way it moves.</summary>
     static void AimAndThrow(Enemy e) => AimAndThrow(e.transform.Find("HeadCollider"));

@@ -1,6 +1,7 @@
 // Each test runs the game as the host joins it: a fresh engine, a fresh data folder, the host's scenes.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityHost;
 using Xunit;
@@ -60,6 +61,36 @@ public abstract class GameTest : IDisposable
     protected static void StepUntil(Func<bool> done, float seconds)
     {
         for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
+    }
+
+    /// <summary>Starts a level as a player who has been through the tutorial (the shipped blank slot would start the
+    /// tutorial instead of the waves), past the objectives card that waits for a key.</summary>
+    protected static void StartLevel(string level)
+    {
+        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
+        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true;
+        Load("Level_" + level);
+        Engine.StepSeconds(0.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
+        Engine.StepSeconds(0.55f);                          // the card fades out in real time, then the level runs
+    }
+
+    /// <summary>Throws at the head of the nearest living enemy in front, leading it by the way it moves.</summary>
+    protected static void AimAndThrow()
+    {
+        var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
+        var head = UnityEngine.Object.FindObjectsOfType<Enemy>().Where(e => !e.isDead && e.gameObject.activeSelf && e.enemySkeleton != null && e.transform.position.x - aim.x < 900f)
+            .OrderBy(e => e.transform.position.x).FirstOrDefault()?.transform.Find("HeadCollider");
+        if (head == null) { Engine.StepSeconds(0.2f); return; }
+        Vector3 before = head.position;
+        Engine.Step();
+        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
+        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
+        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
+        if (dx < 20f || disc < 0f) { Engine.StepSeconds(0.2f); return; }
+        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;   // the spear's parabola through the head
+        Throw((angle - SpearAngle()) / 0.125f);
+        Engine.StepSeconds(0.3f);
     }
 
     public void Dispose()

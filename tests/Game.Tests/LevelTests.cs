@@ -8,17 +8,6 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-    /// <summary>Starts a level as a player who has been through the tutorial (the shipped blank slot would start the
-    /// tutorial instead of the waves), past the objectives card that waits for a key.</summary>
-    static void StartLevel(string level)
-    {
-        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
-        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true;
-        Load("Level_" + level);
-        Engine.StepSeconds(0.5f);
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
-        Engine.StepSeconds(0.55f);                          // the card fades out in real time, then the level runs
-    }
 
     /// <summary>Sent in and placed at its start point (its Start has run).</summary>
     static bool Walking(Enemy e) => e.gameObject.activeSelf && e.enemySkeleton != null;
@@ -176,24 +165,6 @@ public class LevelTests : GameTest
         Click("EndMenu/Pause/Background/Frame/Main Menu");
         Engine.StepSeconds(1.5f);
         Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-    }
-
-    /// <summary>Throws at the head of the nearest living enemy in front, leading it by the way it moves.</summary>
-    static void AimAndThrow()
-    {
-        var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        var head = UnityEngine.Object.FindObjectsOfType<Enemy>().Where(e => !e.isDead && Walking(e) && e.transform.position.x - aim.x < 900f)
-            .OrderBy(e => e.transform.position.x).FirstOrDefault()?.transform.Find("HeadCollider");
-        if (head == null) { Engine.StepSeconds(0.2f); return; }
-        Vector3 before = head.position;
-        Engine.Step();
-        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
-        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        if (dx < 20f || disc < 0f) { Engine.StepSeconds(0.2f); return; }
-        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;   // the spear's parabola through the head
-        Throw((angle - SpearAngle()) / 0.125f);
-        Engine.StepSeconds(0.3f);
     }
 
     [Fact]
