@@ -31,6 +31,9 @@ static partial class LevelScenes
         { "PinguinViking", PinguinVikingPrefab },
         { "Balloon", BalloonPrefab },
         { "Boat", BoatPrefab },
+        { "RocketWalrus", RocketWalrusPrefab },
+        { "DasWalrusSkater", DasWalrusSkaterPrefab },
+        { "FlyingFish", FlyingFishPrefab },
     };
 
     /// <summary>Prefabs for every enemy the level's spawn tables (all four modes) name.</summary>
@@ -288,5 +291,51 @@ static partial class LevelScenes
             Build.Inactive(Build.At(p, skin));
         }
         return p;
+    }
+
+    // ------------------------------------------------------------------ walruses with a cannon or skates, flying fish
+
+    static void WalrusDeaths(SkeletonData d)
+    {
+        d.AddAnimation("kill player", 1.5f);
+        foreach (var a in new[] { "headshot death normal", "headshot death air", "headshot death slide", "body death normal", "body death air", "body death slide" }) d.AddAnimation(a, 1.2f);
+    }
+
+    /// <summary>The rocket walrus steps 60 units per walking loop; every third loop it opens the cannon on its back and
+    /// fires an eye rocket ("fire cannon"), two in all. The rocket flies up to a point above and ahead of it, then dives at the hero.</summary>
+    static GameObject RocketWalrusPrefab()
+    {
+        var e = EnemyBody<DasWalrusRocket>("RocketWalrus", 0f, d =>
+        {
+            d.AddAnimation("walking", 1.167f);
+            d.AddAnimation("cannon open", 0.5f);
+            d.AddAnimation("cannon fire", 1f, (0.2f, "fire cannon", 0));
+            d.AddAnimation("cannon close", 0.5f);
+            WalrusDeaths(d);
+        }, 90f, 50f);
+        var w = e.GetComponent<DasWalrusRocket>();
+        w.movementDistance = 60f; w.walkingCannonChange = 3; w.maxInstantiatedRockets = 2;
+        w.rocketPrefab = EyeRocketPrefab().GetComponent<EyeRocket>();
+        Place(Build.At(e, "CannonFollower/MissilePosition"), 10f, 100f);
+        Place(Build.At(e, "RocketTargetPosition"), -200f, 380f);
+        return e;
+    }
+
+    /// <summary>The skater walrus slides in on its slide stages ("before slide" twice, then "slide") and elsewhere walks,
+    /// pushing itself on ("push") once a loop.</summary>
+    static GameObject DasWalrusSkaterPrefab() => EnemyBody<DasWalrusSkater>("DasWalrusSkater", 0f, d =>
+    {
+        d.AddAnimation("walking", 1.333f, (0.1f, "push", 0));
+        d.AddAnimation("before slide", 1.167f);
+        d.AddAnimation("slide", 0.5f);
+        WalrusDeaths(d);
+    }, 90f, 50f);
+
+    /// <summary>A fish skimming the water in a straight line at hip height; it keeps no bones of its own (never shown).</summary>
+    static GameObject FlyingFishPrefab()
+    {
+        var e = EnemyBody<FlyingFish>("FlyingFish", 120f, d => WalkerAnimations(d, 0.6f), 70f, 40f, ("bucket", new[] { "bucket" }));
+        Build.Inactive(e.transform.Find("Bones").gameObject);
+        return e;
     }
 }

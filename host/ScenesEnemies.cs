@@ -132,5 +132,49 @@ static partial class LevelScenes
         }
         if (level == "4.1")
             Box<BoxCollider2D>(Build.Root("DropPoint", typeof(DropCollider)), 40f, 1400f).transform.position = PlayerPoint(1) + new Vector3(450f, 0f, 0f);
+        if (level == "5.1") DiscoBall(2);
+        BackgroundSetPieces(level, GameObject.Find("Background"));
+    }
+
+    /// <summary>The disco ball hanging over a 5.1 stage: each disco cycle it opens and drops a boost (its "drop" event in
+    /// "disco ball open") onto the floor in front of the hero, where the walkers of the stage's wave cross it.</summary>
+    static void DiscoBall(int stage)
+    {
+        var ball = Place(Build.Root("DiscoBall", typeof(DiscoBall)), PlayerPoint(stage).x + 600f, Ground(stage) + 420f);
+        Skeleton(ball, "DiscoBall", d =>
+        {
+            d.AddAnimation("disco ball disco on", 2f);
+            d.AddAnimation("disco ball before open", 0.5f);
+            d.AddAnimation("disco ball open", 0.6f, (0.4f, "drop", 0));
+            d.AddAnimation("disco ball close", 0.5f);
+            d.AddAnimation("disco ball after open", 0.5f);
+        }, "Enemy", 15);
+        var b = ball.GetComponent<DiscoBall>();
+        b.levelStage = buildLevel + "_" + stage;
+        b.boostPrefab = BoostPrefab().GetComponent<Boost>();
+        Place(Build.At(ball, "BallFollower/InstantiatePoint"), 0f, -60f);
+    }
+
+    /// <summary>Background life that only animates: the sea serpent jumping out of the ice sea of 2.1 (Serpent sets its
+    /// local height in the far sea plane) and the street lamps of the neon city (LampGlow in 5.1, the LampGlow_Test copy
+    /// in 5.2), picked by their names "BigLamp"/"SmallLamp"; they start dark and light up after 5 and 6 seconds.</summary>
+    static void BackgroundSetPieces(string level, GameObject bg)
+    {
+        if (level == "2.1")
+            Skeleton(Place(Build.At(bg, "Plane 5/Serpent", typeof(Serpent)), 450f, -350f), "Serpent", d =>
+            {
+                d.AddAnimation("low jump", 2.5f);
+                d.AddAnimation("high jump", 4f);
+            }, "Background", 1);
+        if (level == "5.1" || level == "5.2")
+            for (int i = 1; i <= 3; i++)
+                foreach (var lamp in new[] { "BigLamp", "SmallLamp" })
+                    Skeleton(Place(Build.At(bg, "Level/Lamps/Lamp" + i + "/" + lamp, level == "5.1" ? typeof(LampGlow) : typeof(LampGlow_Test)),
+                        (i - 1) * StageWidth + (lamp == "BigLamp" ? 250f : 450f), FloorY + (lamp == "BigLamp" ? 260f : 160f)), "Lamp", d =>
+                    {
+                        d.AddAnimation("lamp off", 1f);
+                        d.AddAnimation("big lamp glow", 1.5f);
+                        d.AddAnimation("small lamp working", 1f);
+                    }, "Background", 3).state.SetAnimation(0, "lamp off", true);   // the inspector's starting animation: dark
     }
 }

@@ -43,6 +43,7 @@ static partial class LevelScenes
     static readonly Dictionary<string, Dictionary<int, float>> GroundOverrides = new Dictionary<string, Dictionary<int, float>>
     {
         { "2.1", new Dictionary<int, float> { { 4, FloorY + 376.7f } } },
+        { "2.2", new Dictionary<int, float> { { 5, 1847f } } },   // the lift cabin (Lifts.ChangeScene22) climbs to 1847
         { "3.1", new Dictionary<int, float> { { 3, 428f }, { 4, 100f }, { 5, -258f }, { 6, -258f } } },
         { "3.2", new Dictionary<int, float> { { 4, 300f }, { 5, 900f }, { 6, 900f } } },
     };
@@ -53,11 +54,12 @@ static partial class LevelScenes
     static readonly string[] RightStages = { "4.1_5", "4.2_4", "5.1_3", "5.1_5", "5.2_1", "6.3_2" };
 
     /// <summary>Stages framed elsewhere than StageWidth apart: in 2.2 the floating ground carries the player from stage 2
-    /// into stage 3 without a camera move; in 5.2 stage 2 stands where the walrus's slide (DasWalrus.EnablePath) lands.</summary>
+    /// into stage 3 without a camera move; in 5.2 stage 2 stands where the walrus's slide (DasWalrus.EnablePath) lands, and
+    /// stage 6 (the DJ train's phase 2, reached without a camera move) is framed as stage 5.</summary>
     static readonly Dictionary<string, Dictionary<int, float>> CameraXOverrides = new Dictionary<string, Dictionary<int, float>>
     {
         { "2.2", new Dictionary<int, float> { { 3, StageWidth } } },
-        { "5.2", new Dictionary<int, float> { { 2, 2300f } } },
+        { "5.2", new Dictionary<int, float> { { 2, 2300f }, { 6, 4 * StageWidth } } },
     };
 
     static float Ground(int stage)
@@ -330,6 +332,7 @@ static partial class LevelScenes
         Build.Inactive(fish);
         var alternate = Build.At(player, "AlternateAnimation");
         Skeleton(alternate, "PlayerAlternate", d => d.AddAnimation("die boss 1", 2f, (0.5f, "emitter on", 1)), "Player", 10);
+        Build.Inactive(Particles(alternate, "BloodEmitters/1/Blood").gameObject);
         Build.Inactive(alternate);
     }
 
@@ -646,6 +649,7 @@ static partial class LevelScenes
                     foreach (var part in new[] { "LiftUp", "LiftDown", "LiftMovement" })
                         Skeleton(Build.At(lifts, part), part, d => { foreach (var an in new[] { "before open", "open", "close", "rope", "lift up", "lift down" }) d.AddAnimation(an, 1f); }, "Background", 2);
                     Build.At(lifts, "LiftMovement/Inside");
+                    Place(lifts.transform.Find("LiftUp").gameObject, 0f, Ground(level == "2.1" ? 4 : 5) - FloorY);   // the upper lift, where the ride ends
                     var mountain = Build.At(bg, "Level/Mountain", typeof(SpriteRenderer));
                     lifts.GetComponent<Lifts>().mountain = mountain;
                     var ground = Place(Build.At(bg, "Level/FloatingGround", typeof(SpriteRenderer), typeof(Animator)), level == "2.1" ? 7186f : 2300f, FloorY - 20f);
@@ -661,7 +665,7 @@ static partial class LevelScenes
                         lm.lifts = lifts; lm.floatingGround = ground;
                         lm.sky = Build.At(bg, "Plane 8/Sky", typeof(SpriteRenderer), typeof(tk2dSprite));
                         Build.At(bg, "PivotalPoints/Camera_4").transform.position = new Vector3(6875f, 0f, -10f);
-                        Build.At(bg, "PivotalPoints/Camera_5").transform.position = new Vector3(6875f, 0f, -10f);
+                        Build.At(bg, "PivotalPoints/Camera_5").transform.position = new Vector3(6875f, CameraPoint(5).y, -10f);
                         lm.sun = Build.At(bg, "Plane 8/Sun", typeof(SpriteRenderer), typeof(Sun));
                         Build.At(bg, "High sky", typeof(MeshRenderer), typeof(tk2dSprite));
                     }
@@ -885,7 +889,7 @@ static partial class LevelScenes
             case "5.1": LaserTurret("LaserTurret", 4); break;
             case "5.2":
                 LaserTurret("LaserTurret", 4);
-                Place(Build.Root("DjTrain"), CameraPoint(5).x + 300f, Ground(5));
+                DjTrainParts();
                 break;
             case "6.1":
                 LaserTurret("LaserTurret_L", 2, -1);
@@ -893,9 +897,9 @@ static partial class LevelScenes
                 break;
             case "6.2": HarpoonGunAutomatic(1); break;
             case "6.3":
-                HarpoonGunAutomatic(1);
+                for (int n = 1; n <= 3; n++) HarpoonGunAutomatic(1, n);
                 LaserTurret("LaserTurret", 2);
-                Place(Build.Root("LichtBoss"), CameraPoint(5).x + 300f, Ground(5));
+                LichtBossParts();
                 break;
         }
     }
@@ -956,31 +960,30 @@ static partial class LevelScenes
         var m = Place(Build.Root("SnakeMech", typeof(SnakeMech)), CameraPoint(stage).x + 420f, Ground(stage));
         Skeleton(m, "SnakeMech", d =>
         {
-            d.AddAnimation("start", 1f); d.AddAnimation("working", 1f); d.AddAnimation("shooting", 1f, (0.5f, "drop", 0)); d.AddAnimation("stop", 1f);
+            d.AddAnimation("start", 1f); d.AddAnimation("working", 2f); d.AddAnimation("shooting", 1f, (0.5f, "drop", 0)); d.AddAnimation("stop", 1f);
         }, "Enemy", 20);
         var sm = m.GetComponent<SnakeMech>();
         sm.triggerPrefab = TriggerPrefab();
         sm.triggerMechSkeleton = Skeleton(Place(Build.At(m, "TriggerMech"), -100f, 200f), "TriggerMech", d => { d.AddAnimation("work", 1f); d.AddAnimation("stop", 1f); }, "Enemy", 19);
         Place(Build.At(m, "JawsFollower/InstantiatePoint"), -80f, 150f);
         Place(Build.At(m, "InstantiateTriggerPoint"), -150f, 250f);
-        var boost = Build.Prefab("Boost", typeof(Boost));
-        Skeleton(boost, "Boost", d =>
-        {
-            foreach (var a in new[] { "powerup off", "powerup open", "powerup on", "powerup death" }) d.AddAnimation(a, 0.6f);
-        }, "Enemy", 2);
-        Box<PolygonCollider2D>(boost, 60f, 60f, "Boost").enabled = false;
-        Skeleton(Build.At(boost, "Bones"), "BoostBones");
-        Build.Inactive(Particles(boost, "BoostParticles").gameObject);
-        sm.boostPrefab = boost.GetComponent<Boost>();
+        sm.boostPrefab = BoostPrefab().GetComponent<Boost>();
     }
 
-    /// <summary>The automatic harpoon gun: it opens, aims and shoots harpoons at the player until its trigger is hit.</summary>
-    static void HarpoonGunAutomatic(int stage)
+    /// <summary>The automatic harpoon gun: it opens, aims and shoots harpoons at the player until its trigger is hit.
+    /// It stands where its steady shot (HarpoonGun.ChooseVelocity's third speed) falls on the hero's harpoon collider
+    /// (40 up), the faster first shots flying over him; the three of 6.3 (numberOn6_3 1..3) stand one above another.</summary>
+    static void HarpoonGunAutomatic(int stage, int numberOn6_3 = 0)
     {
-        var g = Place(Build.Root("HarpoonGunAutomatic", typeof(HarpoonGunAutomatic)), CameraPoint(stage).x + 480f, Ground(stage) + 250f);
+        float height = 250f + 100f * Mathf.Max(0, numberOn6_3 - 1);
+        float steady = buildLevel == "3.2" ? 120f : buildLevel == "6.2" ? 85f : new[] { 90f, 97f, 104f }[numberOn6_3 - 1];
+        float reach = steady * Mathf.Sqrt((height - 40f) / 5f);   // the harpoon drops 5·x²/v² (HarpoonBullet, gravity 10)
+        var g = Place(Build.Root("HarpoonGunAutomatic" + (numberOn6_3 > 0 ? numberOn6_3.ToString() : ""), typeof(HarpoonGunAutomatic)),
+            PlayerPoint(stage).x + reach, Ground(stage) + height);
         g.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
         Skeleton(g, "HarpoonGun", d => { d.AddAnimation("open", 0.5f); d.AddAnimation("close", 0.5f); d.AddAnimation("shoot", 0.3f); }, "Enemy", 20);
         var gun = g.GetComponent<HarpoonGunAutomatic>();
+        gun.numberOn6_3 = numberOn6_3;
         gun.delayFirst = 2f; gun.delayNext = 6f; gun.delayFirstRQ = 1f; gun.delayNextRQ = 4f;
         gun.triggerPrefab = TriggerPrefab();
         Place(Build.At(g, "InstantiateTriggerPoint"), -250f, -120f);

@@ -765,13 +765,13 @@ public class BulletCollision : MonoBehaviour {
 		else if (collisionObject.tag == "Enemy" || collisionObject.tag == "EnemyObstacle") {
 			// Puts the enemy skeleton back to normal speed before the hit animation is applied.
 			enemySkeleton.timeScale = 1.0f;
-			if (prefabName == "WurstZombie" && collisionObject.name == "HeadCollider") {
+			if ((prefabName == "WurstZombie" || prefabName == "FlyingFish") && collisionObject.name == "HeadCollider") {
 				// headshotPointsDifference is 1 for headshots, which can raise the multiplier. -1
 				// is used for body hits and shields, -6 for ground and obstacle misses, and 0 for
 				// neutral hits. ChangeMultiplier acts only on 1 and on a scoreMiss of "miss".
 				StartCoroutine(ResultCollision(collisionObject, "hit head", true, true, false, true, true, true, null, false, null, null, enemyLayer, enemyOrder - 2, 1, "150", false, enemySkeleton, "headshot death", true, false, false));
 			}
-			else if (prefabName == "WurstZombie" && collisionObject.name == "TorsoCollider") {
+			else if ((prefabName == "WurstZombie" || prefabName == "FlyingFish") && collisionObject.name == "TorsoCollider") {
 				StartCoroutine(ResultCollision(collisionObject, "hit body", false, true, false, true, true, true, null, false, null, null, enemyLayer, enemyOrder - 2, -1, "100", true, enemySkeleton, "body death", false, true, false));
 			}
 			else if (prefabName == "Dwarf" && collisionObject.name == "HeadCollider") {

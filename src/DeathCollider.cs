@@ -37,6 +37,7 @@ public class DeathCollider : MonoBehaviour {
 		{"IceBaron",			new AnimationInfo(5, "kill player 1", true,		new List<string>() {"die ground 1"})},
 		{"DiscoBaron",			new AnimationInfo(5, "kill player 1", true,		new List<string>() {"die ground 1"})},
 		{"FishAlone",			new AnimationInfo(9, null, 				false,		new List<string>() {"die fish 1"})},
+		{"FlyingFish",			new AnimationInfo(1, "kill player 1", true,		new List<string>() {"die wurst 1"})},
 		{"DasWalrus",			new AnimationInfo(3, null, 				true,		new List<string>() {"die shepard 1", "die shepard 2"})},
 		{"DasWalrusSkater",		new AnimationInfo(1, "kill player", 	false,		new List<string>() {"die sand walrus 1"})},
 		{"RocketWalrus",		new AnimationInfo(1, "kill player", 	false, 		new List<string>() {"die sand walrus 1"})},

@@ -203,12 +203,12 @@ public class Enemy : Opponent {
 	public void BoostMe (float boostParameterNew) {
 		boosted = true;
 		boostParameter = boostParameterNew;
-		// Enemies that move in a straight line scale their speed, time scale and walking entry
-		// right away. Tweened movers scale currentTimeScale, which takes effect on the next step.
+		// Enemies that move in a straight line scale their speed, time scale and walking entry (if
+		// they have one) right away. Tweened movers scale currentTimeScale, which takes effect on the next step.
 		if (!tweenMovement) {
 			speed *= boostParameter;
 			enemySkeleton.timeScale *= boostParameter;
-			stateMovement["walking"] *= boostParameter;
+			if (stateMovement.ContainsKey("walking")) stateMovement["walking"] *= boostParameter;
 		} else {
 			currentTimeScale *= boostParameter;
 		}

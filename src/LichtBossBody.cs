@@ -498,7 +498,7 @@ public class LichtBossBody : LichtBoss {
 		oldSkeleton.skeleton.SetAttachment("bottom_shell_2", null);
 		oldSkeleton.skeleton.SetAttachment("bottom_shell_3", null);
 
-		oldSkeleton.skeleton.SetAttachment("top_rigger", null);
+		oldSkeleton.skeleton.SetAttachment("top_trigger", null);
 
 		oldSkeleton.skeleton.SetAttachment("bottom_trigger", "bottom_trigger_off");
 

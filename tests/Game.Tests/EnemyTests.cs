@@ -284,4 +284,99 @@ public class EnemyTests : GameTest
         Assert.Equal(0, gun.harpoonsShot);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void ARocketWalrusStepsInAndItsRocketKillsTheHeroUnlessTheWalrusIsSpeared()
+    {
+        StartLevel("5.1");
+        var e = SendIn("RocketWalrus");
+        float x0 = e.transform.position.x;
+        StepUntil(() => Object.FindObjectOfType<EyeRocket>() != null, 10);
+        var rocket = Object.FindObjectOfType<EyeRocket>();
+        Assert.True(e.transform.position.x < x0 - 100f);               // two steps in, then the cannon fires
+        Assert.Equal("cannon fire", e.enemySkeleton.state.ToString());
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 10);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.True(rocket == null);                                   // it dived into the hero and blew up
+        Assert.False(e.isKilling);
+
+        Restart();
+        StartLevel("5.1");
+        e = SendIn("RocketWalrus");
+        StepUntil(() => e.enemySkeleton.state.ToString() == "cannon open", 10);
+        for (int i = 0; i < 3 && !e.isDead; i++) { AimAndThrow(e); Engine.StepSeconds(0.7f); }
+        Assert.True(e.isDead);
+        Assert.StartsWith("headshot death normal", e.enemySkeleton.state.ToString());
+        Engine.StepSeconds(3f);
+        Assert.Null(Object.FindObjectOfType<EyeRocket>());             // shot while opening the cannon, it fires nothing
+        Assert.Equal(GM.States.play, GM.Instance.getState());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Theory]
+    [InlineData("5.1", 2, "before slide")] [InlineData("3.1", 4, "walking")]
+    public void ASkaterWalrusSlidesOrPushesItselfAtTheHeroAndDiesToTheSpear(string level, int stage, string move)
+    {
+        StartLevel(level);
+        SkipTo(stage);
+        var e = SendIn("DasWalrusSkater");
+        float x0 = e.transform.position.x;
+        Engine.StepSeconds(2f);
+        Assert.True(e.transform.position.x < x0 - 20f);
+        Assert.Equal(move, e.enemySkeleton.state.ToString());
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 30);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.True(e.isKilling);
+        Assert.Equal("die sand walrus 1", Find("Player").GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());
+
+        Restart();
+        StartLevel(level);
+        SkipTo(stage);
+        e = SendIn("DasWalrusSkater");
+        StepUntil(() => e.transform.position.x - Find("Player").transform.position.x <= 800f, 30);
+        for (int i = 0; i < 3 && !e.isDead; i++) { AimAndThrow(e); Engine.StepSeconds(0.7f); }
+        Assert.True(e.isDead);
+        Assert.StartsWith("headshot death slide", e.enemySkeleton.state.ToString());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFlyingFishSkimsInOnItsWaterStageKillsTheHeroAndDiesToTheSpear() => WalkKillDie("2.2", 2, "FlyingFish", "headshot death");
+
+    [Fact]
+    public void SpearedRocketsBlowUpInTheAirAndTheWalrusWalksOnWithItsTwoRocketsSpent()
+    {
+        StartLevel("5.1");
+        var e = SendIn("RocketWalrus");
+        for (int n = 0; n < 2; n++)
+        {
+            StepUntil(() => Object.FindObjectOfType<EyeRocket>() != null, 15);
+            var rocket = Object.FindObjectOfType<EyeRocket>();
+            Engine.StepSeconds(1f);                                    // up at its turning point
+            AimAndThrow(rocket.transform.Find("Collider"));
+            Engine.StepSeconds(0.5f);
+            Assert.True(rocket == null, "rocket " + n + " shot down");
+            Assert.Equal(GM.States.play, GM.Instance.getState());
+        }
+        bool third = false;
+        StepUntil(() => (third |= Object.FindObjectOfType<EyeRocket>() != null) || GM.Instance.getState() == GM.States.death, 30);
+        Assert.False(third);                                           // no third rocket
+        Assert.True(e.isKilling);                                      // it walked up to the hero itself
+        Assert.Equal("kill player", e.enemySkeleton.state.ToString());
+        Assert.Equal("die sand walrus 1", Find("Player").GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASkaterWalrusThatSlidesOverTheDiscoBallsBoostIsBoostedThoughItHasNoWalkingSpeed()
+    {
+        StartLevel("5.1");
+        SkipTo(2);
+        var e = SendIn("DasWalrusSkater");
+        StepUntil(() => e.boosted, 20);
+        Assert.True(e.boosted);
+        Assert.Equal(1.5f, e.enemySkeleton.timeScale);
+        Assert.Equal("slide, boost overlay", e.enemySkeleton.state.ToString());
+        Assert.Empty(Engine.Exceptions);
+    }
 }
