@@ -51,8 +51,6 @@ public class BossTests : GameTest
         return true;
     }
 
-    static float BossBar() => GameObject.Find("HUD/BossBar/BarPanel/LifeBar").GetComponent<Image>().fillAmount;
-
     [Fact]
     public void ThePinguinVikingKingLosesHisHelmetThenDiesOfHitsToTheBrain()
     {

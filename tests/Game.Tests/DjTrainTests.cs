@@ -70,8 +70,6 @@ public class DjTrainTests : GameTest
         return true;
     }
 
-    static float BossBar() => GameObject.Find("HUD/BossBar/BarPanel/LifeBar").GetComponent<Image>().fillAmount;
-
     /// <summary>An enabled collider with the tag, if any (the nearest to the hero).</summary>
     static Transform Target(string tag)
     {

@@ -44,18 +44,6 @@ public class EnemyTests : GameTest
         return e;
     }
 
-    /// <summary>Clears each wave (as if killed) until the game has moved to the stage and plays again.</summary>
-    static void SkipTo(int stage)
-    {
-        while (GM.Instance.getStageId() < stage)
-        {
-            int next = GM.Instance.getStageId() + 1;
-            foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform) Object.Destroy(t.gameObject);
-            StepUntil(() => GM.Instance.getStageId() == next && GM.Instance.getState() == GM.States.play, 20);
-            Engine.StepSeconds(1f);
-        }
-    }
-
     [Theory]
     [InlineData("1.1", "WurstZombie", "headshot death")] [InlineData("1.1", "Dwarf", "headshot death")]
     [InlineData("1.1", "HipsterGiant", "headshot death")] [InlineData("1.1", "IceBaron", "headshot death")]

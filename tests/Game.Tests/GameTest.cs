@@ -93,6 +93,27 @@ public abstract class GameTest : IDisposable
         Engine.StepSeconds(0.3f);
     }
 
+    protected static float BossBar() => GameObject.Find("HUD/BossBar/BarPanel/LifeBar").GetComponent<UnityEngine.UI.Image>().fillAmount;
+
+    /// <summary>Takes the wave off the stage, as if it had been killed.</summary>
+    protected static void ClearWave()
+    {
+        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform) UnityEngine.Object.Destroy(t.gameObject);
+        Engine.Step();
+    }
+
+    /// <summary>Clears each wave (as if killed) until the game has moved to the stage and plays again.</summary>
+    protected static void SkipTo(int stage)
+    {
+        for (int n = 0; n < 8 && GM.Instance.getStageId() < stage; n++)
+        {
+            int next = GM.Instance.getStageId() + 1;
+            ClearWave();
+            StepUntil(() => GM.Instance.getStageId() == next && GM.Instance.getState() == GM.States.play, 25);
+            Engine.StepSeconds(1f);
+        }
+    }
+
     public void Dispose()
     {
         Engine.Reset();

@@ -25,7 +25,6 @@ public class LichtBossTests : GameTest
 
     static Vector3 Hand() => GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
     static float HeroX() => GameObject.Find("Player").transform.position.x;
-    static float BossBar() => GameObject.Find("HUD/BossBar/BarPanel/LifeBar").GetComponent<Image>().fillAmount;
 
     /// <summary>The angle (degrees up) of the spear's parabola from the hero's hand through the point, on its side.</summary>
     static float AngleTo(Vector3 at, out bool left)

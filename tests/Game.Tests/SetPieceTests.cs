@@ -9,28 +9,10 @@ public class SetPieceTests : GameTest
 {
     static string Animation(GameObject go) => go.GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString();
 
-    static void ClearWave()
-    {
-        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform) Object.Destroy(t.gameObject);
-        Engine.Step();
-    }
-
     /// <summary>Clears the wave (and what it still sends) until the stage move starts.</summary>
     static void MoveOn()
     {
         for (int n = 0; n < 10 && GM.Instance.getState() != GM.States.moveStage; n++) { ClearWave(); StepUntil(() => GM.Instance.getState() == GM.States.moveStage, 3); }
-    }
-
-    /// <summary>Clears each wave (as if killed) until the game has moved to the stage and plays again.</summary>
-    static void SkipTo(int stage)
-    {
-        for (int n = 0; n < 8 && GM.Instance.getStageId() < stage; n++)
-        {
-            int next = GM.Instance.getStageId() + 1;
-            ClearWave();
-            StepUntil(() => GM.Instance.getStageId() == next && GM.Instance.getState() == GM.States.play, 25);
-            Engine.StepSeconds(1f);
-        }
     }
 
     /// <summary>Throws along the spear's parabola through a still target in front of the hero.</summary>
