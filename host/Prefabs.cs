@@ -191,8 +191,7 @@ static partial class LevelScenes
         d.AddAnimation("slide", 0.5f);
         d.AddAnimation("jump", 0.5f);
         d.AddAnimation("air", 1f);
-        d.AddAnimation("kill player", 1.5f);
-        foreach (var a in new[] { "headshot death normal", "headshot death air", "headshot death slide", "body death normal", "body death air", "body death slide" }) d.AddAnimation(a, 1.2f);
+        WalrusDeaths(d);
     }, 90f, 50f);
 
     /// <summary>Chickens fall out of the sky where they are made (ChickenDragon never takes a start point): the prefab

@@ -40,7 +40,7 @@ static partial class LevelScenes
         Box<T>(Build.At(t, "TriggerFollower/TriggerCollider"), 60f, 60f, tag).enabled = tag == null;
     }
 
-    /// <summary>A laser turret of the train: its Ray follows the laser head ("bone2") with a kill collider of the given length.</summary>
+    /// <summary>A laser turret of the train, with a Ray of the given length (TurretRay).</summary>
     static LaserTurret DjTurret(GameObject parent, string name, float x, float y, string stage, float begin, float start, float end, float length)
     {
         var t = Place(Build.At(parent, name, typeof(LaserTurret)), x, y);
@@ -57,12 +57,7 @@ static partial class LevelScenes
         lt.levelStage = stage;
         lt.beginRotation = begin; lt.startRotation = start; lt.endRotation = end; lt.rotationTime = 5f;
         lt.delayFirst = 0f; lt.delayNext = 0f; lt.delayFirstRQ = 0f; lt.delayNextRQ = 0f;
-        var ray = Build.At(t, "Ray", typeof(BoneFollower));
-        ray.GetComponent<BoneFollower>().skeletonRenderer = skel; ray.GetComponent<BoneFollower>().boneName = "bone2";
-        Box<BoxCollider2D>(ray, length, 12f, "Laser", true, length / 2f, 0f);
-        Build.Inactive(ray);
-        Build.Inactive(Particles(t, "Hit/LaserEndParticles").gameObject);
-        Build.Inactive(Particles(t, "LaserHead/RayStart/LaserStartParticles").gameObject);
+        TurretRay(t, skel, length);
         return lt;
     }
 

@@ -939,19 +939,25 @@ static partial class LevelScenes
         lt.endRotation = toPlayer; lt.startRotation = toPlayer + side * 50f; lt.beginRotation = -90f; lt.rotationTime = 8f;
         lt.delayFirst = 2f; lt.delayNext = 6f; lt.delayFirstRQ = 1f; lt.delayNextRQ = 4f;
         lt.triggerPrefab = TriggerPrefab();
-        var ray = Build.At(t, "Ray", typeof(BoneFollower));
-        var follow = ray.GetComponent<BoneFollower>();
-        follow.skeletonRenderer = skel; follow.boneName = "bone2";
-        Box<BoxCollider2D>(ray, 1000f, 12f, "Laser", true, 500f, 0f);
-        Build.Inactive(ray);
-        Build.Inactive(Particles(t, "Hit/LaserEndParticles").gameObject);
-        Build.Inactive(Particles(t, "LaserHead/RayStart/LaserStartParticles").gameObject);
+        TurretRay(t, skel, 1000f);
         Place(Build.At(t, "InstantiateTriggerPoint"), -side * 330f, -400f);
         if (buildLevel[0] == '5')
             Skeleton(Build.At(t, "LaserTurretTriggerPlatform"), "LaserTurretTriggerPlatform", d =>
             {
                 for (int i = 1; i <= 6; i++) { string slot = "Trigger_Neon" + (i == 1 ? "" : i.ToString()); d.AddSlot(slot, slot + "_Red", slot + "_Red", slot + "_Green", slot + "_Blue"); }
             }, "Enemy", 19);
+    }
+
+    /// <summary>A turret's Ray, off until it fires: it follows the laser head ("bone2") with a kill collider of the given length.</summary>
+    static void TurretRay(GameObject t, SkeletonAnimation skel, float length)
+    {
+        var ray = Build.At(t, "Ray", typeof(BoneFollower));
+        var follow = ray.GetComponent<BoneFollower>();
+        follow.skeletonRenderer = skel; follow.boneName = "bone2";
+        Box<BoxCollider2D>(ray, length, 12f, "Laser", true, length / 2f, 0f);
+        Build.Inactive(ray);
+        Build.Inactive(Particles(t, "Hit/LaserEndParticles").gameObject);
+        Build.Inactive(Particles(t, "LaserHead/RayStart/LaserStartParticles").gameObject);
     }
 
     /// <summary>The snake mech of 3.2_2: it works, drops a boost from its jaws and is stopped by a trigger.</summary>

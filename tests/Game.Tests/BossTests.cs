@@ -7,18 +7,6 @@ using Xunit;
 
 public class BossTests : GameTest
 {
-    /// <summary>Starts a level at its boss stage, as a saved stage (or a revenge) does, past the objectives card.</summary>
-    static void StartAtBoss(string level, int stage, string mode = "normal")
-    {
-        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
-        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true; slot.mode = mode;
-        slot.stageData.levelName = level; slot.stageData.stageNumber = stage; slot.stageData.isPlus = false;
-        Load("Level_" + level);
-        Engine.StepSeconds(0.5f);
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
-        Engine.StepSeconds(0.55f);
-    }
-
     /// <summary>A finger put down on the hero's right (or left) side, dragged up (aims higher) and held, then lifted: one spear.</summary>
     static void Throw(float dragUp, bool left = false, float hold = 0.7f)
     {
@@ -34,18 +22,14 @@ public class BossTests : GameTest
     /// is; false when out of reach (or, asked to wait for it, while it moves).</summary>
     static bool ThrowAt(Transform target, bool still = false)
     {
-        var aim = GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        float px = GameObject.Find("Player").transform.position.x;
-        bool left = target.position.x < px;
-        if (left != GameObject.Find("Player/SpeerFollower/Speer").GetComponent<Speer>().leftSideLooking) aim.x = 2f * px - aim.x;
+        bool left = target.position.x < GameObject.Find("Player").transform.position.x;
+        var aim = HandToward(target.position.x);
         Vector3 before = target.position;
         Engine.Step();
         if (still && target != null && target.position != before) return false;   // wait until it stands still
         Vector3 at = target.position + (target.position - before) * 60f * (0.8f + Mathf.Abs(target.position.x - aim.x) / 1500f);
-        float dx = Mathf.Abs(at.x - aim.x) - 25f, dy = at.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        if (dx < 20f || disc < 0f) return false;
-        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
+        float angle = AngleFrom(aim, at);
+        if (float.IsNaN(angle)) return false;
         Throw((angle - SpearAngle()) / 0.125f, left);
         Engine.StepSeconds(still ? 0.2f : 0.6f);
         return true;
@@ -54,7 +38,7 @@ public class BossTests : GameTest
     [Fact]
     public void ThePinguinVikingKingLosesHisHelmetThenDiesOfHitsToTheBrain()
     {
-        StartAtBoss("1.2", 5);
+        StartLevel("1.2", 5);
         var king = Find("Boss").GetComponent<PinguinVikingKing>();
         Assert.True(king.enabled);
         Assert.True(GM.Instance.getBossRevenge());
@@ -79,7 +63,7 @@ public class BossTests : GameTest
     [Fact]
     public void InHardcoreTheKingTakesTenHitsAndShootsFaster()
     {
-        StartAtBoss("1.2", 5, "hardcore");
+        StartLevel("1.2", 5, "hardcore");
         var king = Find("Boss").GetComponent<PinguinVikingKing>();
         Engine.StepSeconds(5f);
         ThrowAt(king.transform.Find("HelmetCollider"));
@@ -102,7 +86,7 @@ public class BossTests : GameTest
     [Fact]
     public void TheSeaSerpentLosesASegmentAHitAndDiesBittenInTheMouth()
     {
-        StartAtBoss("2.2", 5);
+        StartLevel("2.2", 5);
         var serpent = Find("SeaSerpent").GetComponent<SeaSerpent>();
         Assert.True(serpent.enabled);
         for (int i = 0; i < 400 && Find("EndMenu").GetComponent<EndMenu>().enabled == false; i++)
@@ -123,7 +107,7 @@ public class BossTests : GameTest
     [Fact]
     public void TheAncientEyeIsHitInThePupilThroughItsRingsAndStoppedInItsRay()
     {
-        StartAtBoss("3.2", 5);
+        StartLevel("3.2", 5);
         var eye = Find("AncientEye").GetComponent<AncientEye>();
         Assert.True(eye.enabled);
         var end = Find("EndMenu").GetComponent<EndMenu>();
@@ -174,7 +158,7 @@ public class BossTests : GameTest
     [Fact]
     public void TheGolemLosesFistsAndLaserHeadsThenDiesOfHitsBetweenItsEyes()
     {
-        StartAtBoss("4.2", 5);
+        StartLevel("4.2", 5);
         var golem = Find("Golem").GetComponent<Golem>();
         Assert.True(golem.enabled);
         bool Dead() => GM.Instance.getBossPhase() == 2 && GM.Instance.getState() == GM.States.moveStage;   // its killing hit
@@ -190,7 +174,7 @@ public class BossTests : GameTest
     [Fact]
     public void InHardcoreTheGolemTakesThirteenHits()
     {
-        StartAtBoss("4.2", 5, "hardcore");
+        StartLevel("4.2", 5, "hardcore");
         var golem = Find("Golem").GetComponent<Golem>();
         FightGolem(golem, () => BossBar() < 1f);
         Assert.Equal(12f / 13f, BossBar(), 3);            // the RQ set: 4 + 4 fist hits and 5 head hits

@@ -11,13 +11,7 @@ public class DjTrainTests : GameTest
     /// <summary>Starts 5.2 at the train's stage, as a saved stage (or a revenge) does, past the objectives card.</summary>
     static DjTrain StartAtTrain(string mode = "normal")
     {
-        var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
-        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true; slot.mode = mode;
-        slot.stageData.levelName = "5.2"; slot.stageData.stageNumber = 5; slot.stageData.isPlus = false;
-        Load("Level_5.2");
-        Engine.StepSeconds(0.5f);
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
-        Engine.StepSeconds(0.55f);
+        StartLevel("5.2", 5, mode);
         return Find("DjTrain").GetComponent<DjTrain>();
     }
 
@@ -25,14 +19,10 @@ public class DjTrainTests : GameTest
     /// the target's motion since the last frame; null when out of reach.</summary>
     static float? Needed(Transform target, Vector3 before)
     {
-        var aim = GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        float px = GameObject.Find("Player").transform.position.x;
-        if ((target.position.x < px) != GameObject.Find("Player/SpeerFollower/Speer").GetComponent<Speer>().leftSideLooking) aim.x = 2f * px - aim.x;
+        var aim = HandToward(target.position.x);
         Vector3 at = target.position + (target.position - before) * 60f * (0.8f + Mathf.Abs(target.position.x - aim.x) / 1500f);
-        float dx = Mathf.Abs(at.x - aim.x) - 25f, dy = at.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        if (dx < 20f || disc < 0f) return null;
-        return Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
+        float angle = AngleFrom(aim, at);
+        return float.IsNaN(angle) ? (float?)null : angle;
     }
 
     /// <summary>A finger put down on the side of the target, dragged up or down and held while the aim is corrected

@@ -64,15 +64,35 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>Starts a level as a player who has been through the tutorial (the shipped blank slot would start the
-    /// tutorial instead of the waves), past the objectives card that waits for a key.</summary>
-    protected static void StartLevel(string level)
+    /// tutorial instead of the waves), past the objectives card that waits for a key; given a stage, at that stage, as a
+    /// saved stage (or a revenge) does.</summary>
+    protected static void StartLevel(string level, int stage = 0, string mode = "normal", bool plus = false)
     {
         var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
-        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true;
+        slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true; slot.mode = mode;
+        if (stage > 0) { slot.isPlus = plus; slot.stageData.levelName = level; slot.stageData.stageNumber = stage; slot.stageData.isPlus = plus; }
         Load("Level_" + level);
         Engine.StepSeconds(0.5f);
         Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
         Engine.StepSeconds(0.55f);                          // the card fades out in real time, then the level runs
+    }
+
+    /// <summary>The hero's hand as it will be when he throws toward x (he turns to that side).</summary>
+    protected static Vector3 HandToward(float x)
+    {
+        var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
+        float px = Find("Player").transform.position.x;
+        if ((x < px) != Find("Player/SpeerFollower/Speer").GetComponent<Speer>().leftSideLooking) aim.x = 2f * px - aim.x;
+        return aim;
+    }
+
+    /// <summary>The angle (degrees up) of the spear's parabola from the hand through the point; NaN when out of reach.</summary>
+    protected static float AngleFrom(Vector3 hand, Vector3 at)
+    {
+        float dx = Mathf.Abs(at.x - hand.x) - 25f, dy = at.y - hand.y;
+        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
+        if (dx < 20f || disc < 0f) return float.NaN;
+        return Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
     }
 
     /// <summary>Throws at the head of the nearest living enemy in front, leading it by the way it moves.</summary>

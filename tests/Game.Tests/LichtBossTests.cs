@@ -14,13 +14,8 @@ public class LichtBossTests : GameTest
     {
         godSpears.Clear(); rocketsSeen.Clear();
         var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
-        slot.slot = 1; slot.gender = "Male"; slot.lichtgodGender = "MaleGod"; slot.tutorialCompleted = true; slot.mode = mode;
-        slot.isPlus = plus; slot.lichtgodGenderPlus = "FemaleGod";
-        slot.stageData.levelName = "6.3"; slot.stageData.stageNumber = 5; slot.stageData.isPlus = plus;
-        Load("Level_6.3");
-        Engine.StepSeconds(0.5f);
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
-        Engine.StepSeconds(0.55f);
+        slot.lichtgodGender = "MaleGod"; slot.lichtgodGenderPlus = "FemaleGod";
+        StartLevel("6.3", 5, mode, plus);
     }
 
     static Vector3 Hand() => GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
@@ -29,13 +24,8 @@ public class LichtBossTests : GameTest
     /// <summary>The angle (degrees up) of the spear's parabola from the hero's hand through the point, on its side.</summary>
     static float AngleTo(Vector3 at, out bool left)
     {
-        var aim = Hand();
         left = at.x < HeroX();
-        if (left != GameObject.Find("Player/SpeerFollower/Speer").GetComponent<Speer>().leftSideLooking) aim.x = 2f * HeroX() - aim.x;
-        float dx = Mathf.Abs(at.x - aim.x) - 25f, dy = at.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        if (dx < 20f || disc < 0f) return float.NaN;
-        return Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
+        return AngleFrom(HandToward(at.x), at);
     }
 
     /// <summary>A finger put down on the hero's right (or left) side, dragged up to turn the spear to the angle and held.</summary>

@@ -18,10 +18,7 @@ public class SetPieceTests : GameTest
     /// <summary>Throws along the spear's parabola through a still target in front of the hero.</summary>
     static void ThrowAt(Transform target)
     {
-        var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        float dx = target.position.x - aim.x - 25f, dy = target.position.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
+        float angle = AngleFrom(Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position, target.position);
         Throw((angle - SpearAngle()) / 0.125f);
         Engine.StepSeconds(0.5f);
     }
