@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityHost;
 
-static class Program
+public static class Program
 {
     const string Help = "commands: step N | sec S | key <KeyCode> | hold <KeyCode> | release <KeyCode> | click <path> | touch x y | drag x1 y1 x2 y2 seconds | axis name value | button name | load <scene> | scene | find <path> | tree [path] | quit";
 
@@ -19,8 +19,7 @@ static class Program
         // The arguments: a scene to start in (default "Menu") and/or a file of commands (default: standard input).
         string script = args.FirstOrDefault(System.IO.File.Exists);
         var input = script != null ? new System.IO.StreamReader(script) : Console.In;
-        Engine.LoadScene(args.FirstOrDefault(a => a != script) ?? "Menu");
-        Engine.Step();
+        Start(args.FirstOrDefault(a => a != script) ?? "Menu");
         string line;
         while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
         {
@@ -53,7 +52,7 @@ static class Program
                         Engine.Touch(to, TouchPhase.Ended); Engine.Step(); break;
                     case "axis": Engine.SetAxis(w[1], float.Parse(w[2])); Engine.Step(); break;
                     case "button": Engine.PressButton(rest); Engine.Step(); Engine.ReleaseButton(rest); Engine.Step(); break;
-                    case "load": SceneManager.LoadScene(rest); Engine.Step(); break;
+                    case "load": ChangeScene(rest); break;
                     case "scene": Console.WriteLine("scene " + SceneManager.GetActiveScene().name); break;
                     case "find": Find(rest); break;
                     case "tree":
@@ -68,6 +67,25 @@ static class Program
             { Console.WriteLine("bad command: " + line + " (" + e.Message + ")"); }
         }
         return 0;
+    }
+
+    /// <summary>The game starts in its first scene, the Menu (its managers, the saves, the licence check); another
+    /// scene to start in is then reached from there as the player goes: a level through the Map.</summary>
+    public static void Start(string scene)
+    {
+        Engine.LoadScene("Menu");
+        Engine.Step();
+        if (scene.StartsWith("Level_")) ChangeScene("Map");
+        if (scene != "Menu") ChangeScene(scene);
+    }
+
+    /// <summary>Changes scene as the game does, through the scene's Loading overlay, and runs until the new scene has started.</summary>
+    public static void ChangeScene(string scene)
+    {
+        var loading = UnityEngine.Object.FindObjectOfType<Loading>();
+        loading.LoadScene(scene);
+        for (int i = 0; i < 600 && loading != null; i++) Engine.Step();
+        Engine.Step();
     }
 
     static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);

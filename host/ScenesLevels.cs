@@ -548,6 +548,7 @@ static partial class LevelScenes
         {
             Ui(art, "Artifact" + i, typeof(RectTransform), typeof(Image));
             Label(art, "Artifact" + i + "/Name");
+            Build.Inactive(Build.At(art, "Artifact" + i));        // shown one per artifact found
         }
         Ui(art, "ArtifactMiddle", typeof(RectTransform));
         Ui(art, "ArtifactMiddleName", typeof(RectTransform));

@@ -63,7 +63,7 @@ static partial class Scenes
         // The Android build ships with the piracy check on, for its own package name (so the Google Play licence check runs).
         var analytics = Build.Root("NoodleAnalytics", typeof(NoodleAnalytics)).GetComponent<NoodleAnalytics>();
         analytics.m_AndroidPiracyCheck = true;
-        analytics.m_AndroidAppID = Application.identifier;
+        analytics.m_AndroidAppID = "com.spear.game";
         Build.Root("NoodleAppleTVManager", typeof(NoodleAppleTVManager));
 
         // Menu camera: stars spawn in the StarSpawnArea box (its scale is the box).

@@ -11,7 +11,8 @@ using UnityEngine;
 public class GM : MonoBehaviour
 {
     public enum States { play, conditionalPlay, death, beforeDeath, moveStage, menu }
-    public enum Modes { normal, hardcore, story }
+    // The normal run is the story mode: both names are the one mode the save calls "normal".
+    public enum Modes { normal, hardcore, story = normal }
     public enum PlayerPlaces { Left, Middle, Right }
 
     /// <summary>Levels that end with a boss; their stages from BossStartStage on are the boss fight.</summary>

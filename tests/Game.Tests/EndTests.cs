@@ -156,6 +156,45 @@ public class EndTests : GameTest
         Assert.True(CloudOnce.Cloud.Achievements.IsUnlocked("FIRST_ARTIFACT_FOUND"));
     }
 
+    /// <summary>A normal run is the story mode: every new stage saves the slot, and a revenge drops what the failed stage
+    /// recorded, so the results count its hits once; the results show as many artifacts as were found.</summary>
+    [Fact]
+    public void EachStageIsSavedAndARevengeDropsTheFailedStagesHitsFromTheResults()
+    {
+        StartLevel("1.1");
+        Engine.Log.Clear();
+        SkipTo(2);
+        var stage = Active.slotFields.stageData;
+        Assert.Equal(("1.1", 2), (stage.levelName, stage.stageNumber));
+        Assert.Contains("[Log] ==== SAVE SLOT #1 ====", Engine.Log);
+        for (int i = 0; i < 30 && !stage.hitData.Any(h => h.stage == 2); i++) AimAndThrow();
+        Assert.Contains(stage.hitData, h => h.stage == 2);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 30);
+        Engine.StepSeconds(1f);
+        Click("HUD/Revenge");
+        Engine.StepSeconds(1f);
+        Assert.DoesNotContain(Active.slotFields.stageData.hitData, h => h.stage == 2);
+        EndNow();
+        Press(KeyCode.Space);                                                       // skipped: the results at once
+        var artifacts = Find("EndMenu/End/Background(Clone)/ArtifactPanel").transform;
+        Assert.Equal(2, AM.Instance.artifactsFound.Count);
+        Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => artifacts.Find("Artifact" + i).gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void ALevelStartedDirectlyAddsToTheLifetimeStatsSavedBeforeIt()
+    {
+        CloudOnce.CloudVariables.levelsConquered = 4;
+        CloudOnce.Cloud.Storage.Save();
+        Restart();
+        Program.Start("Level_1.1");
+        Engine.StepSeconds(0.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);
+        Engine.StepSeconds(0.6f);
+        EndNow();
+        Assert.Equal(5, Stats.levelsConquered);
+    }
+
     /// <summary>The level ends at once, as its last stage's end does (HUD.EndCoroutine turns the end menu on).</summary>
     static void EndNow()
     {

@@ -70,6 +70,7 @@ public abstract class GameTest : IDisposable
     {
         var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
         slot.slot = 1; slot.gender = "Male"; slot.tutorialCompleted = true; slot.mode = mode;
+        if (slot.powers.Count == 0) slot.powers.Add(new Power("Multiplikation", 1) { isLearned = true });   // every hero's first power
         if (stage > 0) { slot.isPlus = plus; slot.stageData.levelName = level; slot.stageData.stageNumber = stage; slot.stageData.isPlus = plus; }
         Load("Level_" + level);
         Engine.StepSeconds(0.5f);

@@ -214,19 +214,26 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void LicenceCheckFailsShowsTheErrorPopupAndQuits()
+    public void EveryStartChecksTheLicenceWhichRefusesAndTheGameQuits()
     {
-        MNPopup.Shown.Clear();
-        Prime31.FlurryAnalytics.Log.Clear();
-        Load("Menu");
-        Engine.StepSeconds(2.1f);
-        var popup = Assert.Single(MNPopup.Shown);
-        Assert.Equal("ERROR", popup.Title);
-        Assert.Contains(Prime31.FlurryAnalytics.Log, l => l.StartsWith("logEvent PiracyTestFailed"));
-
-        Engine.StepSeconds(19.8f);
+        Program.Start("Level_1.1");                                 // a direct start goes through the Menu and the Map
+        StepUntil(() => MNPopup.Shown.Count > 0, 1f);
+        float refused = Time.time;
+        Assert.InRange(refused, 1.9f, 2.2f);
+        Assert.Equal("ERROR", Assert.Single(MNPopup.Shown).Title);
+        Assert.Contains("logEvent PiracyTestFailed {LicenseResponse=1, PackageName=com.spear.game}", Prime31.FlurryAnalytics.Log);
+        Engine.StepSeconds(0.5f);
+        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space);   // past the objectives card
+        StepUntil(() => Time.time > refused + 19.8f, 30f);
         Assert.False(Engine.QuitRequested);
         Engine.StepSeconds(0.3f);
         Assert.True(Engine.QuitRequested);   // 20 s after the popup, unanswered
+
+        Restart();
+        System.Environment.SetEnvironmentVariable("GAME_APP_IDENTIFIER", "com.pirate.copy");
+        try { Program.Start("Menu"); Engine.StepSeconds(2.1f); }
+        finally { System.Environment.SetEnvironmentVariable("GAME_APP_IDENTIFIER", null); }
+        Assert.Contains("logEvent PiracyTestFailed {PirateAppID=com.pirate.copy}", Prime31.FlurryAnalytics.Log);
+        Assert.Single(MNPopup.Shown);
     }
 }

@@ -24,6 +24,7 @@ public class PowerTests : GameTest
             else if (type == "uber") slot.equippedPowerUber = name;
             else slot.equippedPowerDefence = name;
         }
+        if (!slot.powers.Exists(p => p.powerName == "Multiplikation")) slot.powers.Add(new Power("Multiplikation", 1) { isLearned = true });   // every hero has it
     }
 
     /// <summary>Loads the level past its objectives card and the hero's start.</summary>
@@ -274,6 +275,17 @@ public class PowerTests : GameTest
         Assert.Same(first, Wave()[0]);
         Assert.Single(Camera.main.GetComponentsInChildren<Spine.Unity.SkeletonAnimation>(), x => x.name.StartsWith("StageNumber"));
         Assert.Empty(Engine.Exceptions);
+
+        ClearWave();                                        // the second stage saves the slot: tutorial done, its power learned
+        StepUntil(() => GM.Instance.getStageId() == 2, 25);
+        Restart();
+        Load("Menu");
+        var saved = ((SavedData)Resources.Load("SavedData/NewSavedData1")).slotFields;
+        Assert.True(saved.tutorialCompleted && saved.powers.Single().isLearned);
+        ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields = saved;
+        StartLevel("1.1");
+        Assert.False(GM.Instance.getTutorial());            // no lesson for the power the tutorial taught
+        Assert.Equal(GM.States.play, GM.Instance.getState());
     }
 
     /// <summary>On a pad: the stick turns the aim (2.5 degrees a frame at sensitivity 5), A held and released throws.</summary>

@@ -454,7 +454,7 @@ namespace UnityEngine
         public static string persistentDataPath => Environment.GetEnvironmentVariable("GAME_DATA_PATH") is string s && s.Length > 0 ? s
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "spear-game");
         public static string dataPath => AppContext.BaseDirectory;
-        public static string identifier => Environment.GetEnvironmentVariable("GAME_APP_IDENTIFIER") ?? "";
+        public static string identifier => Environment.GetEnvironmentVariable("GAME_APP_IDENTIFIER") ?? "com.spear.game";
         public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
