@@ -49,10 +49,8 @@ static partial class LevelScenes
             d.AddAnimation("before fire", 0.5f); d.AddAnimation("fire", 1f); d.AddAnimation("after fire", 0.5f);
             d.AddAnimation("small laser collapse", 0.5f);
             Bone(d, "bone2", 0f, 0f);
-            foreach (var slot in new[] { "Turret_Neon", "Turret_Neon2" }) d.AddSkinAttachments("NeonCity", slot, slot + "_Red", slot + "_Green", slot + "_Blue");
-            foreach (var slot in new[] { "Turret_Neon", "Turret_Neon2" }) d.AddSlot(slot, slot + "_Red");
         }, "Boss", 9);
-        skel.skeleton.SetSkin("NeonCity");                        // the turret's initial skin, as its inspector sets it
+        TurretNeons(skel, 2);
         var lt = t.GetComponent<LaserTurret>();
         lt.levelStage = stage;
         lt.beginRotation = begin; lt.startRotation = start; lt.endRotation = end; lt.rotationTime = 5f;

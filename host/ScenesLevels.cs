@@ -942,10 +942,26 @@ static partial class LevelScenes
         TurretRay(t, skel, 1000f);
         Place(Build.At(t, "InstantiateTriggerPoint"), -side * 330f, -400f);
         if (buildLevel[0] == '5')
+        {
+            TurretNeons(skel, 7);
             Skeleton(Build.At(t, "LaserTurretTriggerPlatform"), "LaserTurretTriggerPlatform", d =>
             {
                 for (int i = 1; i <= 6; i++) { string slot = "Trigger_Neon" + (i == 1 ? "" : i.ToString()); d.AddSlot(slot, slot + "_Red", slot + "_Red", slot + "_Green", slot + "_Blue"); }
             }, "Enemy", 19);
+        }
+    }
+
+    /// <summary>A neon city turret's lights: the slots "Turret_Neon", "Turret_Neon2", … red, with their colours in the
+    /// turret's "NeonCity" skin, which its inspector sets.</summary>
+    static void TurretNeons(SkeletonAnimation skel, int count)
+    {
+        for (int i = 1; i <= count; i++)
+        {
+            string slot = "Turret_Neon" + (i == 1 ? "" : i.ToString());
+            skel.skeleton.Data.AddSkinAttachments("NeonCity", slot, slot + "_Red", slot + "_Green", slot + "_Blue");
+            skel.skeleton.Data.AddSlot(slot, slot + "_Red");
+        }
+        skel.skeleton.SetSkin("NeonCity");
     }
 
     /// <summary>A turret's Ray, off until it fires: it follows the laser head ("bone2") with a kill collider of the given length.</summary>

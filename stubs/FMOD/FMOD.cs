@@ -1,5 +1,6 @@
 // Stand-in for the FMOD Studio low-level API (FMOD, FMOD.Studio; no sound device here): events and buses play nothing,
-// they keep their state (playing/stopped, parameters, volume, paused) and log every request in FMODUnity.RuntimeManager.Played.
+// they keep their state (playing/stopped, parameters, volume, paused) and log every request in FMODUnity.RuntimeManager.Played;
+// a playing, unpaused event raises its TIMELINE_BEAT callback at one steady tempo (FMODUnity.RuntimeManager.BeatSeconds).
 using System;
 using System.Collections.Generic;
 
@@ -33,6 +34,7 @@ namespace FMOD.Studio
         public readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
         internal EVENT_CALLBACK Callback;
         internal EVENT_CALLBACK_TYPE CallbackMask;
+        internal float SinceBeat;
     }
 
     /// <summary>A handle, as in FMOD: default(EventInstance) is invalid and every call on it answers ERR_INVALID_HANDLE.</summary>
@@ -52,7 +54,9 @@ namespace FMOD.Studio
         {
             if (!isValid()) return Bad;
             s.State = PLAYBACK_STATE.PLAYING;
+            s.SinceBeat = 0f;
             FMODUnity.RuntimeManager.Played.Add("start " + s.Path);
+            FMODUnity.RuntimeManager.Hook();
             Raise(EVENT_CALLBACK_TYPE.STARTED);
             return RESULT.OK;
         }
@@ -132,7 +136,7 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        /// <summary>For the host or a test: raise a callback the playing sound would have raised (e.g. TIMELINE_BEAT).</summary>
+        /// <summary>Raises a callback the playing sound would have raised (e.g. TIMELINE_BEAT).</summary>
         public void Raise(EVENT_CALLBACK_TYPE type)
         {
             if (s != null && s.Callback != null && (s.CallbackMask & type) != 0) s.Callback(type, this, IntPtr.Zero);

@@ -1,5 +1,6 @@
 // Stand-in for FMOD's Unity integration (FMODUnity.RuntimeManager; no sound device here): creates event handles,
-// plays nothing, and records every request in Played so the host or a test can read back what was asked.
+// plays nothing, and records every request in Played so the host or a test can read back what was asked; it keeps
+// the playing events' timelines going in game time, so their beat callbacks come.
 using System;
 using System.Collections.Generic;
 using FMOD.Studio;
@@ -22,6 +23,27 @@ namespace FMODUnity
 
         /// <summary>Forget everything (a fresh run).</summary>
         public static void Reset() { Played.Clear(); Live.Clear(); BusVolumes.Clear(); }
+
+        /// <summary>The length of a beat: one tempo, 120 beats a minute, for all music.</summary>
+        public const float BeatSeconds = 0.5f;
+
+        // Engine.Reset drops every OnFrame handler: each start sets it again, once.
+        internal static void Hook()
+        {
+            UnityHost.Engine.OnFrame -= Tick;
+            UnityHost.Engine.OnFrame += Tick;
+        }
+
+        /// <summary>The sound device's clock: real (unscaled) frame time, whatever the game's time scale; a paused event's timeline stands still.</summary>
+        static void Tick()
+        {
+            foreach (var s in Live.ToArray())
+                if (s.State == PLAYBACK_STATE.PLAYING && !s.Paused && (s.SinceBeat += Time.unscaledDeltaTime) >= BeatSeconds - 1e-4f)
+                {
+                    s.SinceBeat -= BeatSeconds;
+                    new EventInstance(s).Raise(EVENT_CALLBACK_TYPE.TIMELINE_BEAT);
+                }
+        }
 
         public static EventInstance CreateInstance(string path)
         {

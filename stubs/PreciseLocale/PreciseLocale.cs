@@ -1,4 +1,4 @@
-// Stand-in for the PreciseLocale plug-in (device locale): reads env var GAME_LOCALE (e.g. "es_ES"), else this machine's UI culture.
+// Stand-in for the PreciseLocale plug-in (device locale): reads env var GAME_LOCALE (e.g. "es_ES"), else this machine's UI culture as the program started.
 using System;
 using System.Globalization;
 
@@ -8,7 +8,7 @@ public static class PreciseLocale
     public static string GetLanguageID()
     {
         string id = Environment.GetEnvironmentVariable("GAME_LOCALE");
-        if (string.IsNullOrEmpty(id)) id = CultureInfo.CurrentUICulture.Name;
+        if (string.IsNullOrEmpty(id)) id = CultureInfo.InstalledUICulture.Name;
         id = id.Replace('-', '_');
         return id.Length == 0 ? "en_US" : id;
     }

@@ -99,7 +99,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void DesktopGraphicsPanelSwitchesFullscreenResolutionAndVSync()
+    public void DesktopGraphicsPanelSwitchesFullscreenResolutionAndVSyncAndTheyComeBackOnTheNextStart()
     {
         Start();
         Click(M + "Menu_Settings/Graphics/Button");
@@ -121,6 +121,24 @@ public class MenuTests : GameTest
         Start();
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Equal("1600x900", PlayerPrefs.GetString("resolution"));
+        Assert.False(Screen.fullScreen);   // the player puts the window back as it was
+        Assert.Equal(900, Screen.height);
+        Click(M + "Menu_Settings/Graphics/Button");
+        Assert.Equal("Off", TextAt(G + "Fullscreen/Option"));
+    }
+
+    [Theory]
+    [InlineData("de_DE", "GERMAN", "Deutsch")] [InlineData("es_MX", "SPANISH_LATAM", "Español (Latinoamérica)")]
+    [InlineData("pt_BR", "PORTUGUESE_BRAZIL", "Português (Brasil)")] [InlineData("pt_PT", "ENGLISH", "English")]
+    [InlineData("xx_YY", "ENGLISH", "English")]
+    public void TheFirstStartChoosesTheDevicesLanguage(string locale, string saved, string shown)
+    {
+        System.Environment.SetEnvironmentVariable("GAME_LOCALE", locale);
+        try { Start(); }
+        finally { System.Environment.SetEnvironmentVariable("GAME_LOCALE", null); }
+        Assert.Equal(saved, PlayerPrefs.GetString("language"));
+        Click(M + "Menu_Main/Settings/Button");
+        Assert.Equal(shown, TextAt(Mobile + "Language/Option"));
     }
 
     [Fact]

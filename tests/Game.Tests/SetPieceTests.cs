@@ -1,5 +1,5 @@
 // The set pieces and hazards of issue 12 through the level scenes: the automatic harpoon gun, the snake mech, the gate
-// trigger, the lifts, the disco ball and the background's serpent and lamps.
+// trigger, the lifts, the disco ball, the background's serpent and lamps and the neon city's beat.
 using System.Linq;
 using UnityEngine;
 using UnityHost;
@@ -131,6 +131,21 @@ public class SetPieceTests : GameTest
             Assert.Equal("small lamp working", Animation(small));
             Assert.Empty(Engine.Exceptions);
         }
+    }
+
+    [Fact]
+    public void TheNeonCitysNeonsChangeWithTheMusicsBeat()
+    {
+        StartLevel("5.1");
+        var neon = Find("Background/Level/StandingNeons/Neon0").GetComponent<Spine.Unity.SkeletonAnimation>().skeleton.FindSlot("Standing_Neon");
+        int beat = Utils.beatCount();
+        Engine.StepSeconds(2f);
+        Assert.Equal(beat + 4, Utils.beatCount());             // the music's steady 120 beats a minute
+        string colour = neon.attachment.ToString();
+        StepUntil(() => Utils.beatCount() == beat + 5, 1);
+        Engine.Step();                                          // the background reads the count in its next Update
+        Assert.NotEqual(colour, neon.attachment.ToString());
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

@@ -108,7 +108,10 @@ namespace UnityEngine
         static readonly Resolution desktop = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        // The player keeps the window's mode and size in the player preferences and puts them back at the next start.
+        const string FullKey = "Screenmanager Is Fullscreen mode", WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height";
+        static bool isFullScreen = true;
+        public static bool fullScreen { get => isFullScreen; set { isFullScreen = value; PlayerPrefs.SetInt(FullKey, value ? 1 : 0); } }
         public static float dpi => 96f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Resolution currentResolution => desktop;
@@ -131,13 +134,15 @@ namespace UnityEngine
             width = w;
             height = h;
             fullScreen = full;
+            PlayerPrefs.SetInt(WidthKey, w);
+            PlayerPrefs.SetInt(HeightKey, h);
         }
 
         internal static void ResetState()
         {
-            width = desktop.width;
-            height = desktop.height;
-            fullScreen = true;
+            width = PlayerPrefs.GetInt(WidthKey, desktop.width);
+            height = PlayerPrefs.GetInt(HeightKey, desktop.height);
+            isFullScreen = PlayerPrefs.GetInt(FullKey, 1) == 1;
             sleepTimeout = SleepTimeout.SystemSetting;
         }
     }

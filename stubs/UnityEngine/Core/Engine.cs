@@ -46,7 +46,7 @@ namespace UnityHost
             objects.Clear(); behaviours.Clear(); assets.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); scenes.Clear();
             pendingScene = null; active = default; fixedAccum = 0; fixedStep = 0; inFixed = false;
             OnFrame = null; QuitRequested = false; Log.Clear(); Exceptions.Clear();
-            Time.Reset(); Input.Reset(); ComponentsState.Reset(); PlayerPrefs.ResetCache(); Resources.ResetCache(); UnityEngine.Random.InitState(0);
+            Time.Reset(); Input.Reset(); PlayerPrefs.ResetCache(); ComponentsState.Reset(); Resources.ResetCache(); UnityEngine.Random.InitState(0);
             Application.targetFrameRate = -1;
         }
 
@@ -462,11 +462,15 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        /// <summary>The device's language: GAME_LOCALE (e.g. "pt_BR"), else this machine's language as the program started.</summary>
         public static SystemLanguage systemLanguage
         {
             get
             {
-                var c = CultureInfo.CurrentUICulture;
+                string id = Environment.GetEnvironmentVariable("GAME_LOCALE");
+                CultureInfo c;
+                try { c = string.IsNullOrEmpty(id) ? CultureInfo.InstalledUICulture : CultureInfo.GetCultureInfo(id.Replace('_', '-')); }
+                catch (CultureNotFoundException) { return SystemLanguage.Unknown; }
                 if (c.Name == "") return SystemLanguage.English;
                 if (c.TwoLetterISOLanguageName == "zh") return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
                 var n = (c.IsNeutralCulture ? c : c.Parent).EnglishName.Split(' ')[0];
