@@ -235,11 +235,11 @@ public class LichtShop : MonoBehaviour
         else if(direction == "right")
         {
             selectedLevel++;
-            // Moving right past 3, or below the owned level, clamps to the owned level. For an
-            // unowned power that level is 0.
+            // Moving right past 3, or below the owned level, clamps to the owned level, or to 1 for
+            // an unowned power.
             if(selectedLevel > 3 || selectedLevel < currentLevel)
             {
-                selectedLevel = currentLevel;
+                selectedLevel = Mathf.Max(currentLevel, 1);
             }
         }
 
@@ -942,11 +942,10 @@ public class LichtShop : MonoBehaviour
     // used to show a power description when selected by mouse hover, not by actual purchase
     public void DescriptionPreview(string powerName)
     {
+        _chosenPower = powerName;
         SetChosenIconPowerSprite();
-        // _chosenPower is not changed here, so the icon and info refer to the current chosen power
-        // while lastSelectedPower is overwritten with the hovered one.
         savedData.slotFields.lastSelectedPower = powerName;
-        SetPowerInfo(GetPowerLevel(powerName));
+        SetPowerInfo(GetPowerLevelToBuy());
 
         OnPointerEnterChangeDescription(GetPowerLevelToBuy().ToString());
     }

@@ -311,5 +311,103 @@ public class MapManager : MonoBehaviour
         {
             OnClickBack();
         }
+        else if (ControllerManager.Instance.getPad() && !leaving)
+        {
+            if (shopManager.isActive)
+            {
+                ShopPad();
+            }
+            else
+            {
+                MapPad();
+            }
+        }
+    }
+
+    // ---- Pad ----
+
+    // The pad's stop on the map: an open level or, after the last one, the shop.
+    string padFocus;
+
+    /// <summary>
+    /// Left and right move the focus (first on the last selected level) and each icon fades by its
+    /// place from it; the focus is highlighted and pressed through the icons' own mouse handlers.
+    /// </summary>
+    void MapPad()
+    {
+        int move = Utils.MenuRight() ? 1 : Utils.MenuLeft() ? -1 : 0;
+        if (move != 0 || padFocus == null)
+        {
+            List<string> stops = Utils.levels.FindAll(IsUnlocked);
+            stops.Add("ShopIcon");
+            int focus = Mathf.Clamp(stops.IndexOf(padFocus ?? LastSelectedLevel()) + move, 0, stops.Count - 1);
+            if (padFocus != null)
+            {
+                transform.Find(padFocus).SendMessage("OnMouseExit");
+            }
+            padFocus = stops[focus];
+            transform.Find(padFocus).SendMessage("OnMouseEnter");
+            foreach (Icon icon in icons.Values)
+            {
+                icon.positionNumber = Utils.levels.IndexOf(icon.name) - focus;
+                icon.TweenIconAlpha();
+            }
+        }
+        else if (InputManager.ActiveDevice.Action1.WasPressed)
+        {
+            // An opening shop starts with nothing selected.
+            shopManager.eventSystem.SetSelectedGameObject(null);
+            transform.Find(padFocus).SendMessage("OnMouseDown");
+        }
+    }
+
+    /// <summary>
+    /// In the shop the selection starts on the last selected power. Up and down move it along the
+    /// powers and Action1 picks one; then left and right choose its level, Action1 goes to the buy
+    /// button and Action1 there presses it.
+    /// </summary>
+    void ShopPad()
+    {
+        GameObject selected = shopManager.eventSystem.currentSelectedGameObject;
+        PowerIcon[] powers = shopManager.GetComponentsInChildren<PowerIcon>();
+        int power = System.Array.FindIndex(powers, p => p.name == savedData.slotFields.lastSelectedPower);
+        int move = Utils.MenuDown() ? 1 : Utils.MenuUp() ? -1 : 0;
+        Button buy = mainMenu.transform.Find("LichtShop/RightSide/BuyMobile/BuyCostMenu/Buy").GetComponent<Button>();
+        if (selected == null)
+        {
+            BackToLeftSidePad();
+            powers[power].OnMouseEnter();
+        }
+        else if (selected.transform.parent.name == "Powers")
+        {
+            if (move != 0)
+            {
+                powers[power].OnMouseExit();
+                power = Utils.NextInListRotating(power + move, powers.Length);
+                Utils.SelectOption(shopManager.eventSystem, selected.transform.parent.Find(powers[power].name).gameObject);
+                powers[power].OnMouseEnter();
+            }
+            else if (InputManager.ActiveDevice.Action1.WasPressed)
+            {
+                powers[power].OnMouseDown();
+                shopManager.SelectButtonPad(powers[power].name, "enter");
+            }
+        }
+        else if (Utils.MenuLeft() || Utils.MenuRight())
+        {
+            shopManager.SelectButtonPad(powers[power].name, Utils.MenuLeft() ? "left" : "right");
+        }
+        else if (InputManager.ActiveDevice.Action1.WasPressed)
+        {
+            if (selected != buy.gameObject)
+            {
+                shopManager.SelectBuyPad();
+            }
+            // A button takes a press only when it can be used.
+            else if (buy.interactable)
+            {
+                buy.onClick.Invoke();
+            }
+        }
     }
 }

@@ -235,6 +235,4 @@ public class EndTests : GameTest
         Assert.True(On("EndMenu/Loading/LoadPanel"));
         Assert.Empty(Engine.Exceptions);
     }
-
-    static void Press(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.ReleaseKey(key); Engine.Step(); }
 }

@@ -41,6 +41,9 @@ public abstract class GameTest : IDisposable
 
     protected static void Click(string path) { Engine.Click(Find(path)); Engine.Step(); }
 
+    /// <summary>A key or pad button pressed for a frame and let go.</summary>
+    protected static void Press(KeyCode key) { Engine.PressKey(key); Engine.Step(); Engine.ReleaseKey(key); Engine.Step(); }
+
     /// <summary>A finger put down right of the hero, dragged up (aims higher) and held, then lifted: one spear.</summary>
     protected static void Throw(float dragUp, float hold = 0.7f)
     {

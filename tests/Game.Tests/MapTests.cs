@@ -294,6 +294,83 @@ public class MapTests : GameTest
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
     }
 
+    static Spine.Skeleton IconOf(string level) => Find("MapManager/" + level).GetComponent<SkeletonAnimation>().skeleton;
+
+    /// <summary>With the pad chosen, the map opens and the pad's right takes the focus over to the shop, which Action1 opens.</summary>
+    void OpenShopByPad(long money)
+    {
+        PlayerPrefs.SetString("controller", "GAMEPAD");
+        NewSlot(1, s => s.moneyScore = money);
+        OpenMap();
+        Engine.SetAxis("Horizontal", 1f); Engine.Step(); Engine.SetAxis("Horizontal", 0f);   // the stick: past 1.1, the last open level
+        Press(KeyCode.JoystickButton0);
+        Engine.StepSeconds(1);
+        Assert.True(ShopManager.isActive);
+    }
+
+    [Fact]
+    public void APadMovesAlongTheOpenLevelsFadingFarIconsAndEntersOne()
+    {
+        PlayerPrefs.SetString("controller", "GAMEPAD");
+        NewSlot(1, s => { s.firstLockedLevel = "2.1"; s.lastSelectedLevel = "1.2"; });
+        OpenMap();
+        Assert.NotNull(IconOf("1.2").FindSlot("selected").attachment);
+        Assert.Equal(1f, IconOf("2.2").a);   // two places on
+        Assert.Equal(0f, IconOf("3.1").a);   // three
+
+        Press(KeyCode.JoystickButton12);    // d-pad left
+        Engine.StepSeconds(0.4f);
+        Assert.NotNull(IconOf("1.1").FindSlot("selected").attachment);
+        Assert.Null(IconOf("1.2").FindSlot("selected").attachment);
+        Assert.Equal(0f, IconOf("2.2").a);
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal("1.1", Active.slotFields.lastSelectedLevel);
+        Engine.StepSeconds(1.1f);
+        Assert.Equal("Level_1.1", SceneManager.GetActiveScene().name);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void APadPicksAPowerAndItsLevelInTheShopAndBuysIt()
+    {
+        OpenShopByPad(14000);
+        Press(KeyCode.JoystickButton11);    // d-pad down: the next power, described
+        Assert.Contains(S_Locals.instance.GetCurrentLanguageString("LichtHammer_desc1"), Find(Shop + "RightSide/PowerInfo/Description").GetComponent<TextMeshProUGUI>().text);
+        Press(KeyCode.JoystickButton0);     // picked: its first level
+        Press(KeyCode.JoystickButton13);    // level 2, affordable but not before level 1
+        Press(KeyCode.JoystickButton0);     // over to the buy button
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal(14000, Active.slotFields.moneyScore);
+        Press(KeyCode.JoystickButton13);    // level 3, then round to level 1
+        Press(KeyCode.JoystickButton13);
+        Assert.Equal(1, ShopManager.selectedLevel);
+        Press(KeyCode.JoystickButton0);
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal(10000, Shown("Main Menu/Points"));
+
+        Restart();
+        var slot = ContinueSlot(1);
+        Assert.Equal(10000, slot.moneyScore);
+        Assert.Equal(1, Utils.GetPowerLevel("LichtHammer", slot.powers));
+    }
+
+    [Fact]
+    public void APadCannotBuyPastTheMoneyAndBacksOutOfTheShopThenTheMap()
+    {
+        OpenShopByPad(2000);
+        Press(KeyCode.JoystickButton0);     // the starter power: its level 2 costs 3000
+        Press(KeyCode.JoystickButton0);
+        Press(KeyCode.JoystickButton0);
+        Assert.Equal(2000, Active.slotFields.moneyScore);
+        Assert.Equal(1, Utils.GetPowerLevel("Multiplikation", Active.slotFields.powers));
+
+        Press(KeyCode.JoystickButton1);     // Back: the shop closes
+        Assert.False(ShopManager.isActive);
+        Press(KeyCode.JoystickButton1);     // then the map
+        Engine.StepSeconds(1.1f);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+    }
+
     [Fact]
     public void StoryEndsOnAKeyAndOpensTheMap()
     {
