@@ -23,7 +23,7 @@ static partial class LevelScenes
         { "SailorGiant", SailorGiantPrefab },
         { "RedBaron", RedBaronPrefab },
         { "DasWalrus", DasWalrusPrefab },
-        { "ChickenDragon", ChickenDragonPrefab },
+        { "ChickenDragon", ChickenDragonInSky },
         { "ShepardDragon", ShepardDragonPrefab },
         { "MechaSnake", MechaSnakePrefab },
         { "SpinningEye", SpinningEyePrefab },
@@ -68,16 +68,29 @@ static partial class LevelScenes
                 foreach (var skin in SkinNames) d.AddSkinAttachments(skin, slot, atts);
         }, "Enemy", 2);
         e.GetComponent<T>().speed = speed;
-        Skeleton(Build.At(e, "Bones"), name + "Bones", d =>
+        BonePieces(Skeleton(Build.At(e, "Bones"), name + "Bones", d =>
         {
             foreach (var (slot, atts) in skinSlots)
                 foreach (var skin in SkinNames) d.AddSkinAttachments(skin, slot, atts);
-        }, "Enemy", 1);
+        }, "Enemy", 1).gameObject, height);
         Box<PolygonCollider2D>(Place(Build.At(e, "HeadCollider"), 0f, height - width / 2f), width * 0.8f, width * 0.8f, "Enemy");
         Box<PolygonCollider2D>(Place(Build.At(e, "TorsoCollider"), 0f, (height - width) / 2f + 10f), width, height - width - 20f, "Enemy");
         Build.Inactive(Particles(Place(Build.At(e, "HeadshotBloodBone"), 0f, height - width / 2f), "BloodHead").gameObject);
         EnemyStartPoints(e);
         return e;
+    }
+
+    /// <summary>The pieces a blown-up enemy falls apart into (Utils.BonesParticlesExplosion switches them on): head, torso
+    /// and legs, each thrown up and to either side on its own parabola (RandomBoneMovement, angles in radians).</summary>
+    static void BonePieces(GameObject bones, float height)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            var piece = Place(Build.At(bones, "Bone" + i, typeof(SpriteRenderer), typeof(RandomBoneMovement)), 0f, height * (2.5f - i) / 3f);
+            var move = piece.GetComponent<RandomBoneMovement>();
+            move.hitAngle = Mathf.PI / 2f; move.hitAngleVariation = 0.6f; move.hitVelocitiy = 60f; move.hitVelocitiyVariation = 15f; move.scaleModifier = 1f;
+            Build.Inactive(piece);
+        }
     }
 
     /// <summary>StartPoints/&lt;level&gt;/&lt;stage&gt; (from the right, walking left) and ..._L (from the left) just off screen,
@@ -184,7 +197,13 @@ static partial class LevelScenes
         return e;
     }
 
-    static GameObject DasWalrusPrefab() => EnemyBody<DasWalrus>("DasWalrus", 0f, d =>
+    /// <summary>Where DasWalrus starts its slide on the stages that give it one (its walrusPathStart); the path's first point is 122 below.</summary>
+    static readonly Dictionary<string, Vector3> WalrusPathStarts = new Dictionary<string, Vector3>
+    {
+        { "2.1_3", new Vector3(4260f, 241f, 0f) }, { "2.2_4", new Vector3(6174f, 241f, 0f) }, { "5.2_2", new Vector3(3326f, 302f, 0f) },
+    };
+
+    static GameObject DasWalrusPrefab() => OnSlideLedges(EnemyBody<DasWalrus>("DasWalrus", 0f, d =>
     {
         d.AddAnimation("walking", 1.167f);
         d.AddAnimation("before slide", 1.167f);
@@ -192,10 +211,27 @@ static partial class LevelScenes
         d.AddAnimation("jump", 0.5f);
         d.AddAnimation("air", 1f);
         WalrusDeaths(d);
-    }, 90f, 50f);
+    }, 90f, 50f));
 
-    /// <summary>Chickens fall out of the sky where they are made (ChickenDragon never takes a start point): the prefab
-    /// waits above the first stage of the level whose spawn table names it, facing left.</summary>
+    /// <summary>On a slide stage the walrus walks in on the ledge its slide starts from, nine steps of 40 right of the start.</summary>
+    static GameObject OnSlideLedges(GameObject e)
+    {
+        foreach (var slide in WalrusPathStarts)
+            if (slide.Key.StartsWith(buildLevel + "_"))
+                e.transform.Find("StartPoints/" + slide.Key.Replace('_', '/')).position = slide.Value + new Vector3(360f, -122f, 0f);
+        return e;
+    }
+
+    /// <summary>Chickens fall out of the sky where they are made (ChickenDragon never takes a start point): the one the spawn
+    /// tables copy hangs, switched off and facing left, under the level camera, so that each falls over the middle of the
+    /// stage the camera frames when its wave is made.</summary>
+    static GameObject ChickenDragonInSky()
+    {
+        var e = Build.Inactive(ChickenDragonPrefab());
+        e.transform.SetParent(Camera.main.transform, false);
+        return Place(e, 0f, 250f, 10f);
+    }
+
     static GameObject ChickenDragonPrefab()
     {
         var e = EnemyBody<ChickenDragon>("ChickenDragon", 70f, d =>
@@ -207,11 +243,6 @@ static partial class LevelScenes
             d.AddAnimation("kill player", 1.5f);
         }, 100f, 40f);
         Build.Inactive(Box<PolygonCollider2D>(Place(Build.At(e, "FishCollider"), 0f, 50f), 60f, 60f, "Enemy").gameObject);
-        int stage = 1;
-        foreach (var row in CSVReader.Read("CSVSpawns/normal"))
-            if (row["Enemy"].ToString().StartsWith("ChickenDragon") && ((float)row["Level"]).ToString("F1", System.Globalization.CultureInfo.InvariantCulture) == buildLevel)
-            { stage = int.Parse(row["Stage"].ToString()); break; }
-        e.transform.position = new Vector3(CameraPoint(stage).x + 300f, Ground(stage) + 450f, 0f);
         e.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         return e;
     }
@@ -242,8 +273,8 @@ static partial class LevelScenes
         Shield(e, "ShieldCollider", -40f, 40f, 16f, 60f);
         Shield(e, "ShieldCollider2", -20f, 125f, 30f, 12f);   // the helmet over the head (the head is open in front)
         Shield(e, "ShieldCollider3", 30f, 60f, 16f, 60f);
-        var tank = Place(Build.At(e, "ExplosionCollider"), 20f, 60f);
-        Box<PolygonCollider2D>(tank, 40f, 40f, "Enemy").enabled = false;
+        var tank = Place(Build.At(e, "ExplosionCollider"), 25f, 100f);   // on its back, open at the top behind the head
+        Box<PolygonCollider2D>(tank, 30f, 30f, "Enemy").enabled = false;
         Build.Inactive(Particles(tank, "TankParticles").gameObject);
         e.GetComponent<MechaSnake>().explosionPrefab = ExplosionPrefab();
         return e;

@@ -177,7 +177,7 @@ static partial class LevelScenes
         var wurst = w.GetComponent<DjWurst>();
         wurst.speed = 60f;
         wurst.enabled = false;
-        Skeleton(Build.At(w, "Bones"), "DjWurstBones", null, "Enemy", 3);
+        BonePieces(Skeleton(Build.At(w, "Bones"), "DjWurstBones", null, "Enemy", 3).gameObject, 120f);
         Build.Inactive(Box<PolygonCollider2D>(Place(Build.At(w, "HeadCollider"), 0f, 100f), 32f, 32f, "Enemy").gameObject);
         Build.Inactive(Box<PolygonCollider2D>(Place(Build.At(w, "TorsoCollider"), 0f, 50f), 40f, 60f, "Enemy").gameObject);
         Build.Inactive(Particles(Place(Build.At(w, "HeadshotBloodBone"), 0f, 100f), "BloodHead").gameObject);

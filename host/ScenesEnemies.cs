@@ -33,6 +33,18 @@ static partial class LevelScenes
             if (System.Array.IndexOf(FisherStages, buildLevel + "_" + s) >= 0)
                 foreach (var side in new[] { "", "_L" })
                     e.transform.Find("StartPoints/" + buildLevel + "/" + s + side).position += new Vector3(0f, 260f, 0f);
+        // An operator flies down over 5 s (1.5 s on 4.1_4) to stand behind the gun it mans.
+        foreach (var gun in ManualHarpoonGuns)
+            if (gun.stage.StartsWith(buildLevel + "_"))
+            {
+                float side = gun.name.EndsWith("_L") ? -1f : 1f;
+                var at = HarpoonGunPoint(gun) + new Vector3(side * 60f, -40f, 0f);
+                var start = e.transform.Find("StartPoints/" + gun.stage.Replace('_', '/') + (side < 0f ? "_L" : ""));
+                start.position = at + new Vector3(side * 100f, 450f, 0f);
+                start.Find("1").position = at + new Vector3(0f, 150f, 0f);
+                start.Find("2").position = at + new Vector3(side * 100f, 300f, 0f);
+                start.Find("3").position = at;
+            }
         var fish = EnemyBody<FishAlone>("FishAlone", 0f, d => d.AddAnimation("walking", 0.5f), 70f, 30f);
         Object.DestroyImmediate(fish.transform.Find("StartPoints").gameObject);
         fish.name = "FishAlone_F";
@@ -40,6 +52,36 @@ static partial class LevelScenes
         Build.Inactive(fish);
         return e;
     }
+
+    /// <summary>The harpoon guns an operator pinguin mans (PinguinViking.EnableHarpoonGun finds them by name), by stage: the
+    /// steady speed of HarpoonGun.ChooseVelocity (its third and later shots) and the height of the wall the gun stands on.</summary>
+    static readonly (string stage, string name, float steady, float height)[] ManualHarpoonGuns =
+    {
+        ("1.2_3", "HarpoonGun", 123.5f, 260f), ("3.2_1", "HarpoonGun", 133.5f, 240f), ("3.2_3", "HarpoonGun2", 163.5f, 160f),
+        ("4.1_2", "HarpoonGun", 95f, 400f), ("4.1_4", "HarpoonGun_R", 90f, 160f), ("4.1_4", "HarpoonGun_L", 93f, 160f),
+    };
+
+    /// <summary>Where a manned gun stands: its steady shot, dropping 5·x²/v² (HarpoonBullet, gravity 10), falls on the
+    /// hero's harpoon collider (40 up), the slower first shots short of him; a gun named _L stands left of him, turned round.</summary>
+    static Vector3 HarpoonGunPoint((string stage, string name, float steady, float height) gun)
+    {
+        int stage = int.Parse(gun.stage.Substring(4));
+        float side = gun.name.EndsWith("_L") ? -1f : 1f;
+        return new Vector3(PlayerPoint(stage).x + side * gun.steady * Mathf.Sqrt((gun.height - 40f) / 5f), Ground(stage) + gun.height, 0f);
+    }
+
+    static HarpoonBullet HarpoonBulletPrefab()
+    {
+        var h = Build.Prefab("HarpoonBullet", typeof(HarpoonBullet));
+        Box<BoxCollider2D>(h, 60f, 10f, "Harpoon");
+        foreach (var skin in new[] { "Sand", "VikingMountains", "VolcanoLand", "LichtPlanet" }) Build.At(h, skin, typeof(SpriteRenderer));
+        Particles(h, "HarpoonDustParticles");
+        Build.Inactive(Particles(h, "DestroyParticles").gameObject);
+        return h.GetComponent<HarpoonBullet>();
+    }
+
+    /// <summary>Stages where a balloon with two steersmen flies in (from the left where the hero stands on the right).</summary>
+    static readonly string[] BalloonStages = { "4.1_1", "4.1_5", "4.2_1", "6.1_1", "6.1_4", "6.1_5" };
 
     /// <summary>A balloon with two steersman pinguins: it flies in high, drops a boost (or a chicken) over the drop point,
     /// fires its laser at the hero when he is in reach (LaserTrigger, player collider 10) and stops (StopTrigger, 11).</summary>
@@ -90,7 +132,7 @@ static partial class LevelScenes
         {
             foreach (var a in new[] { "powerup off", "powerup open", "powerup on", "powerup death" }) d.AddAnimation(a, 0.5f);
         }, "Enemy", 1);
-        Skeleton(Build.At(e, "Bones"), "BoostBones", null, "Enemy", 1);
+        BonePieces(Skeleton(Build.At(e, "Bones"), "BoostBones", null, "Enemy", 1).gameObject, 70f);
         Box<PolygonCollider2D>(e, 70f, 70f, "Boost").enabled = false;
         Build.Inactive(Particles(e, "BoostParticles").gameObject);
         return e;
@@ -117,21 +159,23 @@ static partial class LevelScenes
     /// <summary>The set pieces of issue 12 a level's code waits on (called from LevelParts).</summary>
     static void EnemySetPieces(string level)
     {
-        // The drop point a balloon passes over (DropCollider): 4.1 stage 1, just in front of the hero.
-        // The harpoon gun of 1.2_3 that the operator pinguin mans (PinguinViking.EnableHarpoonGun finds "HarpoonGun").
-        if (level == "1.2")
-        {
-            var g = Place(Build.Root("HarpoonGun", typeof(HarpoonGun)), PlayerPoint(3).x + 700f, Ground(3) + 60f);
-            Skeleton(g, "HarpoonGun", d => d.AddAnimation("shoot", 0.3f), "Enemy", 20);
-            var h = Build.Prefab("HarpoonBullet", typeof(HarpoonBullet));
-            Box<BoxCollider2D>(h, 60f, 10f, "Harpoon");
-            foreach (var skin in new[] { "Sand", "VikingMountains", "VolcanoLand", "LichtPlanet" }) Build.At(h, skin, typeof(SpriteRenderer));
-            Particles(h, "HarpoonDustParticles");
-            Build.Inactive(Particles(h, "DestroyParticles").gameObject);
-            g.GetComponent<HarpoonGun>().harpoonbulletPrefab = h.GetComponent<HarpoonBullet>();
-        }
-        if (level == "4.1")
-            Box<BoxCollider2D>(Build.Root("DropPoint", typeof(DropCollider)), 40f, 1400f).transform.position = PlayerPoint(1) + new Vector3(450f, 0f, 0f);
+        foreach (var gun in ManualHarpoonGuns)
+            if (gun.stage.StartsWith(level + "_"))
+            {
+                var g = Build.Root(gun.name, typeof(HarpoonGun));
+                g.transform.position = HarpoonGunPoint(gun);
+                if (gun.name.EndsWith("_L")) g.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+                Skeleton(g, "HarpoonGun", d => d.AddAnimation("shoot", 0.3f), "Enemy", 20);
+                g.GetComponent<HarpoonGun>().harpoonbulletPrefab = HarpoonBulletPrefab();
+            }
+        // The drop point each balloon passes over (DropCollider), 450 in front of the hero on its stage.
+        foreach (var stage in BalloonStages)
+            if (stage.StartsWith(level + "_"))
+            {
+                int s = int.Parse(stage.Substring(4));
+                float ahead = System.Array.IndexOf(RightStages, stage) >= 0 ? -450f : 450f;
+                Box<BoxCollider2D>(Build.Root("DropPoint", typeof(DropCollider)), 40f, 1400f).transform.position = PlayerPoint(s) + new Vector3(ahead, 0f, 0f);
+            }
         if (level == "5.1") DiscoBall(2);
         BackgroundSetPieces(level, GameObject.Find("Background"));
     }

@@ -39,12 +39,13 @@ static partial class LevelScenes
     static string buildLevel;
 
     /// <summary>Stages standing higher or lower than the rest, where a level manager lifts or drops the player
-    /// (2.1 rides a lift 376.7 up into stage 4, 3.1 climbs a pyramid to 428 and comes down to -258, 3.2 lifts and teleports).</summary>
+    /// (2.1 rides a lift 376.7 up into stage 4, 3.1 climbs a pyramid to 428, stands on its slope at 386 (where
+    /// WurstZombie climbs to on stage 4) and comes down to -258, 3.2 lifts and teleports).</summary>
     static readonly Dictionary<string, Dictionary<int, float>> GroundOverrides = new Dictionary<string, Dictionary<int, float>>
     {
         { "2.1", new Dictionary<int, float> { { 4, FloorY + 376.7f } } },
         { "2.2", new Dictionary<int, float> { { 5, 1847f } } },   // the lift cabin (Lifts.ChangeScene22) climbs to 1847
-        { "3.1", new Dictionary<int, float> { { 3, 428f }, { 4, 100f }, { 5, -258f }, { 6, -258f } } },
+        { "3.1", new Dictionary<int, float> { { 3, 428f }, { 4, 386f }, { 5, -258f }, { 6, -258f } } },
         { "3.2", new Dictionary<int, float> { { 4, 300f }, { 5, 900f }, { 6, 900f } } },
     };
 
@@ -993,11 +994,6 @@ static partial class LevelScenes
         gun.delayFirst = 2f; gun.delayNext = 6f; gun.delayFirstRQ = 1f; gun.delayNextRQ = 4f;
         gun.triggerPrefab = TriggerPrefab();
         Place(Build.At(g, "InstantiateTriggerPoint"), -250f, -120f);
-        var h = Build.Prefab("HarpoonBullet", typeof(HarpoonBullet));
-        Box<BoxCollider2D>(h, 60f, 10f, "Harpoon");
-        foreach (var skin in new[] { "Sand", "VikingMountains", "VolcanoLand", "LichtPlanet" }) Build.At(h, skin, typeof(SpriteRenderer));
-        Particles(h, "HarpoonDustParticles");
-        Build.Inactive(Particles(h, "DestroyParticles").gameObject);
-        gun.harpoonbulletPrefab = h.GetComponent<HarpoonBullet>();
+        gun.harpoonbulletPrefab = HarpoonBulletPrefab();
     }
 }

@@ -11,12 +11,12 @@ public class EnemyTests : GameTest
     /// <summary>Throws at the head of the enemy, leading it by the way it moves.</summary>
     static void AimAndThrow(Enemy e) => AimAndThrow(e.transform.Find("HeadCollider"));
 
-    static void AimAndThrow(Transform head)
+    static void AimAndThrow(Transform head, float above = 0f)
     {
         var aim = GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
         Vector3 before = head.position;
         Engine.Step();
-        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
+        Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f) + Vector3.up * above;
         float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
         float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
         float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
@@ -255,22 +255,33 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void AnOperatorPinguinMansTheHarpoonGun()
+    public void AnOperatorPinguinMansTheHarpoonGunWhoseHarpoonsKillTheHeroUntilTheOperatorIsSpeared()
     {
-        StartLevel("1.2");
-        SkipTo(3);
-        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform)
-            if (t.GetComponent<PinguinViking>() == null) Object.Destroy(t.gameObject);
-        var op = NewSpawnManager.NSM.enemiesTransform.GetComponentInChildren<PinguinViking>(true);
-        var gun = GameObject.Find("HarpoonGun").GetComponent<HarpoonGun>();
+        StartLevel("1.2", 3);
+        var (op, gun) = OperatorAlone();
+        StepUntil(() => gun.isShooting, 10);
+        Assert.True(Vector3.Distance(op.transform.position, gun.transform.position) < 100f);   // flown in to stand at the gun
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 20);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.StartsWith("die harpoon", Find("Player").GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());
+
+        Restart();
+        StartLevel("1.2", 3);
+        (op, gun) = OperatorAlone();
         StepUntil(() => gun.harpoonsShot > 0, 15);
-        Assert.True(gun.isShooting);                        // flown in to the gun, he fires harpoons
         Assert.NotNull(Object.FindObjectOfType<HarpoonBullet>());
         for (int i = 0; i < 3 && !op.isDead; i++) { AimAndThrow(op); Engine.StepSeconds(0.3f); }
         Assert.True(op.isDead);
         Assert.False(gun.isShooting);                       // a shot operator leaves the gun
         Assert.Equal(0, gun.harpoonsShot);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    static (PinguinViking, HarpoonGun) OperatorAlone()
+    {
+        foreach (Transform t in NewSpawnManager.NSM.enemiesTransform.transform)
+            if (t.GetComponent<PinguinViking>() == null) Object.Destroy(t.gameObject);
+        return (NewSpawnManager.NSM.enemiesTransform.GetComponentInChildren<PinguinViking>(true), Find("HarpoonGun").GetComponent<HarpoonGun>());
     }
 
     [Fact]
@@ -365,6 +376,76 @@ public class EnemyTests : GameTest
         Assert.True(e.boosted);
         Assert.Equal(1.5f, e.enemySkeleton.timeScale);
         Assert.Equal("slide, boost overlay", e.enemySkeleton.state.ToString());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheChickensOf41Stage5DropOverTheirStageAndReachTheHero()
+    {
+        StartLevel("4.1", 5);
+        StepUntil(() => Object.FindObjectOfType<ChickenDragon>()?.state == "walking", 5);
+        var chicken = Object.FindObjectOfType<ChickenDragon>();
+        Assert.True(Mathf.Abs(chicken.transform.position.x - Camera.main.transform.position.x) < 525f);   // landed in view
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 15);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.Contains(Object.FindObjectsOfType<ChickenDragon>(), c => c.isKilling);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Theory]
+    [InlineData("3.1", 4, "WurstZombie")] [InlineData("2.1", 3, "DasWalrus")] [InlineData("5.2", 2, "DasWalrus")]
+    public void AWalkerOnTheGroundItsCodeNamesKillsTheUnmovingHeroWithoutAJump(string level, int stage, string kind)
+    {
+        StartLevel(level, stage);
+        var e = SendIn(kind);
+        float y = e.transform.position.y, rise = 0f;
+        StepUntil(() => { rise = Mathf.Max(rise, e.transform.position.y - y); y = e.transform.position.y; return GM.Instance.getState() == GM.States.death; }, 30);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.True(e.isKilling);
+        Assert.True(rise < 40f, kind + " jumps up " + rise + " in a frame");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void EachOfThe18PinguinStagesSpawnsItsPinguinInItsRole()
+    {
+        string steersman = "steersman", op = "harpoonGunOperator", fisher = "fisherPinguin";
+        var roles = new[] { ("1.2_2", steersman), ("1.2_3", op), ("1.2_4", fisher), ("2.1_5", steersman), ("2.2_2", steersman), ("2.2_3", steersman),
+            ("3.2_1", op), ("3.2_3", op), ("4.1_1", steersman), ("4.1_2", op), ("4.1_4", op), ("4.1_5", steersman), ("4.2_1", steersman),
+            ("5.2_1", fisher), ("6.1_1", steersman), ("6.1_3", fisher), ("6.1_4", steersman), ("6.1_5", steersman) };
+        foreach (var (stage, role) in roles)
+        {
+            Restart();
+            StartLevel(stage.Substring(0, 3), int.Parse(stage.Substring(4)));
+            // An operator mans its gun; the others come in with their boat, balloon or fish.
+            StepUntil(() => Object.FindObjectsOfType<PinguinViking>().Any(p => p.type == role && (role != op || p.associatedHarpoonGun != null)), 8);
+            Assert.True(Object.FindObjectsOfType<PinguinViking>().Any(p => p.type == role && (role != op || p.associatedHarpoonGun.isShooting)), stage + " " + role);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ABlownUpMechaSnakesBonesFlyOnTheirParabolas()
+    {
+        StartLevel("5.1");
+        var snake = SendIn("MechaSnake");
+        Transform tank = snake.transform.Find("ExplosionCollider"), bones = snake.transform.Find("Bones");
+        for (int i = 0; i < 4 && !snake.isDead; i++)
+        {
+            StepUntil(() => tank.GetComponent<Collider2D>().enabled && tank.position.x - Find("Player").transform.position.x < 700f, 20);
+            AimAndThrow(tank, 12f);                         // into its open top, over the head
+            StepUntil(() => bones.parent == null, 1.5f);
+        }
+        Assert.Null(bones.parent);                          // the tank blew up and the snake fell apart
+        Engine.StepSeconds(0.5f);
+        var pieces = bones.GetComponentsInChildren<RandomBoneMovement>();
+        Assert.NotEmpty(pieces);
+        foreach (var b in pieces)
+        {
+            float dx = b.startPointX - b.transform.position.x;
+            Assert.True(Mathf.Abs(dx) > 10f);               // thrown off to the side
+            Assert.Equal(b.startPointY + b.angleTan * dx + b.motion_b * dx * dx, b.transform.position.y, 1);
+        }
         Assert.Empty(Engine.Exceptions);
     }
 }
