@@ -7,6 +7,8 @@ public static partial class Scenes
 
     public static void RegisterAll()
     {
+        // The project's Script Execution Order: the LichtBoss starts its stage's phase after its parts have started.
+        UnityHost.Engine.ExecutionOrder[typeof(LichtBoss)] = 100;
         RegisterMenu();
         RegisterMap();
         RegisterLevels();

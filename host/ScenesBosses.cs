@@ -83,7 +83,8 @@ static partial class LevelScenes
     // ------------------------------------------------------------------ 2.2: the sea serpent
 
     /// <summary>The serpent jumps out of the sea beside the player (who stands in the middle): from the left or the right
-    /// point (mirrored), or high in the middle for its showoff. Its body is an arc of bone followers, tail (key 0) to head.</summary>
+    /// point (mirrored), or high in the middle for its showoff. Its body is an arc of bone followers, tail (key 0) to head;
+    /// its jaw attack's head lunges at the hero once the mouth's window has closed.</summary>
     static void SeaSerpentParts(GameObject boss)
     {
         var cam = CameraPoint(5);
@@ -108,6 +109,8 @@ static partial class LevelScenes
                 Bone(d, "body_" + i, -250f + 500f * f, 420f * Mathf.Sin(f * Mathf.PI * 0.85f) + (i == 12 ? -50f : 0f));
             }
             Bone(d, "jaws", 350f, 160f);
+            foreach (var (attack, bite) in new[] { ("attack", 2.5f), ("attack rq", 2f) })   // the jaws close on the hero beside the jump point
+                foreach (var b in new[] { "body_11", "body_12", "jaws" }) d.AddBoneMotion(attack, b, (bite, 0f, 0f), (bite + 0.2f, 200f, -40f), (bite + 0.4f, 0f, 0f));
         }, "Boss", 5);
         boss.GetComponent<MeshRenderer>().enabled = false;
         for (int i = 0; i <= 12; i++)
@@ -139,7 +142,8 @@ static partial class LevelScenes
 
     /// <summary>The eye hovers over its base, 600 in front of the player; it looks along its -x (the pupil, the good
     /// collider, on that side; the bad one behind). Two rings of blocking pieces turn around it. Its ray (EyeRay) runs from
-    /// the pupil along the look and moves the Hit (a kill collider) to what it meets.</summary>
+    /// the pupil along the look and moves the Hit (a kill collider) to what it meets, the eye's own colliders being off its
+    /// mask; the eye hovers high enough that the ray's sweep, down the ground toward the player, ends on him.</summary>
     static void AncientEyeParts(GameObject boss)
     {
         var a = boss.GetComponent<AncientEye>();
@@ -148,17 +152,17 @@ static partial class LevelScenes
         a.eyeSpeedPlus = 70f; a.ringSpeed1Plus = -100f; a.ringSpeed2Plus = 50f; a.raySpeedPlus = -18f; a.changeHealthStageHitsPlus = 4; a.increaseParameterPlus = 0.2f; a.healthHitsPlus = 14;
         a.eyeSpeedRQ = 80f; a.ringSpeed1RQ = -110f; a.ringSpeed2RQ = 55f; a.raySpeedRQ = -20f; a.changeHealthStageHitsRQ = 5; a.increaseParameterRQ = 0.25f; a.healthHitsRQ = 15;
         a.eyeSpeedRQPlus = 90f; a.ringSpeed1RQPlus = -120f; a.ringSpeed2RQPlus = 60f; a.raySpeedRQPlus = -22f; a.changeHealthStageHitsRQPlus = 5; a.increaseParameterRQPlus = 0.25f; a.healthHitsRQPlus = 18;
-        var eye = Place(Build.At(boss, "Eye"), 0f, 300f);
+        var eye = Place(Build.At(boss, "Eye"), 0f, 330f);
         Skeleton(eye, "AncientEyeEye", d =>
         {
             d.AddAnimation("before showoff", 1f); d.AddAnimation("showoff", 3f); d.AddAnimation("hit eye closed", 0.5f); d.AddAnimation("hit eye open", 0.5f);
             d.AddAnimation("eye open", 0.4f); d.AddAnimation("eye close", 0.4f); d.AddAnimation("fire laser", 1f, (0f, "fire laser", 0)); d.AddAnimation("death", 2f);
             d.AddSlot("ring1", "ring1", "ring1"); d.AddSlot("ring2", "ring2", "ring2");
         }, "Boss", 5);
-        Box<PolygonCollider2D>(Place(Build.At(eye, "EyeColliderGood"), -55f, 0f), 50f, 90f, "AncientEye");
-        Box<PolygonCollider2D>(Place(Build.At(eye, "EyeColliderBad"), 40f, 0f), 80f, 120f, "AncientEyeRing");
-        Box<PolygonCollider2D>(Place(Build.At(eye, "EyeColliderGoodRay"), 0f, 0f), 100f, 100f, "AncientEye").enabled = false;
-        Box<PolygonCollider2D>(Place(Build.At(eye, "EyeColliderBadRay"), 70f, 0f), 40f, 40f, "AncientEyeRing").enabled = false;
+        BossBox(Build.At(eye, "EyeColliderGood"), 50f, 90f, "AncientEye", -55f, 0f);
+        BossBox(Build.At(eye, "EyeColliderBad"), 80f, 120f, "AncientEyeRing", 40f, 0f);
+        BossBox(Build.At(eye, "EyeColliderGoodRay"), 100f, 100f, "AncientEye").enabled = false;
+        BossBox(Build.At(eye, "EyeColliderBadRay"), 40f, 40f, "AncientEyeRing", 70f, 0f).enabled = false;
         var gun = Skeleton(Place(Build.At(eye, "EyeFollower/EyeGun"), 0f, 80f), "EyeGun", d => { d.AddAnimation("load", 0.3f); d.AddAnimation("fire", 0.3f); }, "Boss", 6);
         Place(Build.At(gun.gameObject, "MoveRocketPosition"), 60f, 0f);
         var start = Place(Build.At(eye, "RayStart"), -70f, 0f);
@@ -167,19 +171,13 @@ static partial class LevelScenes
         Place(Build.At(eye, "RayDirection"), -200f, 0f);
         foreach (var (n, r, speed) in new[] { ("Ring1", 150f, 0), ("Ring2", 210f, 1) })
         {
-            var ring = Place(Build.At(boss, n, typeof(SpriteRenderer)), 0f, 300f);
+            var ring = Place(Build.At(boss, n, typeof(SpriteRenderer)), 0f, 330f);
             for (int i = 0; i < 2; i++)                    // two pieces opposite each other; the rest of the ring is open
-                Box<PolygonCollider2D>(Place(Build.At(ring, "Piece" + i), (i == 0 ? 1 : -1) * r, 0f), 40f, 40f, "AncientEyeRing");
+                BossBox(Build.At(ring, "Piece" + i), 40f, 40f, "AncientEyeRing", (i == 0 ? 1 : -1) * r, 0f);
         }
         Skeleton(Build.At(boss, "Base"), "EyeBase", d => { d.AddAnimation("open platform", 1.5f); d.AddAnimation("after open platform", 0.5f); }, "Boss", 4);
         for (int i = 1; i <= 3; i++) Place(Build.At(boss, "RocketPoints/" + i), -300f - 60f * i, 200f + 50f * (i % 2));
-        var hit = Build.At(boss, "Hit");
-        Build.Inactive(Particles(hit, "LaserEndParticles").gameObject);
-        Box<BoxCollider2D>(Build.At(hit, "HitCollider"), 30f, 30f, "Laser");
-        var ray = Build.At(boss, "Ray", typeof(LineRenderer), typeof(EyeRay));
-        var er = ray.GetComponent<EyeRay>();
-        er.laserHit = hit.transform; er.startPoint = start.transform; er.directionPoint = eye.transform.Find("RayDirection");
-        Build.Inactive(ray);
+        BossRay(boss, "Ray", "Hit", start.transform, eye.transform.Find("RayDirection"));
         a.rocketPrefab = EyeRocketPrefab().GetComponent<EyeRocket>();
     }
 

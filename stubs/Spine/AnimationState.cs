@@ -1,6 +1,6 @@
 // Stand-in for the Spine runtime's AnimationState and TrackEntry (pre-3.5 API; Spine not available here): tracks of
 // queued animations that advance with the time they are given and raise Start, Complete, End and Event as Spine does.
-// Animations have no timelines (blank skeletons), so only their lengths and events count.
+// Animations count by their lengths and events, and move the bones the skeleton data keys for them.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -115,12 +115,13 @@ namespace Spine {
 			}
 		}
 
-		/// <summary>Raises Event for each track's animation events passed since the last apply.</summary>
+		/// <summary>Poses the bones each track's animation moves, then raises Event for its events passed since the last apply.</summary>
 		public void Apply (Skeleton skeleton) {
 			var fired = new List<Spine.Event>();
 			for (int i = 0; i < tracks.Count; i++) {
 				TrackEntry current = tracks[i];
 				if (current == null) continue;
+				current.Animation.Apply(skeleton, current.time, current.Loop);
 				fired.Clear();
 				current.CollectEvents(fired);
 				current.lastTime = current.time;

@@ -1,7 +1,7 @@
 // Stand-in for the Spine runtime's setup data (Spine not available here): SkeletonData, BoneData, SlotData, Skin,
 // attachments, animations and events. A blank data set grows the bones, slots, skins and animations asked of it;
-// the host or a test gives animation lengths/events, slot setup attachments and skin attachments with AddAnimation,
-// AddSlot and AddSkinAttachments.
+// the host or a test gives animation lengths/events, bone moves, slot setup attachments and skin attachments with
+// AddAnimation, AddBoneMotion, AddSlot and AddSkinAttachments.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,6 +63,12 @@ namespace Spine {
 			}
 			animations.Add(animation);
 			return animation;
+		}
+
+		/// <summary>Host/test API: keys a bone's move in an animation, as offsets from the bone's setup position at times in
+		/// seconds from the animation's start (straight between keys, held before the first and after the last).</summary>
+		public void AddBoneMotion (string animationName, string boneName, params (float time, float x, float y)[] keys) {
+			FindAnimation(animationName).timelines.Add(new TranslateTimeline(EnsureBone(boneName), keys));
 		}
 
 		/// <summary>Host/test API: declares a slot, the attachment it shows in the setup pose and the attachments the default skin has for it.</summary>
@@ -253,6 +259,8 @@ namespace Spine {
 		public float duration;
 		/// <summary>The events the animation fires, sorted by time.</summary>
 		internal readonly List<Event> events = new List<Event>();
+		/// <summary>The bones the animation moves.</summary>
+		internal readonly List<TranslateTimeline> timelines = new List<TranslateTimeline>();
 
 		public Animation (string name, float duration) {
 			if (name == null) throw new ArgumentNullException("name");
@@ -260,6 +268,37 @@ namespace Spine {
 			this.duration = duration;
 		}
 
+		/// <summary>Poses the bones the animation moves as they are at the time (a looping animation's time wraps at its end).</summary>
+		internal void Apply (Skeleton skeleton, float time, bool loop) {
+			if (loop && duration > 0) time %= duration;
+			foreach (TranslateTimeline timeline in timelines) timeline.Apply(skeleton, time);
+		}
+
 		public override string ToString () { return name; }
+	}
+
+	/// <summary>A bone's move: its position is the setup position plus the offset keyed at the time.</summary>
+	internal class TranslateTimeline {
+		readonly BoneData bone;
+		readonly (float time, float x, float y)[] frames;
+
+		internal TranslateTimeline (BoneData bone, (float time, float x, float y)[] frames) {
+			this.bone = bone;
+			this.frames = frames;
+		}
+
+		internal void Apply (Skeleton skeleton, float time) {
+			int i = 0;
+			while (i < frames.Length - 1 && frames[i + 1].time <= time) i++;
+			float x = frames[i].x, y = frames[i].y;
+			if (i < frames.Length - 1 && time > frames[i].time) {
+				float p = (time - frames[i].time) / (frames[i + 1].time - frames[i].time);
+				x += (frames[i + 1].x - x) * p;
+				y += (frames[i + 1].y - y) * p;
+			}
+			Bone b = skeleton.FindBone(bone.name);
+			b.x = bone.x + x;
+			b.y = bone.y + y;
+		}
 	}
 }

@@ -83,6 +83,10 @@ public class BossTests : GameTest
             .OrderBy(c => Mathf.Abs(c.transform.position.x - x)).FirstOrDefault()?.transform;
     }
 
+    /// <summary>The head of a living chicken dragon of the serpent's near the hero, if any.</summary>
+    static Transform Chicken() => UnityEngine.Object.FindObjectsOfType<ChickenDragon>()
+        .FirstOrDefault(c => !c.isDead && c.transform.Find("HeadCollider").gameObject.activeSelf && Mathf.Abs(c.transform.position.x - 8000f) < 600f)?.transform.Find("HeadCollider");
+
     [Fact]
     public void TheSeaSerpentLosesASegmentAHitAndDiesBittenInTheMouth()
     {
@@ -92,9 +96,7 @@ public class BossTests : GameTest
         for (int i = 0; i < 400 && Find("EndMenu").GetComponent<EndMenu>().enabled == false; i++)
         {
             Assert.NotEqual(GM.States.death, GM.Instance.getState());
-            var chicken = UnityEngine.Object.FindObjectsOfType<ChickenDragon>()
-                .FirstOrDefault(c => !c.isDead && c.transform.Find("HeadCollider").gameObject.activeSelf && Mathf.Abs(c.transform.position.x - 8000f) < 600f);
-            var t = chicken != null ? chicken.transform.Find("HeadCollider") : Target("SeaSerpentMouth") ?? Target("SeaSerpent");
+            var t = Chicken() ?? Target("SeaSerpentMouth") ?? Target("SeaSerpent");
             if (t == null || !ThrowAt(t)) Engine.StepSeconds(0.2f);
         }
         Assert.True(serpent.isDead);
@@ -105,19 +107,61 @@ public class BossTests : GameTest
     }
 
     [Fact]
-    public void TheAncientEyeIsHitInThePupilThroughItsRingsAndStoppedInItsRay()
+    public void TheSerpentsJawsBiteAHeroWhoLeavesItAloneAndARevengeGoesOn()
     {
-        StartLevel("3.2", 5);
-        var eye = Find("AncientEye").GetComponent<AncientEye>();
-        Assert.True(eye.enabled);
-        var end = Find("EndMenu").GetComponent<EndMenu>();
-        for (int i = 0; i < 400 && !eye.bossDead; i++)
+        StartLevel("2.2", 5);
+        var serpent = Find("SeaSerpent").GetComponent<Spine.Unity.SkeletonAnimation>().state;
+        for (int i = 0; i < 100 && serpent.ToString() != "attack"; i++)   // only its chickens speared
+        {
+            var chicken = Chicken();
+            if (chicken == null || !ThrowAt(chicken)) Engine.StepSeconds(0.2f);
+        }
+        Assert.Equal("attack", serpent.ToString());
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 4f);
+        Assert.Equal("die serpent 1", Find("Player").GetComponent<Spine.Unity.SkeletonAnimation>().state.ToString());
+        Engine.StepSeconds(1f);
+        Click("HUD/Revenge");
+        serpent = Find("SeaSerpent").GetComponent<Spine.Unity.SkeletonAnimation>().state;
+        StepUntil(() => serpent.ToString() != "<none>", 5f);
+        Assert.Contains(serpent.ToString(), new[] { "low jump", "attack" });   // the reloaded stage's serpent attacks again
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>Fights the eye until done: it spears a rocket that hovers before its dive, else the pupil.</summary>
+    static void FightEye(System.Func<bool> done)
+    {
+        for (int i = 0; i < 400 && !done(); i++)
         {
             Assert.NotEqual(GM.States.death, GM.Instance.getState());
             var rocket = Target("AncientEyeRocket", 60f);
             var t = rocket ?? Target("AncientEye");
             if (t == null || !ThrowAt(t, rocket != null)) Engine.StepSeconds(rocket != null ? 0.05f : 0.2f);
         }
+    }
+
+    [Fact]
+    public void TheEyesRayReachesAHeroWhoDoesNotStopItAndKillsHim()
+    {
+        StartLevel("3.2", 5);
+        var eye = Find("AncientEye").GetComponent<AncientEye>();
+        FightEye(() => eye.healthHits == 8);                  // four hits in the pupil turn the eye to its ray
+        var ray = eye.transform.Find("Ray").gameObject;
+        StepUntil(() => ray.activeSelf, 5f);
+        Assert.True(ray.activeSelf);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 10f);
+        Assert.Equal(GM.States.death, GM.Instance.getState());
+        Assert.True(Mathf.Abs(eye.transform.Find("Hit").position.x - Find("Player").transform.position.x) < 100f);   // its end swept along the ground to him
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheAncientEyeIsHitInThePupilThroughItsRingsAndStoppedInItsRay()
+    {
+        StartLevel("3.2", 5);
+        var eye = Find("AncientEye").GetComponent<AncientEye>();
+        Assert.True(eye.enabled);
+        var end = Find("EndMenu").GetComponent<EndMenu>();
+        FightEye(() => eye.bossDead);
         Assert.True(eye.bossDead);
         Assert.Equal(0f, BossBar(), 3);
         Engine.StepSeconds(8f);

@@ -9,13 +9,13 @@ using Xunit;
 
 public class LichtBossTests : GameTest
 {
-    /// <summary>Starts 6.3 at its boss stage, as a saved stage (or a revenge) does, past the objectives card.</summary>
-    static void StartAtBoss(string mode = "normal", bool plus = false)
+    /// <summary>Starts 6.3 at its boss stage (or a later one), as a saved stage (or a revenge) does, past the objectives card.</summary>
+    static void StartAtBoss(string mode = "normal", bool plus = false, int stage = 5)
     {
         godSpears.Clear(); rocketsSeen.Clear();
         var slot = ((SavedData)Resources.Load("SavedData/NewSavedData")).slotFields;
         slot.lichtgodGender = "MaleGod"; slot.lichtgodGenderPlus = "FemaleGod";
-        StartLevel("6.3", 5, mode, plus);
+        StartLevel("6.3", stage, mode, plus);
     }
 
     static Vector3 Hand() => GameObject.Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
@@ -111,22 +111,61 @@ public class LichtBossTests : GameTest
     }
 
     /// <summary>One move against the lichtgod: with his shield down, his kill collider; else a spear held aimed at where
-    /// his next spear will pass 300 in front of the hero, let go when both will reach that point together.</summary>
-    static void FightLichtgod()
+    /// his next spear will pass ahead of the hero, let go when both will reach that point together.</summary>
+    static void FightLichtgod(float ahead = 300f)
     {
-        var kill = GameObject.Find("LichtBoss/LichtBossPlayer/KillCollider");
-        if (kill != null) { if (!ThrowAt(kill.transform)) Engine.StepSeconds(0.05f); return; }
-        var at = GodSpearAt(godSpears.Count % 3, HeroX() + 300f);
+        GameObject Kill() => GameObject.Find("LichtBoss/LichtBossPlayer/KillCollider");
+        if (Kill() != null) { if (!ThrowAt(Kill().transform)) Engine.StepSeconds(0.05f); return; }
+        var at = GodSpearAt(godSpears.Count % 3, HeroX() + ahead);
         float angle = AngleTo(at, out _);
         var finger = Aim(angle, false);
         float flight = (at.x - Hand().x) / (1500f * Mathf.Cos(angle * Mathf.Deg2Rad)) + 0.07f;
-        for (int f = 0; f < 600 && GM.Instance.getState() == GM.States.play; f++)
+        for (int f = 0; f < 600 && GM.Instance.getState() == GM.States.play && Kill() == null; f++)
         {
             var god = Object.FindObjectsOfType<BulletMovement>().FirstOrDefault(b => b.lichtBossBullet && b.state == "flight" && !godSpears.Contains(b));
             if (god != null && ((at.x - god.StartPointX) / (god.velocity * god.angleCos) - god.t) / 10f <= flight) { godSpears.Add(god); break; }
             Engine.Step();
         }
-        Release(finger);
+        Engine.Touch(finger, TouchPhase.Ended); Engine.Step(2);        // the next spear is held at once
+    }
+
+    /// <summary>Spears the lichtgod's three spears out of the air and him, and strikes the hero's three kills: the game ends.</summary>
+    static void KillTheLichtgod(Transform god)
+    {
+        var prompt = GameObject.Find("HUD").transform.Find("LichtBossKill").gameObject;
+        for (int i = 0; i < 200 && GM.Instance.getState() == GM.States.play; i++) FightLichtgod();
+        Assert.Equal(3, godSpears.Count);                      // three spears out of the air dropped his shield
+        Assert.Equal(GM.States.moveStage, GM.Instance.getState());
+        Assert.StartsWith("endgame lichtgod", god.GetComponent<Spine.Unity.SkeletonAnimation>().state.GetCurrent(0).ToString());   // hit: his final hit, then the loop before the kill
+        var end = Find("EndMenu").GetComponent<EndMenu>();
+        for (int presses = 0; presses < 3; presses++)
+        {
+            StepUntil(() => prompt.activeSelf, 15f);
+            Assert.True(prompt.activeSelf);                     // the hero's kill freezes until the player strikes
+            Engine.PressKey(KeyCode.JoystickButton0); Engine.Step(); Engine.ReleaseKey(KeyCode.JoystickButton0); Engine.Step();
+            Assert.False(prompt.activeSelf);
+        }
+        StepUntil(() => end.enabled, 10f);
+        Assert.True(end.enabled);
+    }
+
+    [Fact]
+    public void ARevengeOnTheLichtgodsStageBringsHimBackWithHisShieldAndSpears()
+    {
+        StartAtBoss(stage: 7);
+        StepUntil(() => GM.Instance.getState() == GM.States.death, 15f);
+        Assert.Equal(GM.States.death, GM.Instance.getState());       // his spears come down on a hero who stands still
+        Engine.StepSeconds(1f);
+        Click("HUD/Revenge");
+        Engine.Step();
+        Assert.Equal(7, GM.Instance.getStageId());
+        var god = Find("LichtBoss/LichtBossPlayer").transform;
+        Assert.True(god.Find("Shield").GetComponent<Collider2D>().enabled);
+        var speer = Find("Player/SpeerFollower/Speer").GetComponent<Speer>();
+        StepUntil(() => !speer.levelStartAnimation, 3f);              // the hero's level start, while the lichtgod throws his first spear
+        FightLichtgod(100f);                                          // met close to the hero
+        KillTheLichtgod(god);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -173,24 +212,7 @@ public class LichtBossTests : GameTest
         Assert.Equal(GM.States.play, GM.Instance.getState());
         var god = boss.transform.Find("LichtBossPlayer");
         Assert.True(god.GetComponent<MeshRenderer>().enabled);  // shown by his showoff
-        var prompt = GameObject.Find("HUD").transform.Find("LichtBossKill").gameObject;
-        for (int i = 0; i < 200 && GM.Instance.getState() == GM.States.play; i++)
-        {
-            FightLichtgod();
-        }
-        Assert.Equal(3, godSpears.Count);                      // three spears out of the air dropped his shield
-        Assert.Equal(GM.States.moveStage, GM.Instance.getState());
-        Assert.StartsWith("endgame lichtgod", god.GetComponent<Spine.Unity.SkeletonAnimation>().state.GetCurrent(0).ToString());   // hit: his final hit, then the loop before the kill
-        var end = Find("EndMenu").GetComponent<EndMenu>();
-        for (int presses = 0; presses < 3; presses++)
-        {
-            StepUntil(() => prompt.activeSelf, 15f);
-            Assert.True(prompt.activeSelf);                     // the hero's kill freezes until the player strikes
-            Engine.PressKey(KeyCode.JoystickButton0); Engine.Step(); Engine.ReleaseKey(KeyCode.JoystickButton0); Engine.Step();
-            Assert.False(prompt.activeSelf);
-        }
-        StepUntil(() => end.enabled, 10f);
-        Assert.True(end.enabled);
+        KillTheLichtgod(god);
         Assert.Empty(Engine.Exceptions);
     }
 

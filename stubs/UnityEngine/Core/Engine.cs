@@ -38,12 +38,15 @@ namespace UnityHost
         public static readonly List<string> Log = new List<string>();
         /// <summary>Exceptions thrown by game code (Unity logs them and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
+        /// <summary>The project's Script Execution Order: a script's Start and updates run before those of higher orders
+        /// (default 0); scripts of one order keep the order they were loaded in.</summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
         public static void Reset()
         {
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             foreach (var c in coroutines) c.done = true;
-            objects.Clear(); behaviours.Clear(); assets.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); scenes.Clear();
+            objects.Clear(); behaviours.Clear(); assets.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); scenes.Clear(); ExecutionOrder.Clear();
             pendingScene = null; active = default; fixedAccum = 0; fixedStep = 0; inFixed = false;
             OnFrame = null; QuitRequested = false; Log.Clear(); Exceptions.Clear();
             Time.Reset(); Input.Reset(); ComponentsState.Reset(); PlayerPrefs.ResetCache(); Resources.ResetCache(); UnityEngine.Random.InitState(0);
@@ -132,16 +135,18 @@ namespace UnityHost
         {
             for (int pass = 0; pass < 10; pass++)
             {
-                var todo = behaviours.Where(b => b.awoken && !b.started && b.enabledField && !b.destroyed && b.gameObject.Live).ToList();
+                var todo = InOrder(behaviours.Where(b => b.awoken && !b.started && b.enabledField && !b.destroyed && b.gameObject.Live)).ToList();
                 if (todo.Count == 0) return;
                 foreach (var b in todo)
                     if (!b.started && b.enabledField && !b.destroyed && b.gameObject.Live) { b.started = true; Messages.Call(b, "Start"); }
             }
         }
 
+        static IEnumerable<MonoBehaviour> InOrder(IEnumerable<MonoBehaviour> bs) => bs.OrderBy(b => ExecutionOrder.TryGetValue(b.GetType(), out int o) ? o : 0);
+
         static void Tick(string method)
         {
-            foreach (var b in behaviours.ToArray())
+            foreach (var b in InOrder(behaviours).ToArray())
                 if (b.started && b.enabledField && !b.destroyed && b.gameObject.Live && Messages.Find(b.GetType(), method, 0) is MethodInfo m)
                     Invoke(b, m, null);
         }
