@@ -372,7 +372,6 @@ public class MapManager : MonoBehaviour
         PowerIcon[] powers = shopManager.GetComponentsInChildren<PowerIcon>();
         int power = System.Array.FindIndex(powers, p => p.name == savedData.slotFields.lastSelectedPower);
         int move = Utils.MenuDown() ? 1 : Utils.MenuUp() ? -1 : 0;
-        Button buy = mainMenu.transform.Find("LichtShop/RightSide/BuyMobile/BuyCostMenu/Buy").GetComponent<Button>();
         if (selected == null)
         {
             BackToLeftSidePad();
@@ -399,6 +398,7 @@ public class MapManager : MonoBehaviour
         }
         else if (InputManager.ActiveDevice.Action1.WasPressed)
         {
+            Button buy = mainMenu.transform.Find("LichtShop/RightSide/BuyMobile/BuyCostMenu/Buy").GetComponent<Button>();
             if (selected != buy.gameObject)
             {
                 shopManager.SelectBuyPad();

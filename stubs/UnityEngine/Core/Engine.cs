@@ -39,7 +39,7 @@ namespace UnityHost
         /// <summary>Exceptions thrown by game code (Unity logs them and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>The project's Script Execution Order: a script's Start and updates run before those of higher orders
-        /// (default 0); scripts of one order keep the order they were loaded in.</summary>
+        /// (default 0); scripts of one order keep the order they were loaded in. Set before the scenes load.</summary>
         public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
         public static void Reset()
@@ -135,18 +135,26 @@ namespace UnityHost
         {
             for (int pass = 0; pass < 10; pass++)
             {
-                var todo = InOrder(behaviours.Where(b => b.awoken && !b.started && b.enabledField && !b.destroyed && b.gameObject.Live)).ToList();
+                var todo = behaviours.Where(b => b.awoken && !b.started && b.enabledField && !b.destroyed && b.gameObject.Live).ToList();
                 if (todo.Count == 0) return;
                 foreach (var b in todo)
                     if (!b.started && b.enabledField && !b.destroyed && b.gameObject.Live) { b.started = true; Messages.Call(b, "Start"); }
             }
         }
 
-        static IEnumerable<MonoBehaviour> InOrder(IEnumerable<MonoBehaviour> bs) => bs.OrderBy(b => ExecutionOrder.TryGetValue(b.GetType(), out int o) ? o : 0);
+        static int OrderOf(MonoBehaviour b) => ExecutionOrder.TryGetValue(b.GetType(), out int o) ? o : 0;
+
+        /// <summary>Keeps the behaviours in the Script Execution Order (then in load order), the order Start and the updates run in.</summary>
+        internal static void AddBehaviour(MonoBehaviour b)
+        {
+            int i = behaviours.Count;
+            while (i > 0 && OrderOf(behaviours[i - 1]) > OrderOf(b)) i--;
+            behaviours.Insert(i, b);
+        }
 
         static void Tick(string method)
         {
-            foreach (var b in InOrder(behaviours).ToArray())
+            foreach (var b in behaviours.ToArray())
                 if (b.started && b.enabledField && !b.destroyed && b.gameObject.Live && Messages.Find(b.GetType(), method, 0) is MethodInfo m)
                     Invoke(b, m, null);
         }
@@ -467,16 +475,14 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        /// <summary>The device's language: GAME_LOCALE (e.g. "pt_BR"), else this machine's language as the program started.</summary>
+        /// <summary>The language of the device's locale (the one PreciseLocale reads: GAME_LOCALE, else this machine's).</summary>
         public static SystemLanguage systemLanguage
         {
             get
             {
-                string id = Environment.GetEnvironmentVariable("GAME_LOCALE");
                 CultureInfo c;
-                try { c = string.IsNullOrEmpty(id) ? CultureInfo.InstalledUICulture : CultureInfo.GetCultureInfo(id.Replace('_', '-')); }
+                try { c = CultureInfo.GetCultureInfo(PreciseLocale.GetLanguageID().Replace('_', '-')); }
                 catch (CultureNotFoundException) { return SystemLanguage.Unknown; }
-                if (c.Name == "") return SystemLanguage.English;
                 if (c.TwoLetterISOLanguageName == "zh") return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
                 var n = (c.IsNeutralCulture ? c : c.Parent).EnglishName.Split(' ')[0];
                 return Enum.TryParse(n, out SystemLanguage l) ? l : SystemLanguage.Unknown;

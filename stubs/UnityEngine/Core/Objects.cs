@@ -105,7 +105,7 @@ namespace UnityEngine
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this; components.Add(c);
-            if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
+            if (c is MonoBehaviour mb) Engine.AddBehaviour(mb);
             c.OnAdded();
             if (c is MonoBehaviour) Engine.Refresh(c);
             return c;
@@ -496,7 +496,7 @@ namespace UnityEngine
                 var n = (Component)Activator.CreateInstance(c.GetType(), true);
                 n.go = g; g.components.Add(n); map[c] = n; pairs.Add((c, n));
                 if (c is Behaviour b) ((Behaviour)n).enabledField = b.enabledField;
-                if (n is MonoBehaviour mb) Engine.behaviours.Add(mb);
+                if (n is MonoBehaviour mb) Engine.AddBehaviour(mb);
             }
             foreach (var k in src.tr.children)
             {
