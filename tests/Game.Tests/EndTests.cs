@@ -100,7 +100,7 @@ public class EndTests : GameTest
         Assert.Equal(("1.1", score, 3), (record.name, record.highscore, record.maxMedal));
         Assert.Contains("^levelToUnlock^:^1.2^", CloudOnce.CloudVariables.SaveJson1);
 
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space); Engine.Step();
+        Press(KeyCode.Space);
         Assert.False(On("EndMenu/End/Background"));             // the filled copy takes its place at once
         var copy = Find("EndMenu/End/Background(Clone)").transform;
         Assert.Equal(score.ToString("D7"), string.Concat(Enumerable.Range(0, 7).Select(i => copy.Find("Points/n" + i).GetComponent<Text>().text)));
@@ -249,7 +249,7 @@ public class EndTests : GameTest
         EndNow();
         Assert.Equal(new[] { "GAME_END_RQ_PLUS" }, CloudOnce.Cloud.Achievements.Unlocked.Where(a => a.StartsWith("GAME_END")));
         Assert.Equal("", Active.slotFields.levelToUnlockPlus);                      // no level after the last
-        Engine.PressKey(KeyCode.Space); Engine.Step(); Engine.ReleaseKey(KeyCode.Space); Engine.Step();   // skip to the buttons
+        Press(KeyCode.Space);   // skip to the buttons
         Engine.Click(Find("EndMenu/End/Background(Clone)/MapButton"));
         Engine.StepSeconds(5f);
         Assert.Equal("Story", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);

@@ -17,10 +17,7 @@ public class EnemyTests : GameTest
         Vector3 before = head.position;
         Engine.Step();
         Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f) + Vector3.up * above;
-        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;
-        Throw((angle - SpearAngle()) / 0.125f);
+        Throw((AngleFrom(aim, target) - SpearAngle()) / 0.125f);
         Engine.StepSeconds(0.3f);
     }
 

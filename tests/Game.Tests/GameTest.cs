@@ -109,10 +109,8 @@ public abstract class GameTest : IDisposable
         Vector3 before = head.position;
         Engine.Step();
         Vector3 target = head.position + (head.position - before) * 60f * (0.8f + (head.position.x - aim.x) / 1500f);
-        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f), disc = dx * dx - 4f * k * (dy + k);
-        if (dx < 20f || disc < 0f) { Engine.StepSeconds(0.2f); return; }
-        float angle = Mathf.Atan((dx - Mathf.Sqrt(disc)) / (2f * k)) * Mathf.Rad2Deg;   // the spear's parabola through the head
+        float angle = target.x > aim.x ? AngleFrom(aim, target) : float.NaN;            // the spear's parabola through the head
+        if (float.IsNaN(angle)) { Engine.StepSeconds(0.2f); return; }
         Throw((angle - SpearAngle()) / 0.125f);
         Engine.StepSeconds(0.3f);
     }

@@ -144,14 +144,14 @@ public class LevelTests : GameTest
     {
         StartLevel("1.1");
         Engine.StepSeconds(2f);
-        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Press(KeyCode.Escape);
         Assert.True(GM.Instance.isPaused());
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("Finish the level", Find("EndMenu/Pause/Background/Frame/Objectives/1/Text").GetComponent<Text>().text);
         var zombie = Wave()[0].transform.position;
         Engine.StepSeconds(1f);
         Assert.Equal(zombie, Wave()[0].transform.position);
-        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Press(KeyCode.Escape);
         Assert.False(GM.Instance.isPaused());
         Assert.Null(GameObject.Find("EndMenu/Pause/Background"));
 

@@ -142,7 +142,7 @@ public class LichtBossTests : GameTest
         {
             StepUntil(() => prompt.activeSelf, 15f);
             Assert.True(prompt.activeSelf);                     // the hero's kill freezes until the player strikes
-            Engine.PressKey(KeyCode.JoystickButton0); Engine.Step(); Engine.ReleaseKey(KeyCode.JoystickButton0); Engine.Step();
+            Press(KeyCode.JoystickButton0);
             Assert.False(prompt.activeSelf);
         }
         StepUntil(() => end.enabled, 10f);

@@ -287,7 +287,7 @@ public class MapTests : GameTest
         OpenMap();
         OpenShop();
         Assert.Null(GameObject.Find("Main Menu/PromptBack"));
-        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Press(KeyCode.Escape);
         Assert.False(ShopManager.isActive);
         Click("Main Menu/PromptBack/Back");
         Engine.StepSeconds(1.1f);

@@ -12,13 +12,12 @@ public class MenuTests : GameTest
 {
     const string M = "Canvas/Menu/", Mobile = M + "Menu_SettingsMobile/";
 
-    static void Key(KeyCode k) { Engine.PressKey(k); Engine.Step(); Engine.ReleaseKey(k); Engine.Step(); }
     static string TextAt(string path) => Find(path).GetComponent<Text>().text;
     static GameObject Selected => Object.FindObjectOfType<EventSystem>().currentSelectedGameObject;
     static bool Active(string path) => GameObject.Find(path) != null;
 
     /// <summary>The menu after a key at the title screen.</summary>
-    static void Start(KeyCode k = KeyCode.Space) { Load("Menu"); Key(k); Engine.StepSeconds(1f); }
+    static void Start(KeyCode k = KeyCode.Space) { Load("Menu"); Press(k); Engine.StepSeconds(1f); }
 
     [Fact]
     public void AnyKeyAtTheTitleOpensTheMainMenuWithNewGameSelected()
@@ -179,14 +178,14 @@ public class MenuTests : GameTest
         Assert.Same(Find(M + "Menu_Main/NewGame/Button"), Selected);
 
         Engine.StepSeconds(0.5f);
-        Key(KeyCode.Escape);
+        Press(KeyCode.Escape);
         Assert.True(Active("Canvas/QuitConfirmationPopup"));
         Click("Canvas/QuitConfirmationPopup/Message/No");
         Engine.StepSeconds(0.3f);
         Assert.False(Active("Canvas/QuitConfirmationPopup"));
 
         Engine.StepSeconds(0.2f);   // back is ignored for 0.5 s after each back press
-        Key(KeyCode.Escape);
+        Press(KeyCode.Escape);
         Click("Canvas/QuitConfirmationPopup/Message/Yes");
         Assert.True(Engine.QuitRequested);
     }
@@ -197,9 +196,9 @@ public class MenuTests : GameTest
         Start(KeyCode.JoystickButton0);   // a pad button: pad mode
         Click(M + "Menu_Settings/Controls/Button");
         Assert.True(Active(M + "Menu_Controls"));
-        Key(KeyCode.JoystickButton1);   // B: back
+        Press(KeyCode.JoystickButton1);   // B: back
         Engine.StepSeconds(0.6f);
-        Key(KeyCode.JoystickButton0);   // A on the selection back in the settings
+        Press(KeyCode.JoystickButton0);   // A on the selection back in the settings
         Assert.False(Active(M + "Menu_Slot"));
         Assert.True(Active(M + "Menu_Controls"));
     }
@@ -210,10 +209,10 @@ public class MenuTests : GameTest
         Start(KeyCode.JoystickButton0);
         Click(M + "Menu_Main/Leaderboards/Button");
         const string option = M + "Menu_Leaderboards/LevelSelect/Option";
-        Key(KeyCode.JoystickButton12);   // d-pad left
+        Press(KeyCode.JoystickButton12);   // d-pad left
         Assert.Equal("LEVEL 13", TextAt(option));
-        Key(KeyCode.JoystickButton13);
-        Key(KeyCode.JoystickButton13);
+        Press(KeyCode.JoystickButton13);
+        Press(KeyCode.JoystickButton13);
         Assert.Equal("LEVEL 2", TextAt(option));
     }
 

@@ -36,7 +36,6 @@ public class PowerTests : GameTest
         Engine.StepSeconds(2f);
     }
 
-    static void Key(KeyCode k) { Engine.PressKey(k); Engine.Step(); Engine.ReleaseKey(k); Engine.Step(); }
 
     static Enemy[] Wave() => NewSpawnManager.NSM.enemiesTransform.GetComponentsInChildren<Enemy>(true);
 
@@ -57,21 +56,21 @@ public class PowerTests : GameTest
         var wave = Wave();
         StepUntil(() => wave[0].gameObject.activeSelf && wave[0].transform.position.x < 400f, 10);
         Throw(60f); Engine.StepSeconds(0.15f);
-        Key(KeyCode.A);                                   // the attack slot: the spear in flight splits in three
+        Press(KeyCode.A);                                   // the attack slot: the spear in flight splits in three
         Assert.Equal(1f, Fill(0));
         StepUntil(() => wave[1].gameObject.activeSelf, 5);
-        Key(KeyCode.S);                                   // the uber slot: the ray sweeps the stage
+        Press(KeyCode.S);                                   // the uber slot: the ray sweeps the stage
         Engine.StepSeconds(0.7f);
         Assert.True(wave[0].isDead && wave[1].isDead);
         Assert.Equal("cooldown", Slot(1).state);
-        Key(KeyCode.S);                                   // cooling down: nothing comes out
+        Press(KeyCode.S);                                   // cooling down: nothing comes out
         Assert.Null(GameObject.Find("LichtRay"));
         Engine.StepSeconds(6.3f);
         Assert.Equal(0.77f, Fill(1), 1);                  // 7 of the ray's 30 s gone, the overlay shrinks with them
         Assert.Equal("ready", Slot(0).state);             // the attack's 7 s are over: its slot flashes ready
         Assert.Equal(0f, Fill(0));
         Assert.True(Find("HUD/PlayerBar/SmallBar/Powerup 0/CooldownParticles").GetComponent<ParticleSystem>().isPlaying);
-        Key(KeyCode.D);                                   // the defence slot: a 5 s shield, then its 25 s cooldown
+        Press(KeyCode.D);                                   // the defence slot: a 5 s shield, then its 25 s cooldown
         Assert.Equal("usage", Slot(2).state);
         Assert.Equal(0f, Fill(2));
         var blink = Find("HUD/PlayerBar/SmallBar/Powerup 2/OverlayBlink").GetComponent<Image>();
@@ -101,7 +100,7 @@ public class PowerTests : GameTest
         var first = Wave()[0];
         StepUntil(() => first.gameObject.activeSelf && first.transform.position.x < whenAt, 20);
         if (power == "Multiplikation" || power == "LichtHammer") { Throw(60f); Engine.StepSeconds(0.15f); }
-        Key(key);
+        Press(key);
         int slot = key == KeyCode.A ? 0 : key == KeyCode.S ? 1 : 2;
         Assert.NotEqual("ready", Slot(slot).state);
         if (power == "Multiplikation") Assert.Equal(3, Count<BulletMovement>());        // the spear split in three
@@ -132,7 +131,7 @@ public class PowerTests : GameTest
     {
         Equip((power, 1));
         StartLevel("1.1");
-        Key(key);
+        Press(key);
         var blur = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.MotionBlur>();
         if (power == "SuperHeiss")
         {
@@ -170,7 +169,7 @@ public class PowerTests : GameTest
         StartLevel("1.1");
         var first = Wave()[0];
         StepUntil(() => first.gameObject.activeSelf && first.enemySkeleton != null && first.transform.position.x < Camera.main.transform.position.x + 400f, 20);
-        Key(KeyCode.S);
+        Press(KeyCode.S);
         Engine.StepSeconds(6f);
         Assert.True(first.isDead);
         Assert.True(GM.Instance.getStageScore() >= 100);
@@ -208,10 +207,7 @@ public class PowerTests : GameTest
     static void ThrowAt(Vector3 target)
     {
         var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f);
-        float angle = Mathf.Atan((dx - Mathf.Sqrt(dx * dx - 4f * k * (dy + k))) / (2f * k)) * Mathf.Rad2Deg;
-        Throw((angle - SpearAngle()) / 0.125f);
+        Throw((AngleFrom(aim, target) - SpearAngle()) / 0.125f);
     }
 
     static string Tag(int target) => Find("StartPointsAtStage/TrispeerTotem/TotemFollower/Target" + target).tag;
@@ -226,7 +222,7 @@ public class PowerTests : GameTest
         slot.slot = 1; slot.gender = "Male";
         Load("Level_1.1");
         Engine.StepSeconds(0.5f);
-        Key(KeyCode.Space);
+        Press(KeyCode.Space);
     }
 
     [Fact]
@@ -238,7 +234,7 @@ public class PowerTests : GameTest
         Assert.NotNull(GameObject.Find("StartPointsAtStage/Tutorial/Aim + Shooting"));
         Assert.Equal("TutorialTarget", Tag(1));
         Assert.Equal(0, Count<Enemy>());                   // no walkers during the tutorial
-        Key(KeyCode.Space);                                // no skip before the triple spear
+        Press(KeyCode.Space);                                // no skip before the triple spear
         Assert.True(GM.Instance.getTutorial());
         ThrowAt(Target(2)); Engine.StepSeconds(1.5f);      // out of order: the second target is not lit yet
         Assert.Equal("TutorialTarget", Tag(1));
@@ -251,7 +247,7 @@ public class PowerTests : GameTest
         Engine.StepSeconds(1f);
         Assert.Equal(new[] { "TutorialTarget", "TutorialTarget", "TutorialTarget" }, new[] { Tag(1), Tag(2), Tag(3) });
         ThrowAt(Target(2)); Engine.Step(8);
-        Key(KeyCode.A);                                    // the triple spear hits the lit totem
+        Press(KeyCode.A);                                    // the triple spear hits the lit totem
         Assert.Equal(3, Object.FindObjectsOfType<BulletMovement>().Count(b => b.state == "flight"));
         Engine.StepSeconds(1.5f);
         Assert.True(SpawnSystem.SS.skipEnabled);
@@ -263,7 +259,7 @@ public class PowerTests : GameTest
         Engine.StepSeconds(1.5f);
         Assert.NotNull(GameObject.Find("StartPointsAtStage/Tutorial/End msg"));
         Engine.StepSeconds(3.2f);
-        Key(KeyCode.Space);                                // the end message may be skipped after 3 s
+        Press(KeyCode.Space);                                // the end message may be skipped after 3 s
         Assert.False(GM.Instance.getTutorial());
         Assert.Null(GameObject.Find("StartPointsAtStage/TrispeerTotem"));
         Assert.Equal(0, GM.Instance.getStageScore());
@@ -292,9 +288,7 @@ public class PowerTests : GameTest
     static void PadThrowAt(Vector3 target)
     {
         var aim = Find("Player/AimAnimation/SpeerFollower/SpeerAim").transform.position;
-        float dx = target.x - aim.x - 25f, dy = target.y - aim.y;
-        float k = 10f * dx * dx / (2f * 150f * 150f);
-        float turn = Mathf.Atan((dx - Mathf.Sqrt(dx * dx - 4f * k * (dy + k))) / (2f * k)) * Mathf.Rad2Deg - SpearAngle();
+        float turn = AngleFrom(aim, target) - SpearAngle();
         Engine.PressKey(KeyCode.JoystickButton0); Engine.Step();
         for (; Mathf.Abs(turn) > 0.01f; turn -= Mathf.Clamp(turn, -2.5f, 2.5f)) { Engine.SetAxis("Vertical", Mathf.Clamp(turn / 2.5f, -1f, 1f)); Engine.Step(); }
         Engine.SetAxis("Vertical", 0f);
@@ -320,7 +314,7 @@ public class PowerTests : GameTest
         Engine.StepSeconds(6f);                            // the triple spear panel's seven fades
         Assert.Equal(1f, Alpha("Trispeer/Step3").a, 2);
         PadThrowAt(Target(2)); Engine.Step(8);
-        Key(KeyCode.JoystickButton2);                      // X: the triple spear
+        Press(KeyCode.JoystickButton2);                      // X: the triple spear
         Engine.StepSeconds(2.5f);
         Assert.Null(GameObject.Find("StartPointsAtStage/Tutorial/TutorialGamePad/Trispeer"));
         Assert.Null(GameObject.Find("StartPointsAtStage/Tutorial/Sensitivity"));
@@ -339,14 +333,14 @@ public class PowerTests : GameTest
         StartLevel("1.1");
         var wave = Wave();
         StepUntil(() => wave[0].gameObject.activeSelf && wave[0].transform.position.x < -100f, 20);
-        Key(KeyCode.D);                                    // a 9 s wall takes the whole first wave
+        Press(KeyCode.D);                                    // a 9 s wall takes the whole first wave
         StepUntil(() => GM.Instance.getStageId() == 2, 25);
         Assert.Equal(2, GM.Instance.getStageId());
         Engine.StepSeconds(1f);
         Assert.Equal("ready", Slot(2).state);              // its 21 s cooldown is cut short by the stage's end
         Assert.Equal(0f, Fill(2));
 
-        Key(KeyCode.D);
+        Press(KeyCode.D);
         StepUntil(() => GM.Instance.getState() == GM.States.death, 30);
         Engine.StepSeconds(1f);
         Click("HUD/Revenge");
@@ -366,7 +360,7 @@ public class PowerTests : GameTest
         if (pad) PlayerPrefs.SetString("controller", "GAMEPAD");
         Equip(("LichtGun", 1), ("LichtColumn", 1), ("LichtPunkte", 1));
         StartLevel("1.1");
-        if (pad) Key(KeyCode.JoystickButton2);
+        if (pad) Press(KeyCode.JoystickButton2);
         else
         {
             Engine.Touch(new Vector2(1500, 500), TouchPhase.Began, 0); Engine.Step();
@@ -375,7 +369,7 @@ public class PowerTests : GameTest
         }
         Assert.Equal("usage", Slot(0).state);              // the gun fires
         Engine.StepSeconds(2.5f);
-        if (pad) Key(KeyCode.JoystickButton3);
+        if (pad) Press(KeyCode.JoystickButton3);
         else
         {
             var p = new Vector2(1500, 200);
@@ -386,7 +380,7 @@ public class PowerTests : GameTest
         Assert.Equal("cooldown", Slot(1).state);
         Engine.Step(2);
         Assert.NotNull(GameObject.Find("LichtColumn"));
-        if (pad) Key(KeyCode.JoystickButton1);
+        if (pad) Press(KeyCode.JoystickButton1);
         else
         {
             Vector2 hero = Camera.main.WorldToScreenPoint(Find("Player/DefenceCollider").GetComponent<Collider2D>().bounds.center);
@@ -414,7 +408,7 @@ public class PowerTests : GameTest
         Assert.Equal("disabled", Slot(2).state);
         Engine.StepSeconds(2f);
         Assert.Equal(1f, Fill(2));                         // the overlay stays full
-        Key(KeyCode.S);
+        Press(KeyCode.S);
         Assert.Null(GameObject.Find("LichtRay"));
     }
 }

@@ -103,7 +103,7 @@ public class SaveTests : GameTest
 
     static void Back()
     {
-        Engine.PressKey(KeyCode.Escape); Engine.Step(); Engine.ReleaseKey(KeyCode.Escape); Engine.Step();
+        Press(KeyCode.Escape);
         Engine.StepSeconds(0.5f);
     }
 
