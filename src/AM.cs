@@ -800,12 +800,12 @@ public class AM : MonoBehaviour
 	}
 
 	public void CheckArtifacts () {
+		artifactsFound.Clear();
 		foreach(Artifact artifact in artifacts) {
 			CheckArtifact (artifact);
 		}
 
-		// Sorted by adjusted rank; CheckArtifacts adds again on each call, so repeated calls can
-		// list an artifact twice.
+		// Sorted by adjusted rank; the list is rebuilt on each call.
 		artifactsFound = artifactsFound.OrderBy(x=>x.rankAdjusted).ToList();
 	}
 
