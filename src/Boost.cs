@@ -28,7 +28,7 @@ public class Boost : Opponent {
 		this.boostAnimation.state.Complete += Complete;
 		GM.Instance.setBoostOnStage();
 
-		// Stage 3.2_2 does not count it as an obstacle, yet BoostHit always decrements the count.
+		// Stage 3.2_2 does not count it as an obstacle, so BoostHit does not decrement the count there.
 		if(Utils.CurrentLevelStage() != "3.2_2"){
 			GM.Instance.increaseActiveObstacles();
 		}
@@ -57,7 +57,9 @@ public class Boost : Opponent {
 		// DESTROY AFTER ANIMATION
 		Destroy(gameObject, 2.5f);
 
-		GM.Instance.decreaseActiveObstacles();
+		if(Utils.CurrentLevelStage() != "3.2_2"){
+			GM.Instance.decreaseActiveObstacles();
+		}
 	}
 
 	// COMPLETE
