@@ -953,7 +953,9 @@ public class BulletCollision : MonoBehaviour {
 		}
 		else if(collisionObject.tag == "LichtBossPlayer") {
 			collisionObject.transform.parent.SendMessage("LichtBossPlayerHit");
-			ReleaseTrail();
+			if(!bulletMovement.lichtRein){
+				ReleaseTrail();
+			}
 			// A bullet reaching the LichtBoss player is removed at once, with no result, score or
 			// hit data.
 			Destroy(gameObject);
