@@ -152,13 +152,13 @@ public class EyeRay : MonoBehaviour
         // units away.
         RaycastHit2D hit = Physics2D.Raycast(startPoint.position, normDir, 3000, 17);
 
-        // If nothing is hit, the collider is null and the end point is the zero vector.
+        // If nothing is hit, the collider is null and the beam ends at its full 3000 units.
         CheckShield(hit.collider);
         
         // setting ray lengh to get target!!
         if (laserEnabled)
         {
-            laserHit.position = hit.point;
+            laserHit.position = hit.collider != null ? (Vector3)hit.point : startPoint.position + normDir * 3000;
             lineRenderer.SetPosition(0, startPoint.position);
             lineRenderer.SetPosition(1, laserHit.position);
         }
