@@ -40,8 +40,7 @@ public class EyeRocket : MonoBehaviour
         rocketSmokeEmitter = transform.Find("RocketSmoke").gameObject;
         rocketFireEmitter = transform.Find("RocketFire").gameObject;
 
-        // Every rocket raises the active obstacle count. Only SelfExplode lowers it again, and
-        // Explode does not.
+        // Every rocket raises the active obstacle count. Explode and SelfExplode lower it again.
         GM.Instance.increaseActiveObstacles();
     }
 
@@ -64,6 +63,8 @@ public class EyeRocket : MonoBehaviour
         rocketFireEmitter.transform.parent = null;
         rocketSmokeEmitter.transform.parent = null;
         Destroy(gameObject);
+
+        GM.Instance.decreaseActiveObstacles();
     }
 
     //Explosion in place if missile leave screen
