@@ -114,14 +114,14 @@ public class LevelManager_6x1 : LevelManager {
         // Lifts the bridge 300 units over 2.5 s. The x shake repeats 17 times at 0.11 s each,
         // about 1.9 s, and runs during the rise.
         LeanTween.moveY(bridge.gameObject, bridge.transform.position.y + 300, 2.5f).setDelay(delay);
-        LeanTween.moveX(bridge.gameObject, 2f, 0.11f).setDelay(delay).setEase(LeanTweenType.easeShake).setRepeat(17);
+        LeanTween.moveX(bridge.gameObject, bridge.transform.position.x + 2f, 0.11f).setDelay(delay).setEase(LeanTweenType.easeShake).setRepeat(17);
 
         if (withLower) {
             float lowerDelay = 3.5f;
             // The lowering target is the y read at call time, so the bridge ends where it started,
             // 3.5 s after the rise began.
             LeanTween.moveY(bridge.gameObject, bridge.transform.position.y, 2.5f).setDelay(delay + lowerDelay);
-            LeanTween.moveX(bridge.gameObject, 2f, 0.11f).setDelay(delay + lowerDelay).setEase(LeanTweenType.easeShake).setRepeat(17);
+            LeanTween.moveX(bridge.gameObject, bridge.transform.position.x + 2f, 0.11f).setDelay(delay + lowerDelay).setEase(LeanTweenType.easeShake).setRepeat(17);
         }
     }
 
