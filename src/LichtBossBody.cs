@@ -933,6 +933,10 @@ public class LichtBossBody : LichtBoss {
 
 		yield return new WaitForSeconds(rotationTime);	
 
+		if(!isLaserAttack) {
+			yield break;
+		}
+
 		LaserEnabled(true);
 
 		// The sweep has no end of its own; it stops when a hit cancels the tweens or when
