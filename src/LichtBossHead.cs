@@ -20,6 +20,7 @@ public class LichtBossHead : LichtBoss {
 	LichtBoss lichtBoss;
 
 	int hitPointAttacks = 0;
+	bool reverseRunning = false;
 	public string lastAttack;
 	/// <summary>
 	/// Successor of each attack; a key missing here would make the lookup in AttackExecutionSystem
@@ -221,6 +222,7 @@ public class LichtBossHead : LichtBoss {
 		float movementTime = 1.5f;
 		float movementTimeBack = 1.5f;
 		float rotationTime = .5f;
+		reverseRunning = true;
 
 		LeanTween.moveX (gameObject, laserHeadTransform.position.x, movementTime).setEase (LeanTweenType.easeInOutSine);
 		// Starts the half-turn 0.25 s before the move ends, so it is half done when the head
@@ -241,6 +243,7 @@ public class LichtBossHead : LichtBoss {
 			LeanTween.rotateZ (gameObject, startHeadTransform.eulerAngles.z, rotationTime).setEase (LeanTweenType.easeInSine);
 		}
 		yield return new WaitForSeconds (rotationTime);
+		reverseRunning = false;
 
 		// In the "additionalLaser" case the cycle is taken up again through LaserColliderHitHead
 		// instead.
@@ -371,7 +374,7 @@ public class LichtBossHead : LichtBoss {
 		Utils.FVO ("6 boss hitpoint");
 		headSkeleton.state.SetAnimation (0, "head hit", false);
 		// A hit during the reverse pass, with hits left, interrupts it with the extra laser.
-		if (lastAttack == "reverse" && hitsOverall > 0) {
+		if (lastAttack == "reverse" && reverseRunning && hitsOverall > 0) {
 			StartCoroutine (AdditionalLaserAttack ());
 		}
 		// Final hit: the head moves out for 1 s, is destroyed when the move ends, and the stage
