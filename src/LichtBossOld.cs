@@ -56,6 +56,7 @@ public class LichtBossOld : MonoBehaviour
     Transform instantiatePowerBall;
     string lastAttack;
     bool randomAttack;
+    bool isReverseMoving;
     int hitPointAttacks;
     /// <summary>
     /// Maps the last attack to the next one. A key not listed here throws KeyNotFoundException in
@@ -411,12 +412,13 @@ public class LichtBossOld : MonoBehaviour
             }
         }
 
-        // When both switches are hit, the hatch opens for 3 s. The 4 s reset set by the second
-        // switch hit is still pending, though LichtBossHit cancels it.
+        // When both switches are hit, the hatch opens for 3 s. Any pending 4 s reset is cancelled
+        // first, so only the 3 s reset closes the hatch.
         if (isSwitchHit1 && isSwitchHit2)
         {
             EnableBodyCollider(hatch);
             float disableTime = 3f;
+            CancelInvoke("DisableAllColliders");
             Invoke("DisableAllColliders", disableTime);
         }
     }
@@ -470,7 +472,7 @@ public class LichtBossOld : MonoBehaviour
         HUD.Instance.LifeBarDecrease(1f / hitsOverallMax);
         // The end of part 1: remaining equals max minus part1. Because the test is for equality,
         // it fires exactly once as the count passes that value.
-        if (hitsOverall == hitsOverallMax - hitsOverallPart1)
+        if (phase == 2 && hitsOverall == hitsOverallMax - hitsOverallPart1)
         {
             // Stops the body's movement and head tweens so FirstRoutine steps and rotations don't
             // carry over into part 2.
@@ -516,7 +518,7 @@ public class LichtBossOld : MonoBehaviour
             StartCoroutine(RoutineCollliderChange(waitTime));
             StartCoroutine(SecondRoutine());
         }
-        else if (hitsOverall == hitsOverallMax - hitsOverallPart1 - hitsOverallPart2)
+        else if (phase == 2 && hitsOverall == hitsOverallMax - hitsOverallPart1 - hitsOverallPart2)
         {
             part++;
             Debug.Log("aaa");
@@ -717,7 +719,7 @@ public class LichtBossOld : MonoBehaviour
         if (phase == 1)
         {
             Debug.Log(lastAttack);
-            if (lastAttack == "reverse")
+            if (lastAttack == "reverse" && isReverseMoving)
             {
                 StartCoroutine(AdditionalLaserAttack());
             }
@@ -953,6 +955,7 @@ public class LichtBossOld : MonoBehaviour
         float movementTime = 1.5f;
         float movementTimeBack = 1.5f;
         float rotationTime = 0.5f;
+        isReverseMoving = true;
         LeanTween.moveX(head, laserHeadTransform.position.x, movementTime).setEase(LeanTweenType.easeInOutSine);
         yield return new WaitForSeconds(movementTime - 0.5f * rotationTime);
 
@@ -971,6 +974,7 @@ public class LichtBossOld : MonoBehaviour
             LeanTween.rotateZ(head, startHeadTransform.eulerAngles.z, rotationTime).setEase(LeanTweenType.easeInSine);
         }
         yield return new WaitForSeconds(rotationTime);
+        isReverseMoving = false;
         if (lastAttack != "additionalLaser")
         {
             StartCoroutine(AttackExecutionSystem(attackTime));
