@@ -309,14 +309,14 @@ public class Loading : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys every GameObject except the ones named here and the main camera, whose GameObject
-    /// is not the Camera component, so the camera object is not spared by this check.
+    /// Destroys every GameObject except the ones named here and the GameObject of the main
+    /// camera.
     /// </summary>
     public void DeleteAllObjects()
     {
         foreach (GameObject go in FindObjectsOfType<GameObject>())
         {
-            if (go.name != "~LeanTween" && go.name != "ControllerManager" && go.name != "Loading" && go.name != "EndMenu" && go != Camera.main)
+            if (go.name != "~LeanTween" && go.name != "ControllerManager" && go.name != "Loading" && go.name != "EndMenu" && (Camera.main == null || go != Camera.main.gameObject))
             {
                 Destroy(go);
             }
