@@ -153,12 +153,13 @@ public class LocalizedText : MonoBehaviour
             }
             else
             {
-                // This compares a TMP asset with the legacy startFont field rather than
-                // startFontTMP.
-                if (lastFont != startFont)
+                // This compares the TMP asset with the recorded startFontTMP field.
+                if (lastFont != startFontTMP)
                 {
                     GetComponent<TextMeshProUGUI>().font = startFontTMP;
                 }
+
+                GetComponent<TextMeshProUGUI>().lineSpacing = startTMPSpacing;
             }
         }
 
@@ -184,10 +185,12 @@ public class LocalizedText : MonoBehaviour
             }
             else
             {
-                if (lastFont != startFont)
+                if (lastFont != startFontTMP)
                 {
                     GetComponent<TextMeshPro>().font = startFontTMP;
                 }
+
+                GetComponent<TextMeshPro>().lineSpacing = startTMPSpacing;
             }
         }
 
