@@ -55,8 +55,7 @@ public class PM : MonoBehaviour {
 			powerDuration = powerDuration*0.33f;
 		
 		// Level 0 means not owned, so that slot stays empty and later calls must check
-		// ContainsKey. The ResetCooldown calls in InitializePowerups index the slot directly and
-		// throw when the slot is empty.
+		// ContainsKey. The ResetCooldown calls in InitializePowerups check the slot first.
 		if(powerLevel > 0)
 			powerupData.Add(powerSlot, new Powerup(
 				powerName,
@@ -76,17 +75,20 @@ public class PM : MonoBehaviour {
 		
 		if(!string.IsNullOrEmpty(savedData.slotFields.equippedPowerAttack)) {
 			PowerSetup(savedData.slotFields.equippedPowerAttack, 0);
-			ResetCooldown(0);
+			if(powerupData.ContainsKey(0))
+				ResetCooldown(0);
 		}
 		
 		if(!string.IsNullOrEmpty(savedData.slotFields.equippedPowerUber)) {
 			PowerSetup(savedData.slotFields.equippedPowerUber, 1);
-			ResetCooldown(1);
+			if(powerupData.ContainsKey(1))
+				ResetCooldown(1);
 		}
 		
 		if(!string.IsNullOrEmpty(savedData.slotFields.equippedPowerDefence)){
 			PowerSetup(savedData.slotFields.equippedPowerDefence, 2);
-			ResetCooldown(2);
+			if(powerupData.ContainsKey(2))
+				ResetCooldown(2);
 		}
 	}
 	
