@@ -201,8 +201,8 @@ public class Pause : MonoBehaviour
             tempList.Add(map.gameObject);
         }
         // Resume is only in the cycle on pad and Controls only on mouse, matching which of them
-        // Start made visible. Controls is never assigned in this class, so the mouse branch relies
-        // on it being set elsewhere.
+        // Start made visible. Controls is never assigned in this class, so the mouse branch skips
+        // it while it is unset.
         if (ControllerManager.Instance.getPad())
         {
             if(resume.interactable)
@@ -210,7 +210,7 @@ public class Pause : MonoBehaviour
         }
         else
         {
-            if(controls.interactable)
+            if(controls != null && controls.interactable)
                 tempList.Add(controls.gameObject);
         }
 
@@ -404,7 +404,7 @@ public class Pause : MonoBehaviour
         {
             if (!focusStatus)
             {
-                if (!endMenu.enabled && !loadBackground.GetComponent<Loading>().objectivePause)
+                if (currentState == State.UnPaused && !endMenu.enabled && !loadBackground.GetComponent<Loading>().objectivePause)
                 {
                     OnPauseEnter();
                 }
