@@ -204,9 +204,9 @@ public class S_Locals : MonoBehaviour
                 continue;
             }
 
-            // Only the first min(child count, language count) languages get an entry, so a row
-            // with fewer children leaves later languages without the key.
-            for (int j = 0; j < Mathf.Min(locContent.ChildNodes.Count, languageKeys.Length); j++)
+            // Every language gets an entry; a language with no element in the row gets an empty
+            // string.
+            for (int j = 0; j < languageKeys.Length; j++)
             {
                 XmlNode savedNode = locContent.SelectSingleNode(languageKeys[j]);
 
