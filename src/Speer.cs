@@ -1116,9 +1116,9 @@ public class Speer : MonoBehaviour {
 	}
 
 	private void UsePowers() {
-		// The touch count selects the power: 2 fingers for attack, 3 for defence, 4 for uber.
-		// These checks run every frame the count holds.
-		if (Input.GetKeyDown ("a") || Input.touchCount == 2 || InputManager.ActiveDevice.Action3.WasPressed) {
+		// The touch count selects the power: 3 fingers for defence, 4 for uber; 2 fingers for
+		// attack are handled by TouchAttackPower. These checks run every frame the count holds.
+		if (Input.GetKeyDown ("a") || InputManager.ActiveDevice.Action3.WasPressed) {
 			if (PM.Instance.isPowerupEnabled (0)) {
 				UsePowerAttack ();
 			} else {
