@@ -235,9 +235,8 @@ public class TutorialTouch : MonoBehaviour {
 		fingerLeftSkeleton.state.SetAnimation(0, "touch", false);
 		fingerRightSkeleton.state.SetAnimation(0, "touch", false);
 		yield return new WaitForSeconds(touchTime);
-		StartCoroutine(CloseFingers(true)); // Fade out after being idle 6 seconds (or 6 sec+2*tap gesture)
-		// The repeat check runs 6 s after the fade-out starts, which is 4.5 s after CloseFingers
-		// resets the view (0.5 s fade plus 1 s wait).
+		StartCoroutine(CloseFingers(false)); // Fade out after being idle 6 seconds (or 6 sec+2*tap gesture)
+		// The repeat check runs 6 s after the fade-out starts.
 		Invoke("RepeatMultiplikationLearn", 6f);
 	}
 
@@ -246,6 +245,7 @@ public class TutorialTouch : MonoBehaviour {
 		// A pending Invoke still fires after the power is learned, but it does nothing.
 		if(!multiplikationLearned)
 		{
+			FingerAlpha(1f);
 			StartCoroutine(MultiplikationLearnRoutine());
 		}
 	}
