@@ -50,7 +50,7 @@ public class WurstZombie : Enemy
 
         // These stages are driven by the tweens above, so MovementLine is skipped there to avoid a
         // clash.
-        if (Utils.CurrentLevelStage() != "2.1_4" && Utils.CurrentLevelStage() != "3.1_2")
+        if (Utils.CurrentLevelStage() != "2.1_4" && Utils.CurrentLevelStage() != "3.1_2" && Utils.CurrentLevelStage() != "3.1_4")
             MovementLine();
 
         OnDeathStop();
