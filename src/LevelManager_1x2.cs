@@ -115,7 +115,7 @@ public class LevelManager_1x2 : LevelManager
 
         float bridgeTime = 2.5f;
         LeanTween.moveY(bridge, -281f, bridgeTime).setDelay(delay);
-        LeanTween.moveX(bridge, 2, 0.11f).setDelay(delay).setEase(LeanTweenType.easeShake).setRepeat(17);
+        LeanTween.moveX(bridge, bridge.transform.position.x + 2f, 0.11f).setDelay(delay).setEase(LeanTweenType.easeShake).setRepeat(17);
 
         StartCoroutine(PlayBridgeSound(bridgeTime + delay));
     }

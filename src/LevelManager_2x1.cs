@@ -198,7 +198,7 @@ public class LevelManager_2x1 : LevelManager {
 
 		// Shakes for the 2 s before MoveFloatingGround starts the 15 s spline ride; the 16 s end
 		// timer is 2 s short of that ride's finish.
-		LeanTween.moveX( floatingGround, 2f, 0.1f ).setDelay(0.5f).setEase( LeanTweenType.easeShake ).setRepeat( 15 );
+		LeanTween.moveX( floatingGround, floatingGround.transform.position.x + 2f, 0.1f ).setDelay(0.5f).setEase( LeanTweenType.easeShake ).setRepeat( 15 );
 		Invoke( "MoveFloatingGround", 2 );
 		StartCoroutine( HUD.Instance.EndCoroutine( 16f ) );
 	}
