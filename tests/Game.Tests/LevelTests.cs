@@ -144,7 +144,9 @@ public class LevelTests : GameTest
     {
         StartLevel("1.1");
         Engine.StepSeconds(2f);
+        var hudCamera = Find("HUD").GetComponent<Canvas>().worldCamera;
         Press(KeyCode.Escape);
+        Engine.Focus(false);                                // the window loses its focus while paused
         Assert.True(GM.Instance.isPaused());
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal("Finish the level", Find("EndMenu/Pause/Background/Frame/Objectives/1/Text").GetComponent<Text>().text);
@@ -154,6 +156,7 @@ public class LevelTests : GameTest
         Press(KeyCode.Escape);
         Assert.False(GM.Instance.isPaused());
         Assert.Null(GameObject.Find("EndMenu/Pause/Background"));
+        Assert.Equal(hudCamera, Find("HUD").GetComponent<Canvas>().worldCamera);
 
         Click("HUD/PlayerBar/PauseTouch");
         Click("EndMenu/Pause/Background/Frame/Reload");
