@@ -14,7 +14,7 @@ public class AM : MonoBehaviour
 	public float fastkillTimeDifference;
 
 	public TextAsset levelObjectivesJSON;
-	[HideInInspector]public JObject levelObjectivesData;
+	[HideInInspector]public JSONNode levelObjectivesData;
 	
 	private static AM _instance;
 	private bool isHeadshotCorourineRunning;

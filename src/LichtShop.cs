@@ -28,7 +28,7 @@ public class LichtShop : MonoBehaviour
 
     //PowerUpShop
     public TextAsset powerupShopJSON;
-    JObject powerupShop;
+    JSONNode powerupShop;
     
     string priceTag;
     Color enabledColor;

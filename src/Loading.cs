@@ -16,7 +16,7 @@ using SimpleJSON;
 public class Loading : MonoBehaviour
 {
     public TextAsset levelObjectivesJSON;
-    private JObject levelObjectivesData;
+    private JSONNode levelObjectivesData;
 
 
     private RectTransform loadPanel;
@@ -145,8 +145,8 @@ public class Loading : MonoBehaviour
         for (int i = 2; i <= 3; i++)
         {
             string objectiveType = Utils.GetObjectiveType(i.ToString(), this.isHardcore, this.isPlus);
-            JObject stage1Json = levelObjectivesData[sceneName.Split('_')[1]];
-            JObject objectiveJson = stage1Json[objectiveType];
+            JSONNode stage1Json = levelObjectivesData[sceneName.Split('_')[1]];
+            JSONNode objectiveJson = stage1Json[objectiveType];
             objectiveText = Utils.GetSilverGoldObjectiveLocal((string)objectiveJson);
 
             loadObjectives.transform.Find(i.ToString() + "/Text").GetComponent<Text>().text = objectiveText;

@@ -218,7 +218,7 @@ public class MapManager : MonoBehaviour
         Utils.FSound("button press");
         bool hardcore = savedData.slotFields.mode == "hardcore";
         bool plus = savedData.slotFields.isPlus;
-        JObject levelObjectives = JSON.Parse(loading.levelObjectivesJSON.text)[level];
+        JSONNode levelObjectives = JSON.Parse(loading.levelObjectivesJSON.text)[level];
 
         Transform objectives = records.transform.Find("Objectives");
         objectives.Find("1").GetComponent<Text>().text = Utils.GetBronzeObjectiveLocal(level);

@@ -11,7 +11,7 @@ public class PM : MonoBehaviour {
 	private SavedData savedData;
 	
 	public TextAsset powerupShopJSON;
-	public JObject powerupShop;
+	public JSONNode powerupShop;
 	public Dictionary<int, Powerup> powerupData = new Dictionary<int, Powerup>();
 	
 	public enum UberPowers { None, LichtRay, LichtColumn, LichtRein };

@@ -199,7 +199,7 @@ public static class Utils
         {
             return GetBronzeObjectiveLocal(CurrentLevel());
         }
-        JObject objective = AM.Instance.levelObjectivesData[CurrentLevel()][GetObjectiveType(n.ToString(), hardcore, plus)];
+        JSONNode objective = AM.Instance.levelObjectivesData[CurrentLevel()][GetObjectiveType(n.ToString(), hardcore, plus)];
         return GetSilverGoldObjectiveLocal(objective.Value);
     }
 

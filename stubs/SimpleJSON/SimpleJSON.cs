@@ -1,4 +1,4 @@
-// Stand-in for the SimpleJSON library: a recursive JSON parser whose nodes are all typed JObject, as the game names them.
+// Stand-in for the SimpleJSON library: a recursive JSON parser whose nodes are all typed JSONNode.
 // Numbers are kept as their source text (Value of 1.5 is "1.5"). A missing key gives a "missing" node: its Value is "",
 // AsInt/AsFloat are 0, indexing it gives another missing node and casting it to string gives null.
 using System;
@@ -8,20 +8,20 @@ using System.Text;
 
 namespace SimpleJSON
 {
-    public class JObject
+    public class JSONNode
     {
-        internal Dictionary<string, JObject> fields; // object
-        internal List<JObject> items;                // array
+        internal Dictionary<string, JSONNode> fields; // object
+        internal List<JSONNode> items;                // array
         internal string text;                        // string, number, true, false (null literal: text null)
         internal bool missing;
 
-        public JObject this[string key]
+        public JSONNode this[string key]
         {
             get
             {
-                JObject node;
+                JSONNode node;
                 if (fields != null && fields.TryGetValue(key, out node)) return node;
-                return new JObject { missing = true };
+                return new JSONNode { missing = true };
             }
         }
 
@@ -29,15 +29,15 @@ namespace SimpleJSON
         public int AsInt { get { double d; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : 0; } }
         public float AsFloat { get { float f; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f; } }
 
-        public static implicit operator string(JObject node) => node == null || node.missing ? null : node.Value;
+        public static implicit operator string(JSONNode node) => node == null || node.missing ? null : node.Value;
     }
 
     public static class JSON
     {
-        public static JObject Parse(string json)
+        public static JSONNode Parse(string json)
         {
             int i = 0;
-            JObject node = ParseValue(json, ref i);
+            JSONNode node = ParseValue(json, ref i);
             SkipWs(json, ref i);
             if (i != json.Length) throw new FormatException("JSON: unexpected text at " + i);
             return node;
@@ -52,14 +52,14 @@ namespace SimpleJSON
             i++;
         }
 
-        static JObject ParseValue(string s, ref int i)
+        static JSONNode ParseValue(string s, ref int i)
         {
             SkipWs(s, ref i);
             if (i >= s.Length) throw new FormatException("JSON: unexpected end");
             char c = s[i];
             if (c == '{')
             {
-                var node = new JObject { fields = new Dictionary<string, JObject>() };
+                var node = new JSONNode { fields = new Dictionary<string, JSONNode>() };
                 i++; SkipWs(s, ref i);
                 if (i < s.Length && s[i] == '}') { i++; return node; }
                 while (true)
@@ -76,7 +76,7 @@ namespace SimpleJSON
             }
             if (c == '[')
             {
-                var node = new JObject { items = new List<JObject>() };
+                var node = new JSONNode { items = new List<JSONNode>() };
                 i++; SkipWs(s, ref i);
                 if (i < s.Length && s[i] == ']') { i++; return node; }
                 while (true)
@@ -88,14 +88,14 @@ namespace SimpleJSON
                     return node;
                 }
             }
-            if (c == '"') return new JObject { text = ParseString(s, ref i) };
+            if (c == '"') return new JSONNode { text = ParseString(s, ref i) };
             int start = i;
             while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '-' || s[i] == '+' || s[i] == '.')) i++;
             string word = s.Substring(start, i - start);
-            if (word == "null") return new JObject();
+            if (word == "null") return new JSONNode();
             double d;
             if (word == "true" || word == "false" || double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
-                return new JObject { text = word };
+                return new JSONNode { text = word };
             throw new FormatException("JSON: unexpected '" + word + "' at " + start);
         }
 
