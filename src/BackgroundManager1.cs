@@ -49,11 +49,11 @@ public class BackgroundManager1 : BackgroundManager
 		}
 		cloud.transform.parent = transform.Find("Plane 8/Clouds").transform;
 		cloud.GetComponent<Renderer>().sortingLayerName = "Background";
-		int randomFloat = Random.Range(0, 2);
+		int randomStep = Random.Range(0, 2);
 		// This picks sorting order 3 or 11, so a cloud draws either behind or in front of whatever
 		// sits between those orders.
-		int randomIndex = randomFloat * 8;
-		cloud.GetComponent<Renderer>().sortingOrder = 3 + randomIndex;
+		int sortingOffset = randomStep * 8;
+		cloud.GetComponent<Renderer>().sortingOrder = 3 + sortingOffset;
 	}
 
 	void GenerateCloudOutside()
@@ -76,9 +76,9 @@ public class BackgroundManager1 : BackgroundManager
 		}
 		cloud.transform.parent = transform.Find("Plane 8/Clouds").transform;
 		cloud.GetComponent<Renderer>().sortingLayerName = "Background";
-		int randomFloat = Random.Range(0, 2);
-		int randomIndex = randomFloat * 8;
-		cloud.GetComponent<Renderer>().sortingOrder = 3 + randomIndex;
+		int randomStep = Random.Range(0, 2);
+		int sortingOffset = randomStep * 8;
+		cloud.GetComponent<Renderer>().sortingOrder = 3 + sortingOffset;
 	}
 
 	void GenerateStar()

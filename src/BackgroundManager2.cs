@@ -66,18 +66,18 @@ public class BackgroundManager2 : BackgroundManager
 		iceFloe.transform.localPosition += new Vector3(Camera.main.transform.position.x, 0, 0);
 		iceFloe.transform.localRotation = Quaternion.Euler(0, Random.Range(0, 2) * 180, 0);
 		iceFloe.transform.localScale = new Vector2(iceFloeScale, iceFloeScale);
-		bool compare = false;
+		bool tooClose = false;
 		for (int i = 0; i < iceFloesGenerated.Count; i++)
 		{
 			float distance = Vector2.Distance(iceFloe.transform.position, iceFloesGenerated[i].transform.position);
 			if (distance < minDistance)
 			{
 				Destroy(iceFloe.gameObject);
-				compare = true;
+				tooClose = true;
 				break;
 			}
 		}
-		if (!compare)
+		if (!tooClose)
 		{
 			iceFloesGenerated.Add(iceFloe);
 			// Speed is assigned only to floes that were kept. A destroyed candidate is never

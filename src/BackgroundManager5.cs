@@ -200,12 +200,12 @@ public class BackgroundManager5 : BackgroundManager
 
 		neonSkeleton.skeleton.Data.DefaultSkin.FindNamesForSlot (neonSkeleton.skeleton.FindSlotIndex (slotName), attachmentsForSlots);
 		string currentAttachment = neonSkeleton.skeleton.FindSlot (slotName).attachment.ToString ();
-		int a = Utils.FindObjectInStringList (currentAttachment, attachmentsForSlots);
+		int currentIndex = Utils.FindObjectInStringList (currentAttachment, attachmentsForSlots);
 		// Removing the current name guarantees a real change. This needs at least two attachments,
 		// because Random.Range(0, 0) would give index 0 on an empty list.
-		attachmentsForSlots.RemoveAt (a);
-		int b = Random.Range (0, attachmentsForSlots.Count);
-		neonSkeleton.skeleton.SetAttachment (slotName, attachmentsForSlots [b]);
+		attachmentsForSlots.RemoveAt (currentIndex);
+		int newIndex = Random.Range (0, attachmentsForSlots.Count);
+		neonSkeleton.skeleton.SetAttachment (slotName, attachmentsForSlots [newIndex]);
 	}
 
 	private void RandomSlideNeonAttachment(SkeletonAnimation neonSkeleton, string slotName, int modulo)
@@ -269,10 +269,10 @@ public class BackgroundManager5 : BackgroundManager
 		attachmentsForSlots.Clear ();
 		neonSkeleton.skeleton.Data.DefaultSkin.FindNamesForSlot (neonSkeleton.skeleton.FindSlotIndex (slotName), attachmentsForSlots);
 		string currentAttachment = neonSkeleton.skeleton.FindSlot (slotName).attachment.ToString ();
-		int a = Utils.FindObjectInStringList (currentAttachment, attachmentsForSlots);
-		attachmentsForSlots.RemoveAt (a);
-		int b = Random.Range (0, attachmentsForSlots.Count);
-		neonSkeleton.skeleton.SetAttachment (slotName, attachmentsForSlots [b]);
+		int currentIndex = Utils.FindObjectInStringList (currentAttachment, attachmentsForSlots);
+		attachmentsForSlots.RemoveAt (currentIndex);
+		int newIndex = Random.Range (0, attachmentsForSlots.Count);
+		neonSkeleton.skeleton.SetAttachment (slotName, attachmentsForSlots [newIndex]);
 		if (animationName != null) {
 			neonSkeleton.state.SetAnimation (0, animationName, true);
 		}
@@ -312,8 +312,8 @@ public class BackgroundManager5 : BackgroundManager
 		neonSkeleton.skeleton.Data.DefaultSkin.FindNamesForSlot (neonSkeleton.skeleton.FindSlotIndex ("Standing_Neon"), attachmentsForSlots);
 		// The modulo keeps the index in range for any number of neons. For example, with 4
 		// attachments, neon 5 gets index 1.
-		int a = neonNumber % attachmentsForSlots.Count;
-		neonSkeleton.skeleton.SetAttachment ("Standing_Neon", attachmentsForSlots [a]);
+		int index = neonNumber % attachmentsForSlots.Count;
+		neonSkeleton.skeleton.SetAttachment ("Standing_Neon", attachmentsForSlots [index]);
 	}
 
 	/// <summary>
@@ -327,9 +327,9 @@ public class BackgroundManager5 : BackgroundManager
 
 			int b2 = bC % 2;
 			int b3 =  bC% 3;
-			// b12 uses modulo 6. On beats that are multiples of 6, b3 is also 0, and the moving
-			// lasers change twice: first with no animation, then with "moving".
-			int b12 = bC % 6;
+			// On beats that are multiples of 6, b3 is also 0, and the moving lasers change twice:
+			// first with no animation, then with "moving".
+			int b6 = bC % 6;
 
 			RandomNeonAttachments (b2);
 			if (Utils.CurrentLevel () == "5.1") {
@@ -349,7 +349,7 @@ public class BackgroundManager5 : BackgroundManager
 			if (b3 == 0) {
 				RandomAttachmentsNotThisOne (laserMovingLights, "Light_Color", null);
 			}
-			if (b12 == 0) {
+			if (b6 == 0) {
 				RandomAttachmentsNotThisOne (laserMovingLights, "Light_Color", "moving");
 			}
 

@@ -207,10 +207,10 @@ public class BackgroundManager6 : BackgroundManager
 
 	void GenerateCloudsStart()
 	{
-		Cloud controlCloud = clouds [UnityEngine.Random.Range (0, clouds.Length)];
+		Cloud cloudPrefab = clouds [UnityEngine.Random.Range (0, clouds.Length)];
 		cloud = null;
 		cloud = (Cloud)Instantiate(
-			controlCloud);
+			cloudPrefab);
 
 		cloud.transform.parent = transform.Find("Clouds");
 		cloud.transform.position = Utils.RandomPosition(Camera.main.transform.Find ("CloudSpawnArea"));

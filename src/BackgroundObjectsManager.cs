@@ -17,7 +17,7 @@ public class BackgroundObjectsManager : MonoBehaviour
 	//Star vars
 	float scale;
 
-	int level;
+	int episode;
 
 	Vector3 tempVec1 = new Vector3 (2500f, 0f, 0f);
 	Vector3 tempVectorIceFloe = new Vector3 (10000f, 0f, 0f);
@@ -30,7 +30,7 @@ public class BackgroundObjectsManager : MonoBehaviour
 		clouds = new List<Cloud>();
 		iceFloes = new List<IceFloe>();
 
-		level = int.Parse (Utils.CurrentEpisode ());
+		episode = int.Parse (Utils.CurrentEpisode ());
 	}
 		
 	/// <summary>
@@ -54,7 +54,7 @@ public class BackgroundObjectsManager : MonoBehaviour
 		{
 			temp2 = clouds [i];
 
-			if (level == 1) {
+			if (episode == 1) {
 				if (temp2 != null) {
 					temp2.thisTransform.position += Vector3.left * Time.deltaTime * temp2.speed;
 
@@ -65,7 +65,7 @@ public class BackgroundObjectsManager : MonoBehaviour
 						Destroy (temp2.gameObject);
 					}
 				}
-			} else if (level == 3) {
+			} else if (episode == 3) {
 				if (temp2.speed != 0) {
 					temp2.thisTransform.position += Vector3.left * temp2.speed * Time.deltaTime;	
 				}
@@ -74,7 +74,7 @@ public class BackgroundObjectsManager : MonoBehaviour
 				if (temp2.thisTransform.localPosition.x < -1250f && temp2.speed != 0) {
 					temp2.thisTransform.localPosition += tempVec1;
 				}
-			} else if (level == 6 || level == 7) {
+			} else if (episode == 6 || episode == 7) {
 				if (temp2.speed != 0) {
 					temp2.thisTransform.position += Vector3.left * temp2.speed * Time.deltaTime;	
 				}

@@ -352,7 +352,7 @@ public class BulletCollision : MonoBehaviour {
 		// turned it off and a disabled collider does not answer OverlapPoint. Its previous state
 		// is restored afterwards.
 		PolygonCollider2D enemyCollider = collisionObject.GetComponent<PolygonCollider2D>();
-		bool collidorOff = enemyCollider.enabled;
+		bool colliderWasEnabled = enemyCollider.enabled;
 		enemyCollider.enabled = true;
 		List<Vector2> pointsInside = new List<Vector2>();
 		foreach (Vector2 point in points) {
@@ -383,7 +383,7 @@ public class BulletCollision : MonoBehaviour {
 			}
 			closestPoint = closest;
 		}
-		enemyCollider.enabled = collidorOff;
+		enemyCollider.enabled = colliderWasEnabled;
 		GameObject bodyBlood = transform.Find("BloodNew").gameObject;
 		bodyBlood.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = enemyLayer;
 		bodyBlood.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingOrder = enemyOrder + 2;

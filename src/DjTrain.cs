@@ -311,11 +311,11 @@ public class DjTrain : MonoBehaviour
 				// Range(0,3) gives 0 to 2, so "wurst playing music" plays one time in three and
 				// "... 2" two times in three.
 				var value = Random.Range (0, 3);
-				string attachment = "wurst playing music 2";
+				string animationName = "wurst playing music 2";
 				if (value == 0)
-					attachment = "wurst playing music";
+					animationName = "wurst playing music";
 				
-				djWurstSkeleton.state.SetAnimation (0, attachment, false);
+				djWurstSkeleton.state.SetAnimation (0, animationName, false);
 			}
 		}
 	}
@@ -978,12 +978,12 @@ public class DjTrain : MonoBehaviour
 
 	private void EnableSwitch(string side)
 	{
-		SkeletonAnimation tmp = (side == "R") ? switchR : switchL; 
+		SkeletonAnimation switchSkeleton = (side == "R") ? switchR : switchL; 
 
-		tmp.state.SetAnimation (0, "small hitpoint expand", false);
-		tmp.state.AddAnimation (0, "small hitpoint on loop", true, 0f);
+		switchSkeleton.state.SetAnimation (0, "small hitpoint expand", false);
+		switchSkeleton.state.AddAnimation (0, "small hitpoint on loop", true, 0f);
 
-		tmp.transform.Find ("HitpointFollower/HitpointCollider").tag = "DjSwitch";
+		switchSkeleton.transform.Find ("HitpointFollower/HitpointCollider").tag = "DjSwitch";
 	}
 
 	//Zove se iz DjSwitch skripte
@@ -993,7 +993,7 @@ public class DjTrain : MonoBehaviour
 		string side = switchName.Split (new char[]{ '_' })[1];
 
 		SkeletonAnimation hitpointSide = hitpointSideL;
-		SkeletonAnimation switchTmp = switchL;
+		SkeletonAnimation switchSkeleton = switchL;
 
 		if (side == "R") 
 		{
@@ -1002,7 +1002,7 @@ public class DjTrain : MonoBehaviour
 
 		if (side == "R") 
 		{
-			switchTmp = switchR;
+			switchSkeleton = switchR;
 		}
 
 		hitpointSide.state.SetAnimation (0, "side hitpoint expand", false);
@@ -1011,11 +1011,11 @@ public class DjTrain : MonoBehaviour
 		hitpointSide.transform.Find ("HitpointFollower/HitpointCollider").tag = "DjHitpoint";
 		hitpointSide.GetComponent<HitpointState> ().isDisabled = false;
 
-		switchTmp.state.SetAnimation (0, "small hitpoint collapse", false);
+		switchSkeleton.state.SetAnimation (0, "small hitpoint collapse", false);
 
 		// The switch collider is retagged so it cannot be triggered again until ResetSwitch or
 		// HitDj enables a switch.
-		switchTmp.transform.Find ("HitpointFollower/HitpointCollider").tag = "Ball";
+		switchSkeleton.transform.Find ("HitpointFollower/HitpointCollider").tag = "Ball";
 
 		// Started by name so that StopCoroutine("ResetSwitch") in HitDj can cancel it. A
 		// reference-based start could not be stopped that way.

@@ -632,13 +632,13 @@ public class EndMenu : MonoBehaviour
 
     void FillDigits()
     {
-        foreach (Transform newPoints in points)
+        foreach (Transform point in points)
         {
             // The digit index comes from the second character of the child's name. For example,
             // with score "0012345", n0 gets "0" and n6 gets "5". Each child name must be "n"
             // followed by a single digit from 0 to 6.
-            int digit = int.Parse(newPoints.name[1].ToString());
-            newPoints.GetComponent<EndScreenPoints>().digit = score[digit].ToString();
+            int digit = int.Parse(point.name[1].ToString());
+            point.GetComponent<EndScreenPoints>().digit = score[digit].ToString();
         }
     }
     /// <summary>

@@ -50,9 +50,9 @@ public class IceBaron : Enemy {
 
 			// Random.Range with ints excludes the upper bound, so this gives 2 to 3 walk-and-shoot
 			// pairs on "1.1_5" and 2 to 5 on "2.1_4".
-			int random5 = Utils.CurrentLevelStage() == "1.1_5" ? 4 : 6 ; // change "shooting" quantity
+			int randomQuantityMax = Utils.CurrentLevelStage() == "1.1_5" ? 4 : 6 ; // change "shooting" quantity
 
-			int randomQuantity = Random.Range(2, random5);
+			int randomQuantity = Random.Range(2, randomQuantityMax);
 			for(int i=0; i<randomQuantity; i++){
 				enemySkeleton.state.AddAnimation(0, "walking", false, 0);
 				enemySkeleton.state.AddAnimation(0, "shooting", false, 0);

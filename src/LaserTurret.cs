@@ -154,13 +154,13 @@ public class LaserTurret : MonoBehaviour {
 			neonSkeleton.skeleton.Data.DefaultSkin.FindNamesForSlot(neonSkeleton.skeleton.FindSlotIndex(slotName), data);
 		}
 
-		string TrackOne = neonSkeleton.skeleton.FindSlot(slotName).attachment.ToString();
-		int TrackOneDelete = Utils.FindObjectInStringList(TrackOne, data);
-		data.RemoveAt(TrackOneDelete);
+		string currentAttachment = neonSkeleton.skeleton.FindSlot(slotName).attachment.ToString();
+		int currentIndex = Utils.FindObjectInStringList(currentAttachment, data);
+		data.RemoveAt(currentIndex);
 
-		int TrackTwoRandom = UnityEngine.Random.Range(0, data.Count);
+		int newIndex = UnityEngine.Random.Range(0, data.Count);
 
-		neonSkeleton.skeleton.SetAttachment(slotName, data[TrackTwoRandom]);
+		neonSkeleton.skeleton.SetAttachment(slotName, data[newIndex]);
 	}
 
 	void RandomAttachmentsLaser()

@@ -336,11 +336,10 @@ public class LevelManager : MonoBehaviour
 
         AudioManager.Instance.GetComponent<MusicManager>().BossTransition();
 
-        // The local is called highSky but points at the "Sky" child in this level.
-        GameObject highSky = background.transform.Find("Sky").gameObject;
+        GameObject sky = background.transform.Find("Sky").gameObject;
 
         HOTween.To(blackScreen.GetComponent<tk2dSprite>(), 1f, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 1f)));
-        HOTween.To(highSky.GetComponent<tk2dSprite>(), 1f, new TweenParms().Prop("color", new Color(0f, 0f, 0f, 1f)));
+        HOTween.To(sky.GetComponent<tk2dSprite>(), 1f, new TweenParms().Prop("color", new Color(0f, 0f, 0f, 1f)));
         
         yield return new WaitForSeconds(1f);
         StartCoroutine(Utils.StartPointsAtStage().GetComponent<StageManager>().InstantiateBossName(1f));
@@ -351,7 +350,7 @@ public class LevelManager : MonoBehaviour
         GameObject.Find("Golem").GetComponent<Golem>().enabled = true;
 
         yield return new WaitForSeconds(10f);
-        HOTween.To(highSky.GetComponent<tk2dSprite>(), 1f, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 1f)));
+        HOTween.To(sky.GetComponent<tk2dSprite>(), 1f, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 1f)));
     }
 
     protected IEnumerator AfterMoveStageBoss5(float startDelay)

@@ -37,13 +37,13 @@ public class LevelManager_1x2 : LevelManager
         LeanTween.moveX(cam, startPointsAtStage.Find("1.2/Camera" + newStageId).position.x, changeStageTime).setDelay(0.7f + additionalDelay).setEase(LeanTweenType.easeInOutSine);
 
         // Bridge
-        float bridgeXDistance = 1f;
+        float bridgeDelay = 1f;
         // Segments fall one after another, one second apart, with bridge8 two seconds after
         // bridge4.
-        MoveBridge("bridge2", 0f * bridgeXDistance);
-        MoveBridge("bridge3", 1f * bridgeXDistance);
-        MoveBridge("bridge4", 2f * bridgeXDistance);
-        MoveBridge("bridge8", 4f * bridgeXDistance);
+        MoveBridge("bridge2", 0f * bridgeDelay);
+        MoveBridge("bridge3", 1f * bridgeDelay);
+        MoveBridge("bridge4", 2f * bridgeDelay);
+        MoveBridge("bridge8", 4f * bridgeDelay);
 
         Invoke("AfterMoveStage", changeStageTime + 0.7f + additionalDelay);
     }

@@ -53,8 +53,8 @@ public class LevelManager_4x1 : LevelManager
 
     public void StartLaserTurret()
     {
-        LaserTurret phaseTwoFirstSpawnAndPosition = GameObject.Find("LaserTurret").GetComponent<LaserTurret>();
-        StartCoroutine(phaseTwoFirstSpawnAndPosition.StartTurret(phaseTwoFirstSpawnAndPosition.delayFirst, false));
+        LaserTurret turret = GameObject.Find("LaserTurret").GetComponent<LaserTurret>();
+        StartCoroutine(turret.StartTurret(turret.delayFirst, false));
     }
 
     public void ChangeStage3()

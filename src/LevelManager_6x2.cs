@@ -179,11 +179,11 @@ public class LevelManager_6x2 : LevelManager {
         MoveParallaxPlanes(cameraMovementTime, 0.7f, startPointsAtStage.Find("6.2/Camera" + newStageId).position);
         LeanTween.move(cam, startPointsAtStage.Find("6.2/Camera" + newStageId).position, cameraMovementTime).setDelay(0.7f).setEase(LeanTweenType.easeInOutSine);
 
-        float f = 1.316f;
+        float cameraSize = 1.316f;
         if (!GM.Instance.IsAspectX) {
-            f = 1.38f;
+            cameraSize = 1.38f;
         }
-        cam.GetComponent<CameraScript>().ChangeCameraSize(f, 3f, 0.7f);
+        cam.GetComponent<CameraScript>().ChangeCameraSize(cameraSize, 3f, 0.7f);
 
         yield return new WaitForSeconds(2f);
 

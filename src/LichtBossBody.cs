@@ -846,7 +846,7 @@ public class LichtBossBody : LichtBoss {
 	/// The tweens are cancelled after the head tween check so that the hover is stopped; during a
 	/// phase hit the head is straightened later, in ChangePart.
 	/// </summary>
-	private void LaserColliderHitGeneral(float backToStandardPositionY, bool isChangePhaseHit) {
+	private void LaserColliderHitGeneral(float backToStandardPositionTime, bool isChangePhaseHit) {
 		originalLaser.transform.Find("LaserFollower/LaserCollider").tag = "Ball";
 		this.originalLaser.GetComponent<SkeletonAnimation>().state.SetAnimation(6, "head laser tirgger close", false);
 		LaserEnabled(false);
@@ -859,7 +859,7 @@ public class LichtBossBody : LichtBoss {
 		}
 
 		if(!isChangePhaseHit) {
-			LeanTween.value(this.gameObject, HeadRotation, bodyHeadRotation, poseHeadRotation, backToStandardPositionY).setEase(LeanTweenType.linear);
+			LeanTween.value(this.gameObject, HeadRotation, bodyHeadRotation, poseHeadRotation, backToStandardPositionTime).setEase(LeanTweenType.linear);
 		} else {
 			this.headAngleNotStraight = true;
 		}
@@ -868,11 +868,11 @@ public class LichtBossBody : LichtBoss {
 
 	public void LaserColliderHitBody () {
 		
-		float backToStandardPositionY = .5f;
+		float backToStandardPositionTime = .5f;
 		
-		LaserColliderHitGeneral(backToStandardPositionY, false);
+		LaserColliderHitGeneral(backToStandardPositionTime, false);
 		
-		RoutineBodyMovement(backToStandardPositionY);
+		RoutineBodyMovement(backToStandardPositionTime);
 		
 		StartCoroutine(AttackExecutionRoutine(2f));
 	}

@@ -325,10 +325,10 @@ public class LichtBossHead : LichtBoss {
 	}
 
 	void InstantiateTrigger () {
-		Transform trigger = transform.root.Find ("InstantiateTriggerPoint");
-		GameObject prefab = Instantiate (triggerPrefab, trigger.position, trigger.rotation);
+		Transform triggerPoint = transform.root.Find ("InstantiateTriggerPoint");
+		GameObject trigger = Instantiate (triggerPrefab, triggerPoint.position, triggerPoint.rotation);
 		// The trigger keeps this head as its source so it can report back to it.
-		prefab.GetComponent <TriggerUniversal> ().source = gameObject;
+		trigger.GetComponent <TriggerUniversal> ().source = gameObject;
 	}
 
 	public void TriggerHit () {

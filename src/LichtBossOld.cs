@@ -774,15 +774,15 @@ public class LichtBossOld : MonoBehaviour
     IEnumerator PowerBallAttack()
     {
         LeanTween.cancel(head);
-        float rotation = 0.5f;
+        float rotationTime = 0.5f;
         float ballAttackMovement = 0.5f;
         float ballAttackReturn = 2.5f;
-        LeanTween.rotateZ(head, -15f, rotation).setEase(LeanTweenType.easeInSine); //Pre Move
-        yield return new WaitForSeconds(rotation);
+        LeanTween.rotateZ(head, -15f, rotationTime).setEase(LeanTweenType.easeInSine); //Pre Move
+        yield return new WaitForSeconds(rotationTime);
         LeanTween.move(head, ballHeadTransform.position, ballAttackMovement).setEase(LeanTweenType.easeInOutSine); //Pre Move
         yield return new WaitForSeconds(ballAttackMovement);
-        LeanTween.rotateZ(head, ballHeadTransform.rotation.eulerAngles.z, rotation).setEase(LeanTweenType.easeInSine); //Pre Move
-        yield return new WaitForSeconds(rotation);
+        LeanTween.rotateZ(head, ballHeadTransform.rotation.eulerAngles.z, rotationTime).setEase(LeanTweenType.easeInSine); //Pre Move
+        yield return new WaitForSeconds(rotationTime);
 
         // The return tween and the ball spawns overlap. Five balls 0.5 s apart take 2.5 s,
         // matching ballAttackReturn.

@@ -524,13 +524,13 @@ public class LichtShop : MonoBehaviour
         string equipLocals = S_Locals.instance.GetCurrentLanguageString("btn_equip");
         Text buttonText = buy.transform.Find("Text").GetComponent<Text>();
 
-        GameObject buttonS = buyCostMenu.transform.Find("NeedUpgrade").gameObject;
+        GameObject needUpgrade = buyCostMenu.transform.Find("NeedUpgrade").gameObject;
         GameObject buttonLicht = buyCostMenu.transform.Find("LichtReinInfo").gameObject;
 
         buy.SetActive(true);
         buy.GetComponent<Button>().interactable = true; 
         priceMono.gameObject.SetActive(true);
-        buttonS.SetActive(false);
+        needUpgrade.SetActive(false);
         buttonLicht.SetActive(false);
         // LichtRein is always shown as level 3. If owned, its level matches the selected one and
         // the Equip path runs; if not owned, the Buy path runs.
@@ -576,7 +576,7 @@ public class LichtShop : MonoBehaviour
         if (chosenPowerName != "LichtRein" && (selectedLevel - currentLevel) >= 2)
         {
             priceMono.gameObject.SetActive(false);
-            buttonS.SetActive(true);
+            needUpgrade.SetActive(true);
             buy.GetComponent<Button>().interactable = false;
         }
 

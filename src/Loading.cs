@@ -145,8 +145,8 @@ public class Loading : MonoBehaviour
         for (int i = 2; i <= 3; i++)
         {
             string objectiveType = Utils.GetObjectiveType(i.ToString(), this.isHardcore, this.isPlus);
-            JSONNode stage1Json = levelObjectivesData[sceneName.Split('_')[1]];
-            JSONNode objectiveJson = stage1Json[objectiveType];
+            JSONNode levelJson = levelObjectivesData[sceneName.Split('_')[1]];
+            JSONNode objectiveJson = levelJson[objectiveType];
             objectiveText = Utils.GetSilverGoldObjectiveLocal((string)objectiveJson);
 
             loadObjectives.transform.Find(i.ToString() + "/Text").GetComponent<Text>().text = objectiveText;

@@ -1060,18 +1060,18 @@ public class Menu : MonoBehaviour
         // computed value is only stored when the player has no saved mobile Y sensitivity yet, so
         // a player's own choice is never replaced.
         float sensitivity = 6.5f;
-        float minSensitivityDPI = 3f;
-        float maxSensitivityDPI = 5;
+        float minSensitivityInches = 3f;
+        float maxSensitivityInches = 5;
         float sensitivityMin = 4.5f;
         float sensitivityMax = 8.5f;
         // Physical screen height in inches. Unity reports Screen.dpi as 0 when it cannot tell, and
         // float division by zero then gives infinity. That lands in the ">= 5" branch and picks
         // the maximum sensitivity.
         float inches = Screen.height / Screen.dpi;
-        if (inches <= minSensitivityDPI)
+        if (inches <= minSensitivityInches)
         {
             sensitivity = sensitivityMin;
-        }else if (inches >= maxSensitivityDPI)
+        }else if (inches >= maxSensitivityInches)
         {
             sensitivity = sensitivityMax;
         }
@@ -1080,7 +1080,7 @@ public class Menu : MonoBehaviour
             // Linear map from physical screen height to sensitivity. For example, 4 inches gives
             // (4 - 3) / (5 - 3) * (8.5 - 4.5) + 4.5 = 6.5. This branch only runs for heights
             // strictly between 3 and 5 inches, so the result stays between 4.5 and 8.5.
-            sensitivity = (inches - minSensitivityDPI) / (maxSensitivityDPI - minSensitivityDPI) * (sensitivityMax - sensitivityMin) + sensitivityMin;
+            sensitivity = (inches - minSensitivityInches) / (maxSensitivityInches - minSensitivityInches) * (sensitivityMax - sensitivityMin) + sensitivityMin;
         }
 
 

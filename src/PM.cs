@@ -360,9 +360,9 @@ public class PM : MonoBehaviour {
     }
 
     public UberPowers getEquippedUberPower() {
-        string uberLevel = savedData.slotFields.equippedPowerUber;
+        string uberPowerName = savedData.slotFields.equippedPowerUber;
 
-        switch(uberLevel) {
+        switch(uberPowerName) {
             case ("LichtRein"):
                 return UberPowers.LichtRein;
 
