@@ -439,8 +439,7 @@ public class AM : MonoBehaviour
 
 	public float HeadshotRatio()
 	{
-		float result = (float)headshotsCount / (float)hitData.Count;
-		return PercentageRatio(result);
+		return PercentageRatio((float)headshotsCount / hitData.Count);
 	}
 	
 	public int Misses() {
@@ -448,8 +447,7 @@ public class AM : MonoBehaviour
 	}
 
 	public float AverageDistance() {
-		float result = (sumDistance) / hitData.Count;
-		return result;
+		return sumDistance / hitData.Count;
 	}
 	
 	public float AvgMulti() {

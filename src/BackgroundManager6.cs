@@ -184,7 +184,7 @@ public class BackgroundManager6 : BackgroundManager
 
 	void GenerateStar() 
 	{
-		GameObject star = (GameObject)Instantiate(
+		GameObject star = Instantiate(
 			starPrefab, 
 			new Vector3(0, 0, 0),
 			Quaternion.identity);
@@ -209,7 +209,7 @@ public class BackgroundManager6 : BackgroundManager
 	{
 		Cloud cloudPrefab = clouds [UnityEngine.Random.Range (0, clouds.Length)];
 		cloud = null;
-		cloud = (Cloud)Instantiate(
+		cloud = Instantiate(
 			cloudPrefab);
 
 		cloud.transform.parent = transform.Find("Clouds");

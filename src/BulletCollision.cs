@@ -149,7 +149,7 @@ public class BulletCollision : MonoBehaviour {
 
 			int lichtHammerPowerLevel = PM.Instance.getPowerLevel("LichtHammer");
 			
-			GameObject explosion = Instantiate(explosionPrefab, transform.Find("FrontCollider/LichtHammerExplosionPoint").position, Quaternion.identity) as GameObject;
+			GameObject explosion = Instantiate(explosionPrefab, transform.Find("FrontCollider/LichtHammerExplosionPoint").position, Quaternion.identity);
 			// The large particle set is used only at power level 3. Every other level, including 0
 			// and unknown values, gets small particles.
 			explosion.GetComponent<Explosion>().smallParticles = lichtHammerPowerLevel == 3 ? false : true;

@@ -78,7 +78,7 @@ public class BulletMovement : MonoBehaviour
 		var playerBullets = Utils.Player().GetComponent<Player> ().bullets;
 		float deltaT = 0.25f;
 
-		var clone0 = (BulletMovement)Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
+		var clone0 = Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
 		clone0.aimDirection = this.aimDirection;
 		clone0.velocity = this.velocity;
 		clone0.angleCos = this.angleCos;
@@ -95,7 +95,7 @@ public class BulletMovement : MonoBehaviour
 		clone0.startPosition3speer = this.startPosition;
 		playerBullets.Add (clone0.gameObject);
 
-		var clone1 = (BulletMovement)Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
+		var clone1 = Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
 		clone1.aimDirection = this.aimDirection;
 		clone1.velocity = this.velocity;
 		clone1.angleCos = this.angleCos;
@@ -114,7 +114,7 @@ public class BulletMovement : MonoBehaviour
 		{
 			//level 3 spear gets two more spears
 
-			var clone2 = (BulletMovement)Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
+			var clone2 = Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
 			clone2.aimDirection = this.aimDirection;
 			clone2.velocity = this.velocity;
 			clone2.angleCos = this.angleCos;
@@ -129,7 +129,7 @@ public class BulletMovement : MonoBehaviour
 			clone2.startPosition3speer = this.startPosition;
 			playerBullets.Add (clone2.gameObject);
 
-			var clone3 = (BulletMovement)Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
+			var clone3 = Instantiate (bulletPrefab, this.transform.position, Quaternion.identity);
 			clone3.aimDirection = this.aimDirection;
 			clone3.velocity = this.velocity;
 			clone3.angleCos = this.angleCos;

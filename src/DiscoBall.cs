@@ -81,7 +81,7 @@ public class DiscoBall : MonoBehaviour {
 	// FUNCTIONS
 	void InstantiateBoost(){
 		// Parented to the follow point so it moves with the ball until it is released.
-		this.boost = Instantiate(boostPrefab, this.instantiatePoint.position, this.instantiatePoint.rotation) as Boost;
+		this.boost = Instantiate(boostPrefab, this.instantiatePoint.position, this.instantiatePoint.rotation);
 		this.boost.transform.parent = this.instantiatePoint;
 		this.boost.source = this.gameObject;
 		this.boostAnimation = this.boost.GetComponent<SkeletonAnimation>();

@@ -554,7 +554,7 @@ public class HUD : MonoBehaviour
 		float lifetime = 1.8f;
 
 		//prefab instantiation
-		RectTransform instantiatedLabel = Instantiate(labelPrefab) as RectTransform;
+		RectTransform instantiatedLabel = Instantiate(labelPrefab);
 		instantiatedLabel.gameObject.SetActive(true);
 		elementsToDestroy.Add(instantiatedLabel.gameObject);
 		Destroy(instantiatedLabel.gameObject, lifetime);
@@ -625,7 +625,7 @@ public class HUD : MonoBehaviour
 		float lifetime = 1.8f;
 
 		//prefab instantiation
-		RectTransform instantiatedMissLabel = Instantiate(missHitPrefab) as RectTransform;
+		RectTransform instantiatedMissLabel = Instantiate(missHitPrefab);
 		instantiatedMissLabel.gameObject.SetActive(true);
 		elementsToDestroy.Add(instantiatedMissLabel.gameObject);
 		Destroy(instantiatedMissLabel.gameObject, lifetime);	
@@ -709,7 +709,7 @@ public class HUD : MonoBehaviour
 		//prefab instantiation
 		coroutineDone = false;
 
-		GameObject achievementPanel = Instantiate(achievementPanelPrefab) as GameObject;
+		GameObject achievementPanel = Instantiate(achievementPanelPrefab);
 		
 		achievementPanel.SetActive(true);
 		elementsToDestroy.Add(achievementPanel.gameObject);
@@ -780,7 +780,7 @@ public class HUD : MonoBehaviour
 	public IEnumerator ShowHeadshot(string headshotNameTxt)
 	{	
 		//prefab instantiation
-		GameObject headshotPanel = Instantiate(headshotPanelPrefab) as GameObject;
+		GameObject headshotPanel = Instantiate(headshotPanelPrefab);
 		
 		headshotPanel.SetActive(true);
 		elementsToDestroy.Add(headshotPanel);
@@ -885,7 +885,7 @@ public class HUD : MonoBehaviour
 			missText.color = missNameStartColor;
 			// The text fades over noLichtTime minus 0.5 s after a 0.5 s delay, so it is fully
 			// faded when the panel is restored; with the default of 2 s that is a 1.5 s fade.
-			LeanTween.textAlpha(missName, 0f, (float)noLichtTime - 0.5f).setDelay(0.5f).setEase(LeanTweenType.easeInExpo);
+			LeanTween.textAlpha(missName, 0f, noLichtTime - 0.5f).setDelay(0.5f).setEase(LeanTweenType.easeInExpo);
 			
 			//movement
 			missPanelRect.anchoredPosition = missPanelStartPosition;

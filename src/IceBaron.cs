@@ -119,7 +119,7 @@ public class IceBaron : Enemy {
 		}else if( e.ToString() == "power create" ){ // create the power ball
 			// The ball is created disabled and parented to the staff, so it rides along until
 			// "power shot" enables it.
-			iceball = (GameObject)Instantiate(iceballPrefab, powerballPoint.position, powerballPoint.rotation);
+			iceball = Instantiate(iceballPrefab, powerballPoint.position, powerballPoint.rotation);
 			iceball.transform.parent = powerballPoint;
 			iceball.GetComponent<PowerBall>().SetWorldParticles( Utils.CurrentEpisode() );
 			iceball.GetComponent<PowerBall>().SetPowerballSortingOrder( GetComponent<MeshRenderer>().sortingOrder );

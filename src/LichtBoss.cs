@@ -267,7 +267,7 @@ public class LichtBoss : MonoBehaviour {
 	/// <param name="powerballPrefab">Powerball prefab.</param>
 	/// <param name="powerballSpeed">Powerball speed.</param>
 	protected void InstantiatePowerBall (Transform instantiatePowerBall, GameObject powerballPrefab, float powerballSpeed) {
-		GameObject powerball = (GameObject)Instantiate (powerballPrefab, instantiatePowerBall.position, instantiatePowerBall.rotation);
+		GameObject powerball = Instantiate (powerballPrefab, instantiatePowerBall.position, instantiatePowerBall.rotation);
 		// Enabled here because the prefab's PowerBall may be disabled until the ball is placed.
 		powerball.GetComponent<PowerBall> ().enabled = true;
 		powerball.GetComponent<PowerBall> ().SetWorldParticles ("1");

@@ -679,7 +679,7 @@ public class LichtBossBody : LichtBoss {
 	}
 	
 	private void InstantiateRocketNew(GameObject boss, float targetDistance) {
-		EyeRocket rocket = Instantiate(this.rocketPrefab) as EyeRocket;
+		EyeRocket rocket = Instantiate(this.rocketPrefab);
 		
 		Transform rocketPoint = boss.transform.Find("MissileArmFollower/RocketPoint");
 		Transform targetPoint = boss.transform.Find("MissileArmFollower/TargetPoint");

@@ -168,7 +168,7 @@ public class LichtBossOld : MonoBehaviour
     /// </summary>
     void InstantiateRocket(GameObject boss, string target)
     {
-        EyeRocket tempRocket = Instantiate(rocketPrefab) as EyeRocket;
+        EyeRocket tempRocket = Instantiate(rocketPrefab);
         Transform tempRocketPoint = boss.transform.Find("HeadFollower/RocketPoint");
         tempRocket.transform.position = tempRocketPoint.position;
         // Resets the spawn point's rotation to zero before copying it, so rockets always start
@@ -483,7 +483,7 @@ public class LichtBossOld : MonoBehaviour
             StartCoroutine(CameraGlitch(1.5f));
             // STATUS BEFORE CLONE
 
-            clone = Instantiate(body) as GameObject;
+            clone = Instantiate(body);
             clone.transform.parent = body.transform.parent;
             // Mirrors the clone's x about the camera: x' = 2·camX − x. For example, camera at 0
             // and body at 50 gives a clone at −50. The 180° turn around Y flips the clone to face
@@ -500,9 +500,9 @@ public class LichtBossOld : MonoBehaviour
 
             // A second ray and hit marker wired to the clone's anchors, so both heads can show a
             // laser.
-            rayClone = Instantiate(ray) as GameObject;
+            rayClone = Instantiate(ray);
             rayClone.transform.parent = ray.transform.parent;
-            hitClone = Instantiate(hit) as GameObject;
+            hitClone = Instantiate(hit);
             hitClone.transform.parent = hit.transform.parent;
 
             rayClone.GetComponent<EyeRay>().laserHit = hitClone.transform;
@@ -631,7 +631,7 @@ public class LichtBossOld : MonoBehaviour
     }
     void InstantiateColumnAttack()
     {
-        GameObject tempColumn = Instantiate(columnAttackPrefab, columnAttackTransform.position, columnAttackTransform.rotation) as GameObject;
+        GameObject tempColumn = Instantiate(columnAttackPrefab, columnAttackTransform.position, columnAttackTransform.rotation);
     }
 
 
@@ -1037,7 +1037,7 @@ public class LichtBossOld : MonoBehaviour
     }
     protected void InstantiateTrigger()
     {
-        trigger = Instantiate(triggerPrefab, instantiateTriggerPoint.position, instantiateTriggerPoint.rotation) as GameObject;
+        trigger = Instantiate(triggerPrefab, instantiateTriggerPoint.position, instantiateTriggerPoint.rotation);
         trigger.GetComponent<TriggerUniversal>().source = gameObject;
     }
     public void TriggerHit()

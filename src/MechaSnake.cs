@@ -113,7 +113,7 @@ public class MechaSnake : Enemy {
 
 			Utils.BonesParticlesExplosion( this.transform );
 			GetComponent<MeshRenderer>().enabled = false;
-			GameObject explosion = (GameObject)Instantiate(explosionPrefab, explosionCollider.position, transform.rotation);
+			GameObject explosion = Instantiate(explosionPrefab, explosionCollider.position, transform.rotation);
 
 		}
 

@@ -980,8 +980,7 @@ public class Menu : MonoBehaviour
 
         // Screen.resolutions can list the same size several times, once per refresh rate. Removing
         // duplicates makes each size appear once when cycling.
-        List<string> l = new List<string>(availableResolutions.Distinct());
-        availableResolutions = l;
+        availableResolutions = new List<string>(availableResolutions.Distinct());
 
         string existingResolution = PlayerPrefs.GetString("resolution");
         // A saved resolution that the current display does not offer is replaced by the display's

@@ -133,7 +133,7 @@ public class NewSpawnManager : MonoBehaviour {
 				if(name == enemyToSpawn.name && enemy.stage == GM.Instance.getStageId()) {
 					if(enemy.delay <= stageManager.lengthStage || stageManager.lengthStage == 0) {
 						enemyNumber++;
-						GameObject enemyInstance = Instantiate(enemyToSpawn) as GameObject;
+						GameObject enemyInstance = Instantiate(enemyToSpawn);
 						// enemyNumber is never reset, so the name suffix and pool number keep
 						// growing across stages and stay unique.
 						enemyInstance.name = enemyToSpawn.name + "_" + enemyNumber;

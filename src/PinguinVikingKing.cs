@@ -193,7 +193,7 @@ public class PinguinVikingKing : MonoBehaviour {
             // Places the ball at the bone's skeleton-space position, scaled by the boss transform.
             // Rotation and parent transforms are not applied.
             var powerball = Instantiate(powerballPrefab, new Vector3(bossSkeleton.skeleton.FindBone("bone15").WorldX * gameObject.transform.localScale.x + gameObject.transform.position.x,
-                        bossSkeleton.skeleton.FindBone("bone15").WorldY * gameObject.transform.localScale.y + gameObject.transform.position.y, 0f), Quaternion.identity) as GameObject;
+                        bossSkeleton.skeleton.FindBone("bone15").WorldY * gameObject.transform.localScale.y + gameObject.transform.position.y, 0f), Quaternion.identity);
 
             powerball.GetComponent<PowerBall>().enabled = true;
             powerball.GetComponent<PowerBall>().SetWorldParticles("1");
@@ -387,7 +387,7 @@ public class PinguinVikingKing : MonoBehaviour {
             armSkeleton.state.AddAnimation(0, "walking r.leg", false, 0f);
             armSkeleton.state.AddAnimation(0, "shooting energy", false, 0f);
         } else {
-            (AudioManager.Instance as AudioManager).GetComponent<MusicManager>().LevelStartBossTransition();
+            AudioManager.Instance.GetComponent<MusicManager>().LevelStartBossTransition();
 
             bossSkeleton.state.AddAnimation(0, "showoff", false, 0f);
             bossSkeleton.state.AddAnimation(0, "walking r.leg start", false, 0f);

@@ -202,16 +202,16 @@ public class Record : MonoBehaviour {
 
 
 		// CUTSCENE PLAYER
-		(Utils.Player().GetComponent<MeshRenderer>() as MeshRenderer).sortingLayerName = "Cutscene";
+		Utils.Player().GetComponent<MeshRenderer>().sortingLayerName = "Cutscene";
 
 		// CUTSCENE BULLET
 		if(Utils.Speer().GetComponent<Speer>().lastBullet){
-			(Utils.Speer().GetComponent<Speer>().lastBullet.GetComponent<MeshRenderer>() as MeshRenderer).sortingLayerName = "Cutscene";
-			(Utils.Speer().GetComponent<Speer>().lastBullet.GetComponent<MeshRenderer>() as MeshRenderer).sortingOrder = 6;
+			Utils.Speer().GetComponent<Speer>().lastBullet.GetComponent<MeshRenderer>().sortingLayerName = "Cutscene";
+			Utils.Speer().GetComponent<Speer>().lastBullet.GetComponent<MeshRenderer>().sortingOrder = 6;
 
 			if(Utils.Speer().GetComponent<Speer>().lastBullet.transform.Find("Trail")){
-				(Utils.Speer().GetComponent<Speer>().lastBullet.transform.Find("Trail").GetComponent<ParticleSystem>().GetComponent<Renderer>() as Renderer).sortingLayerName = "Cutscene";
-				(Utils.Speer().GetComponent<Speer>().lastBullet.transform.Find("Trail").GetComponent<ParticleSystem>().GetComponent<Renderer>() as Renderer).sortingOrder = 5;
+				Utils.Speer().GetComponent<Speer>().lastBullet.transform.Find("Trail").GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "Cutscene";
+				Utils.Speer().GetComponent<Speer>().lastBullet.transform.Find("Trail").GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingOrder = 5;
 			}
 		}
 
@@ -219,7 +219,7 @@ public class Record : MonoBehaviour {
 		LeanTween.alpha(spriteObject,1.0f,0.5f);
 
 		// SPITE TO CUTSCENE LAYER
-		(rendererSprite as Renderer).sortingLayerName = "Cutscene";
+		rendererSprite.sortingLayerName = "Cutscene";
 
 		if(withStars == true){
 			StartCoroutine(GenerateStars());
@@ -267,11 +267,11 @@ public class Record : MonoBehaviour {
 		}
 
 		if(starPrefab != null){
-			star = Instantiate(starPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+			star = Instantiate(starPrefab, new Vector3(0, 0, 0), Quaternion.identity);
 			// Spread over 6000 by 3000 units around the camera.
 			star.transform.localPosition = Camera.main.transform.position + new Vector3(Random.Range(-3000.0f,3000.0f),Random.Range(-1500.0f,1500.0f),3.0f);
-			(star.GetComponent<MeshRenderer>() as MeshRenderer).sortingLayerName= "Cutscene";
-			(star.GetComponent<MeshRenderer>() as MeshRenderer).sortingOrder= 1;
+			star.GetComponent<MeshRenderer>().sortingLayerName= "Cutscene";
+			star.GetComponent<MeshRenderer>().sortingOrder= 1;
 
 			// RANDOM SIZE
 			float scale = (1.0f-Mathf.Sqrt(Random.Range(0.0f,1.0f))) * 0.8f;

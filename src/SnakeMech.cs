@@ -22,7 +22,7 @@ public class SnakeMech : MonoBehaviour {
 	private int workingCycles;
 
 	void InstantiateBoost(){
-		this.boost = Instantiate(boostPrefab, this.instantiatePoint.position, this.instantiatePoint.rotation) as Boost;
+		this.boost = Instantiate(boostPrefab, this.instantiatePoint.position, this.instantiatePoint.rotation);
 		this.boost.transform.parent = this.instantiatePoint;
 		this.boost.source = this.gameObject;
 		this.boostAnimation = this.boost.GetComponent<SkeletonAnimation>();
@@ -77,7 +77,7 @@ public class SnakeMech : MonoBehaviour {
 		}
 	}
 	void InstantiateTrigger(){
-		this.trigger = Instantiate(triggerPrefab, this.instantiateTriggerPoint.position, this.instantiateTriggerPoint.rotation) as GameObject;
+		this.trigger = Instantiate(triggerPrefab, this.instantiateTriggerPoint.position, this.instantiateTriggerPoint.rotation);
 		this.trigger.GetComponent<TriggerUniversal>().source = this.gameObject;
 	}
 	public void Drop (Spine.AnimationState state, int trackIndex, Spine.Event e){

@@ -152,7 +152,7 @@ public class Speer : MonoBehaviour {
 		// released just before death or a stage move is dropped.
 		if (GM.Instance.getState () == GM.States.play || GM.Instance.getState () == GM.States.conditionalPlay) {
 			GetComponent<Renderer> ().enabled = false;
-			BulletMovement bullet = (BulletMovement)Instantiate (bulletPrefab, transform.position, Quaternion.Euler (0f, (leftSideLooking ? -180 : 0), 10f));
+			BulletMovement bullet = Instantiate (bulletPrefab, transform.position, Quaternion.Euler (0f, (leftSideLooking ? -180 : 0), 10f));
 			// The bullet starts its own clock at three times releaseTime.
 			bullet.t = releaseTime * 3f;
 			bullet.aimDirection = aimDirection;
@@ -183,7 +183,7 @@ public class Speer : MonoBehaviour {
 	private void CreateLichtGunBullet() {
 		// Clones always fly at maxVelocity and use the aim values current at spawn time, not any
 		// values captured earlier.
-		BulletMovement bullet = (BulletMovement)Instantiate (bulletPrefab, transform.position, Quaternion.Euler (0f, 0f, angleInHand));
+		BulletMovement bullet = Instantiate (bulletPrefab, transform.position, Quaternion.Euler (0f, 0f, angleInHand));
 		bullet.aimDirection = aimDirection;
 		bullet.velocity = maxVelocity;
 		bullet.angleCos = angleCos;
@@ -678,7 +678,7 @@ public class Speer : MonoBehaviour {
 	private void			PoolTrajectory(int lenghtOfTrajectory) {
 		trajectory.Clear ();
 		for (int i = 0; i < lenghtOfTrajectory; i++) {
-			GameObject point = (GameObject)Instantiate (trajectoryPoint);
+			GameObject point = Instantiate (trajectoryPoint);
 			point.SetActive (false);
 			// Points go under the TrajectoryStart object two levels up. This depends on that
 			// hierarchy being present.
@@ -904,15 +904,15 @@ public class Speer : MonoBehaviour {
 
 		if (!GM.Instance.isTwosidedStage ()) {
 			Vector3 pos = Utils.StartPointsAtStage ().transform.Find (Utils.CurrentLevel () + "/LichtWall" + GM.Instance.getStageId ()).position;
-			GameObject lichtwall = (GameObject)Instantiate (lichtwallPrefab, pos, lichtwallPrefab.transform.rotation);
+			GameObject lichtwall = Instantiate (lichtwallPrefab, pos, lichtwallPrefab.transform.rotation);
 
 			lichtwall.GetComponent<LichtWall> ().duration = duration;
 		} else if (GM.Instance.isTwosidedStage ()) {
 			Vector3 posL = Utils.StartPointsAtStage ().transform.Find (Utils.CurrentLevel () + "/LichtWall" + GM.Instance.getStageId () + "_L").position;
 			Vector3 posR = Utils.StartPointsAtStage ().transform.Find (Utils.CurrentLevel () + "/LichtWall" + GM.Instance.getStageId () + "_R").position;
 
-			GameObject lichtwallL = (GameObject)Instantiate (lichtwallPrefab, posL, lichtwallPrefab.transform.rotation);
-			GameObject lichtwallR = (GameObject)Instantiate (lichtwallPrefab, posR, lichtwallPrefab.transform.rotation);
+			GameObject lichtwallL = Instantiate (lichtwallPrefab, posL, lichtwallPrefab.transform.rotation);
+			GameObject lichtwallR = Instantiate (lichtwallPrefab, posR, lichtwallPrefab.transform.rotation);
 
 			lichtwallL.GetComponent<LichtWall> ().duration = duration;
 			lichtwallR.GetComponent<LichtWall> ().duration = duration;
@@ -1200,9 +1200,8 @@ public class Speer : MonoBehaviour {
 			foreach (Touch touch in Input.touches) {
 				if (touch.phase == TouchPhase.Began) {
 					Vector2 touchPos = Camera.main.ScreenToWorldPoint (touch.position);
-					Vector2 pos 	= new Vector2 (touchPos.x, touchPos.y);
 					// A defence power fires only when a new touch lands on the defence collider.
-					if (defenceCollider == Physics2D.OverlapPoint (pos, touchMask)) {
+					if (defenceCollider == Physics2D.OverlapPoint (touchPos, touchMask)) {
 						UseTouchPower (2);
 
 						if (Input.touchCount == 1) {

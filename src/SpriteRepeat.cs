@@ -29,7 +29,7 @@ public class SpriteRepeat : MonoBehaviour
         {
             for (int j = 0; j * spriteSizes.x < Mathf.Round(sprite.bounds.size.x); j++)
             {
-                GameObject prefabSprite = Instantiate(sampleSprite) as GameObject;
+                GameObject prefabSprite = Instantiate(sampleSprite);
                 prefabSprite.transform.position = transform.position - new Vector3(spriteSizes.x * j, spriteSizes.y * i, 0);
                 prefabSprite.transform.parent = transform;
             }

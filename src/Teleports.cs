@@ -118,7 +118,7 @@ public class Teleports : MonoBehaviour {
 		ActivateOldTeleport ();
 		DeactivateNewTeleport (teleport);
 
-		GameObject teleportParticles = (GameObject)Instantiate (teleportParticlesPrefab, teleport.transform.position, teleport.transform.rotation);
+		GameObject teleportParticles = Instantiate (teleportParticlesPrefab, teleport.transform.position, teleport.transform.rotation);
 		// Parented so the particles follow a moving portal; they are destroyed after three
 		// seconds.
 		teleportParticles.transform.parent = teleport.transform;
