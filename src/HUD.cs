@@ -631,7 +631,7 @@ public class HUD : MonoBehaviour
 		Destroy(instantiatedMissLabel.gameObject, lifetime);	
 		
 		RectTransform instantiatedLabelRect = instantiatedMissLabel.GetComponent<RectTransform>();
-		// The label sits 40 units above the hit point; the comment on z is kept as it stands.
+		// The label sits 40 units above the hit point.
 		instantiatedLabelRect.anchoredPosition = new Vector3(enemyHitPosition.x, enemyHitPosition.y + 40, enemyHitPosition.z); // No Z must be 0
 		instantiatedMissLabel.transform.SetParent(this.gameObject.transform, true);
 		
