@@ -1,4 +1,4 @@
-// The boss fights' scene parts (issue 13): each boss's children, colliders at its weak points, the skeleton data whose
+// The boss fights' scene parts: each boss's children, colliders at its weak points, the skeleton data whose
 // animation lengths and events the fight waits on, and the set pieces it uses, as the level scene file would hold them.
 using System;
 using Spine;

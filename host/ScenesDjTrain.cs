@@ -1,4 +1,4 @@
-// The DJ train of 5.2 (issue 13): the boss fight's scene part as the level scene file would hold it. The engine car
+// The DJ train of 5.2: the boss fight's scene part as the level scene file would hold it. The engine car
 // carries a ramp (EngineMaster's "bone", which the fight tilts) with the hero's two teleport pads at its ends, the
 // fall points of the claws' balls and the conveyor of phase 2; the DJ booth above it holds the DJ wurst, the big
 // hitpoints (phase 1), the side hitpoints and their switches (phase 2), two laser turrets and their laser triggers;

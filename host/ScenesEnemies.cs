@@ -1,4 +1,4 @@
-// Enemy and hazard prefabs the spawn tables name beyond the walkers of host/Prefabs.cs (issue 12): each the prefab's
+// Enemy and hazard prefabs the spawn tables name beyond the walkers of host/Prefabs.cs: each the prefab's
 // hierarchy, colliders, inspector values and the skeleton data (animation lengths and events) its script waits on.
 using UnityEngine;
 
@@ -156,7 +156,7 @@ static partial class LevelScenes
         return e;
     }
 
-    /// <summary>The set pieces of issue 12 a level's code waits on (called from LevelParts).</summary>
+    /// <summary>The set pieces a level's code waits on (called from LevelParts).</summary>
     static void EnemySetPieces(string level)
     {
         foreach (var gun in ManualHarpoonGuns)

@@ -405,7 +405,7 @@ static partial class LevelScenes
         TutorialParts(sp, ss);
     }
 
-    /// <summary>The first-play tutorial's objects (run by SpawnSystem and TutorialTouch; issue of the tutorial helper).</summary>
+    /// <summary>The first-play tutorial's objects (run by SpawnSystem and TutorialTouch).</summary>
     static void TutorialParts(GameObject sp, SpawnSystem ss)
     {
         var touch = Build.At(sp, "TutorialTouch", typeof(TutorialTouch));
@@ -866,7 +866,7 @@ static partial class LevelScenes
 
     /// <summary>The set pieces the level managers start by name at a stage move (laser turrets, the snake mech, the
     /// automatic harpoon gun) and the bosses their intros enable. The boss fights themselves are built by the boss
-    /// scene parts (issue 13): here a boss is its named object with its script switched off, or only the named object
+    /// scene parts: here a boss is its named object with its script switched off, or only the named object
     /// where the script runs from the level start (DjTrain, LichtBoss).</summary>
     static void LevelParts(string level)
     {

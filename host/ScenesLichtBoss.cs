@@ -1,4 +1,4 @@
-// The LichtBoss fight of level 6.3 (issue 13): the lichtgod's flying head (stage 5), its walking body and the body's
+// The LichtBoss fight of level 6.3: the lichtgod's flying head (stage 5), its walking body and the body's
 // twin (stage 6) and the lichtgod himself with his shield and spears (stage 7), as the level scene file would hold
 // them: the children, colliders at the weak points, rays, prefabs and the skeleton data whose lengths and events the
 // fight waits on.

@@ -1,4 +1,4 @@
-// The boss fights (issue 13): each boss fought from its stage to its death with the spear, through the host's level scenes.
+// The boss fights: each boss fought from its stage to its death with the spear, through the host's level scenes.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

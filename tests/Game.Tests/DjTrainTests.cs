@@ -1,4 +1,4 @@
-// The DJ train of 5.2 (issue 13): fought from its stage through both phases and the DJ wurst to the end of the level.
+// The DJ train of 5.2: fought from its stage through both phases and the DJ wurst to the end of the level.
 using System.Linq;
 using Spine.Unity;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The end of a level (issue 10): the results screen, the progress it saves, achievements kept across runs, lifetime stats.
+// The end of a level: the results screen, the progress it saves, achievements kept across runs, lifetime stats.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

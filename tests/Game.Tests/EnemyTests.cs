@@ -1,4 +1,4 @@
-// Every enemy kind (issue 12) through the level scenes: it walks in on a stage that spawns it, reaches and kills the hero,
+// Every enemy kind through the level scenes: it walks in on a stage that spawns it, reaches and kills the hero,
 // and dies to the spear with its own death.
 using System.Linq;
 using UnityEngine;

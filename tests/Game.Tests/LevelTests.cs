@@ -1,4 +1,4 @@
-// Playing a level (issue 9) through the host's level scenes: waves and stage moves, the spear, misses, death and
+// Playing a level through the host's level scenes: waves and stage moves, the spear, misses, death and
 // revenge, pause, and a whole level to its end screen.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The LichtBoss fight of level 6.3 (issue 13): the lichtgod's head, his body and its twin, and the lichtgod himself,
+// The LichtBoss fight of level 6.3: the lichtgod's head, his body and its twin, and the lichtgod himself,
 // fought with the spear from the boss stage to the end of the game, through the host's level scene.
 using System.Collections.Generic;
 using System.Linq;

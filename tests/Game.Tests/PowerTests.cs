@@ -1,4 +1,4 @@
-// The ten Licht powers (issue 11): the power slots and their HUD, each power used in a level from the spear and seen
+// The ten Licht powers: the power slots and their HUD, each power used in a level from the spear and seen
 // to act, the first-play tutorial, the gamepad tutorial panels and the lesson of a newly bought power.
 using System.Linq;
 using UnityEngine;

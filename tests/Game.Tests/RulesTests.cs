@@ -1,4 +1,4 @@
-// The rules of the game's own classes that the jobs rest on and that no job test reaches alone.
+// The rules of the game's own classes that the scene tests rest on and that no scene test reaches alone.
 using System.Linq;
 using Xunit;
 

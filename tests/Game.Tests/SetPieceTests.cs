@@ -1,4 +1,4 @@
-// The set pieces and hazards of issue 12 through the level scenes: the automatic harpoon gun, the snake mech, the gate
+// The set pieces and hazards through the level scenes: the automatic harpoon gun, the snake mech, the gate
 // trigger, the lifts, the disco ball, the background's serpent and lamps and the neon city's beat.
 using System.Linq;
 using UnityEngine;
