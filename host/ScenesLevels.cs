@@ -718,7 +718,7 @@ static partial class LevelScenes
                             Build.At(pivots, k + "_1").transform.position = PlayerPoint(k) + new Vector3(800f, 0f, 0f);
                             Build.At(pivots, k + "_2").transform.position = new Vector3(PlayerPoint(k).x + 1400f, Ground(k + 1), 0f);
                         }
-                        Build.At(sp(), "3.2/CameraPivot_4-5_1").transform.position = CameraPoint(4) + new Vector3(1000f, 0f, 0f);
+                        Build.At(StartPointsAtStage(), "3.2/CameraPivot_4-5_1").transform.position = CameraPoint(4) + new Vector3(1000f, 0f, 0f);
                     }
                     break;
                 }
@@ -825,7 +825,7 @@ static partial class LevelScenes
         manager.GetType().GetField("suns")?.SetValue(manager, Build.At(bg, "Plane 8/Suns"));
     }
 
-    static GameObject sp() => GameObject.Find("StartPointsAtStage");
+    static GameObject StartPointsAtStage() => GameObject.Find("StartPointsAtStage");
 
     static Cloud[] CloudPrefabs(int n)
     {
@@ -874,7 +874,7 @@ static partial class LevelScenes
         switch (level)
         {
             case "1.2":
-                Build.At(sp(), "Boss5").transform.position = PlayerPoint(5) + new Vector3(600f, 0f, 0f);
+                Build.At(StartPointsAtStage(), "Boss5").transform.position = PlayerPoint(5) + new Vector3(600f, 0f, 0f);
                 PinguinVikingKingParts(DisabledBoss<PinguinVikingKing>("Boss", 5));
                 break;
             case "2.2": SeaSerpentParts(DisabledBoss<SeaSerpent>("SeaSerpent", 5)); break;

@@ -163,10 +163,10 @@ static partial class LevelScenes
         {
             var f = Build.At(body, name, typeof(BoneFollower));
             f.GetComponent<BoneFollower>().skeletonRenderer = skel; f.GetComponent<BoneFollower>().boneName = bone;
-            Place(f, d0(bone).x, d0(bone).y);
+            Place(f, BoneSetupPosition(bone).x, BoneSetupPosition(bone).y);
             return f;
         }
-        Vector2 d0(string bone) { var b = skel.skeletonDataAsset.GetSkeletonData(false).FindBone(bone); return new Vector2(b.x, b.y); }
+        Vector2 BoneSetupPosition(string bone) { var b = skel.skeletonDataAsset.GetSkeletonData(false).FindBone(bone); return new Vector2(b.x, b.y); }
         var hf = Follower("HeadFollower", "head");
         Place(Build.At(hf, "InstantiatePowerBall"), -80f, -20f);
         LaserStart(hf, -60f, 0f);

@@ -20,7 +20,7 @@ static partial class LevelScenes
         Build.At(player, "Shield", typeof(LichtOrb), typeof(PowerUpCollision));
         // The lesson frame's texts are filled by the code (TutorialTouch.LearnNewPower), not from a key of their own.
         foreach (var t in new[] { "Frame/PowerName", "Frame/HowToUse" })
-            Build.At(sp(), "TutorialTouch/" + t, typeof(LocalizedText)).GetComponent<LocalizedText>().doNotUseLocals = true;
+            Build.At(StartPointsAtStage(), "TutorialTouch/" + t, typeof(LocalizedText)).GetComponent<LocalizedText>().doNotUseLocals = true;
     }
 
     /// <summary>A power's light body: its trail and a trigger that explodes what it meets (PowerUpCollision).</summary>

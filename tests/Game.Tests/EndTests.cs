@@ -205,12 +205,12 @@ public class EndTests : GameTest
     [Fact]
     public void EveryLevelAtGoldUnlocksAllGoldWithoutAPlusRun()
     {
-        foreach (int silver in new[] { 2, 3 })                                      // 6.2 at silver, then at gold
+        foreach (int medal in new[] { 2, 3 })                                      // 6.2 at silver, then at gold
         {
-            if (silver == 3) Restart();
-            StartLevel("1.1", s => s.levelsData.AddRange(Utils.levels.Select(l => new LevelData(l, 5000, l == "6.2" ? silver : 3))));
+            if (medal == 3) Restart();
+            StartLevel("1.1", s => s.levelsData.AddRange(Utils.levels.Select(l => new LevelData(l, 5000, l == "6.2" ? medal : 3))));
             EndNow();
-            Assert.Equal(silver == 3, CloudOnce.Cloud.Achievements.IsUnlocked("NORMAL_ALL_GOLD"));
+            Assert.Equal(medal == 3, CloudOnce.Cloud.Achievements.IsUnlocked("NORMAL_ALL_GOLD"));
         }
         var record = Active.slotFields.levelsData.Single(l => l.name == "1.1");
         Assert.Equal((5000, 3), (record.highscore, record.maxMedal));              // a weaker replay keeps the record

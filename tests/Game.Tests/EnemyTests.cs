@@ -30,7 +30,7 @@ public class EnemyTests : GameTest
         if (alone) foreach (Transform t in pool) Object.Destroy(t.gameObject);
         Engine.Step();
         var prefab = NewSpawnManager.NSM.enemiesToSpawn.First(p => p.name == kind);
-        var e = (GameObject)Object.Instantiate(prefab);
+        var e = Object.Instantiate(prefab);
         e.name = kind + "_90";
         e.SendMessage("SetSide", "R");
         e.SendMessage("SetPoolNumber", 90);

@@ -296,7 +296,7 @@ public class PowerTests : GameTest
         Engine.ReleaseKey(KeyCode.JoystickButton0); Engine.Step();
     }
 
-    static Color Alpha(string path) => Find("StartPointsAtStage/Tutorial/TutorialGamePad/" + path).GetComponent<Image>().color;
+    static Color PanelColor(string path) => Find("StartPointsAtStage/Tutorial/TutorialGamePad/" + path).GetComponent<Image>().color;
 
     [Fact]
     public void OnAPadTheTutorialShowsItsPanelsAndSkipsTheSensitivityScreen()
@@ -306,13 +306,13 @@ public class PowerTests : GameTest
         StartFirstPlay();
         Engine.StepSeconds(4f);
         Assert.Null(GameObject.Find("StartPointsAtStage/Tutorial/Aim + Shooting"));     // no touch panel on a pad
-        Assert.Equal(1f, Alpha("Throw/Step1").a, 1);                                     // the throw panel fades in step by step
-        Assert.True(Alpha("Throw/Step2").a < 1f);
+        Assert.Equal(1f, PanelColor("Throw/Step1").a, 1);                                     // the throw panel fades in step by step
+        Assert.True(PanelColor("Throw/Step2").a < 1f);
         StepUntil(() => GameObject.Find("StartPointsAtStage/TrispeerTotem") != null && Tag(1) == "TutorialTarget", 8);
         for (int t = 1; t <= 3; t++) { PadThrowAt(Target(t)); Engine.StepSeconds(1.5f); }
         Assert.Null(GameObject.Find("StartPointsAtStage/Tutorial/TutorialGamePad/Throw"));  // faded out after the second target
         Engine.StepSeconds(6f);                            // the triple spear panel's seven fades
-        Assert.Equal(1f, Alpha("Trispeer/Step3").a, 2);
+        Assert.Equal(1f, PanelColor("Trispeer/Step3").a, 2);
         PadThrowAt(Target(2)); Engine.Step(8);
         Press(KeyCode.JoystickButton2);                      // X: the triple spear
         Engine.StepSeconds(2.5f);

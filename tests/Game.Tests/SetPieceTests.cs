@@ -155,7 +155,7 @@ public class SetPieceTests : GameTest
         SkipTo(2);
         Assert.Null(Object.FindObjectOfType<Boost>());       // none dropped on the stage before
         var pool = NewSpawnManager.NSM.enemiesTransform.transform;
-        var giant = ((GameObject)Object.Instantiate(NewSpawnManager.NSM.enemiesToSpawn.First(p => p.name == "SailorGiant"))).GetComponent<Enemy>();
+        var giant = Object.Instantiate(NewSpawnManager.NSM.enemiesToSpawn.First(p => p.name == "SailorGiant")).GetComponent<Enemy>();
         foreach (Transform t in pool) Object.Destroy(t.gameObject);   // the stage's wave is this one walker
         giant.name = "SailorGiant_90";
         giant.SendMessage("SetSide", "R");

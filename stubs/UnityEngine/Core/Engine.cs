@@ -404,9 +404,9 @@ namespace UnityEngine
                 case KeyCode.LeftShift: return "left shift"; case KeyCode.RightShift: return "right shift"; case KeyCode.LeftControl: return "left ctrl";
                 case KeyCode.RightControl: return "right ctrl"; case KeyCode.LeftAlt: return "left alt"; case KeyCode.RightAlt: return "right alt";
             }
-            if (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) return ((int)(k - KeyCode.Alpha0)).ToString();
-            if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse6) return "mouse " + (int)(k - KeyCode.Mouse0);
-            if (k >= KeyCode.JoystickButton0) return "joystick button " + (int)(k - KeyCode.JoystickButton0);
+            if (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) return (k - KeyCode.Alpha0).ToString();
+            if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse6) return "mouse " + (k - KeyCode.Mouse0);
+            if (k >= KeyCode.JoystickButton0) return "joystick button " + (k - KeyCode.JoystickButton0);
             return k.ToString().ToLowerInvariant();
         }
 
