@@ -56,7 +56,8 @@ public class LevelManager_3x1 : LevelManager {
 		yield return new WaitForSeconds(9);
 		lichtBridge.state.SetAnimation(0, "start", false);
 		lichtBridge.state.AddAnimation(0, "start2", true, 0);
-		StartCoroutine( background.GetComponent<BackgroundManager3>().StartpyramidLicht( background.GetComponent<BackgroundManager3>().pyramidLicht4, 2, 1, true ) );
+		SkeletonAnimation pyramidLicht = background.GetComponent<BackgroundManager3>().pyramidLicht4;
+		StartCoroutine( background.GetComponent<BackgroundManager3>().StartpyramidLicht( pyramidLicht, 2, 1, true ) );
 
 		yield return new WaitForSeconds(3.5f);
 		lichtStatue.state.SetAnimation(0, "start", false);
@@ -135,7 +136,8 @@ public class LevelManager_3x1 : LevelManager {
 		LeanTween.moveX( player, startPointsAtStage.Find("3.1/Player" + newStageId).position.x, 4.5f ).setDelay( 8f );
 		LeanTween.rotate( player, new Vector3( 0, 0, 0 ), 0.4f).setDelay( 0.4f + 7.5f ).setEase( LeanTweenType.easeInOutSine );
 
-		StartCoroutine( background.GetComponent<BackgroundManager3>().StartpyramidLicht( background.GetComponent<BackgroundManager3>().pyramidLicht5, 10, 1, true ) );
+		SkeletonAnimation pyramidLicht = background.GetComponent<BackgroundManager3>().pyramidLicht5;
+		StartCoroutine( background.GetComponent<BackgroundManager3>().StartpyramidLicht( pyramidLicht, 10, 1, true ) );
 
 		if ( GM.Instance.IsAspectX ) {
 			cam.GetComponent<CameraScript>().ChangeCameraSize( 0.91157705f, changeStageTime, 0.7f );
