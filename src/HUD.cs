@@ -868,9 +868,6 @@ public class HUD : MonoBehaviour
 				Utils.FVO("nein");
 			}
 			
-			// This empties the text set just above, so the panel appears without a message.
-			missText.text = string.Empty;
-			
 			//animations
 			missPanel.SetActive(true);
 			

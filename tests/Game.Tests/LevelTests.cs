@@ -88,11 +88,13 @@ public class LevelTests : GameTest
         var speer = Find("Player/SpeerFollower/Speer").GetComponent<Speer>();
         Throw(-150); Engine.StepSeconds(0.3f);             // aimed into the ground
         Assert.True(Find("HUD/Miss").activeSelf);
+        Assert.Equal("2 fails left", Find("HUD/Miss/Name").GetComponent<Text>().text);
         Assert.Equal(1, hud.misses);
         Assert.False(speer.noLicht);
         Throw(-150); Engine.StepSeconds(0.3f);
         Throw(-150); Engine.StepSeconds(0.3f);
         Assert.Equal(3, hud.misses);
+        Assert.Equal("uber fail!", Find("HUD/Miss/Name").GetComponent<Text>().text);
         Assert.True(speer.noLicht);                        // the third miss takes the licht away for a while
         int spears = UnityEngine.Object.FindObjectsOfType<BulletMovement>().Length;
         Throw(100); Engine.StepSeconds(0.3f);
