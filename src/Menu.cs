@@ -243,7 +243,7 @@ public class Menu : MonoBehaviour
         }
         else if (currentState == State.MapMode)
         {
-            BackActions(menuSlot, menuMap, State.SlotContinue, slot1.gameObject);
+            BackActions(menuSlot, menuMap, State.SlotContinue, slotButtons[heroSlot - 1].gameObject);
         }
         else if(currentState == State.Settings)
         {

@@ -124,15 +124,18 @@ public class SaveTests : GameTest
     [Fact]
     public void AFinishedSlotChoosesNormalOrPlusAndPlusStartsItsStory()
     {
-        var f = Saved(1, "Heidi");
+        var f = Saved(2, "Heidi");
         f.gender = "Female";
         f.levelsData.Add(new LevelData("6.3", 5000, 3));
         ToCloud(f);
         Start();
         Assert.True(Active(M + "Menu_Main/Continue/NewGamePlus"));
         Click(M + "Menu_Main/Continue/Button");
-        Assert.True(Active(M + "Menu_Slot/Slot1/Slot1/NewGamePlus"));
-        Click(M + "Menu_Slot/Slot1/Slot1");
+        Assert.True(Active(M + "Menu_Slot/Slot2/Slot2/NewGamePlus"));
+        Click(M + "Menu_Slot/Slot2/Slot2");
+        Back();                                                                      // back on the slot, not the hidden empty one
+        Assert.Same(Find(M + "Menu_Slot/Slot2/Slot2"), Object.FindObjectOfType<EventSystem>().currentSelectedGameObject);
+        Click(M + "Menu_Slot/Slot2/Slot2");
         Click(M + "Menu_MapMode/NewGamePlus/NewGamePlus");
 
         Assert.Equal((true, "FemaleGod", 1, "1.1"), (ActiveSlot.isPlus, ActiveSlot.lichtgodGenderPlus, ActiveSlot.storyPlus, ActiveSlot.lastSelectedLevelPlus));
