@@ -1092,8 +1092,11 @@ public class EndMenu : MonoBehaviour
         ShowOpinion();
 
         // Counting stops only after the medals and opinion have been shown. This also ends the
-        // chance to skip.
-        StopPointsCounting(isHighscore);
+        // chance to skip; after a skip the clone already shows the points and the buttons.
+        if (!skipped)
+        {
+            StopPointsCounting(isHighscore);
+        }
     }
 
     void ShowOpinion()

@@ -122,6 +122,20 @@ public class EndTests : GameTest
     }
 
     [Fact]
+    public void ASkipWhileTheMedalsShowEndsTheirStageThere()
+    {
+        StartLevel("1.1");
+        EndNow();
+        StepUntil(() => On(End + "Medals"), 20);
+        Press(KeyCode.Space);
+        Engine.StepSeconds(0.6f);
+        var banner = Find("EndMenu/End/Background(Clone)/Highscore").transform;    // the first clear's banner, popped in
+        float smallest = banner.localScale.x;
+        for (int i = 0; i < 300; i++) { Engine.Step(); smallest = Mathf.Min(smallest, banner.localScale.x); }   // past the medal stage's own end
+        Assert.Equal(1f, smallest);                                                 // it does not pop in again
+    }
+
+    [Fact]
     public void AchievementsAndLifetimeStatsAreKeptAcrossRuns()
     {
         CloudOnce.CloudVariables.kills = 90;                                        // an earlier run's totals
